@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class GiantGrave : ClearableNode
+{
+	public override void DoAction()
+	{
+		// Too weak a player ends the action without clearing the grave.
+		if( _player.Strength >= RequiredStrength )
+		{
+			_clearedHandler.Cleared = true;
+		}
+
+		ReportActionComplete();
+	}
+
+	public override void OnNewGenerationStarted()
+	{
+		base.OnNewGenerationStarted();
+
+		Loot = LootFactory.RandomLoot( 2 );
+	}
+}
