@@ -19,6 +19,16 @@ public enum EquipFlags : int //: https://msdn.microsoft.com/en-us/library/vstudi
 // Equipment Trait list value starts, to break up the enum.
 public enum EquipmentType
 {
+    Idol = 0,
+    Bone1,
+    Bone2,
+    Letter,
+    Conch,
+    Map1,
+    Map2,
+    Golden,
+    Baby,
+
     /// <summary>
     /// Each value is saved as one byte, so every value must stay at or below 255. LootFactory maps
     /// assets to these values by name, so renaming a member breaks asset lookup.
@@ -33,6 +43,8 @@ public enum EquipmentType
     Knife = Builder1 + 6,
     TrainingHelmet = Builder1 + 7,
     StonesThrow = Builder1 + 8,
+    Guide = Builder1 + 9,
+    Flyer = Builder1 + 10,
 
     BambooHat = Builder1 + 11,
     Cowl = Builder1 + 12,

@@ -176,7 +176,7 @@ public class Hero : Character
             }
 
             // Facial hair does not change with life stage and is shown only on males.
-            if (_facialHairVariationIndex >= 0 && Gender == GenderType.Male)
+            if (_facialHairVariationIndex >= 0 && Gender == Gender.Male)
             {
                 Sprite facialHairSprite = CharacterFactory.GetSprite(CharacterRigPart.Facial_Hair, _facialHairVariationIndex);
                 Rig.SetPart(CharacterRigPart.Facial_Hair, facialHairSprite);

@@ -1,0 +1,25 @@
+public enum CharacterRigPart
+{
+    Face_Markings,
+    Facial_Hair,
+    Head,
+    Nose,
+    Hair,
+    Hair_Back,
+    Torso,
+    Waist,
+    Arm_Back,
+    Arm_Front,
+    Elbow_Back,
+    Elbow_Front,
+    Leg_Back,
+    Leg_Front,
+    Ear,
+    Eyes_Neutral,
+    Eyes_Closed,
+    Mouth_Neutral,
+    Headwear,
+    Armor,
+    Item_Front,
+    Item_Back
+}

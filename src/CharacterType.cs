@@ -1,0 +1,7 @@
+public enum CharacterType
+{
+    All = 0,
+    Troll,
+    Ghost_Pirate,
+    SpiritMate
+}

@@ -1,0 +1,4 @@
+public interface IPropertyChangeNotifier
+{
+    event PropertyChangedDelegate PropertyChanged;
+}

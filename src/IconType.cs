@@ -1,0 +1,10 @@
+public enum IconType
+{
+    None = 0,
+    MessageBasic,
+    Heart,
+    FlipCard,
+    CheckMark,
+    Male,
+    Female
+}

@@ -1,0 +1,1 @@
+public delegate void PropertyChangedDelegate(string propertyName, object value);

@@ -1,0 +1,7 @@
+public enum SlideDirection
+{
+    Left,
+    Up,
+    Right,
+    Down
+}

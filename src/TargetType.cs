@@ -1,0 +1,9 @@
+public enum TargetType
+{
+    Money,
+    Item,
+    Lifespan,
+    Strength,
+    Damage,
+    Trait
+}

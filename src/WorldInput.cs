@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Turns a click on a node of the player's area into GameManager.OnNodeClicked. GameManager
+/// enables it only while the player may move.
+/// </summary>
+public class WorldInput : MonoBehaviour
+{
+}

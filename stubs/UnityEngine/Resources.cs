@@ -1,0 +1,353 @@
+// Part of the plain stand-in for the Unity engine: Resources, loading the assets under Resources/ next to the program (JSON prefabs and ScriptableObjects, text files as TextAssets).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        [SerializeField]
+        private string _text;
+
+        internal TextAsset(string text)
+        {
+            _text = text;
+        }
+
+        public string text
+        {
+            get { return _text; }
+        }
+    }
+
+    // <path>.json is a ScriptableObject {"type": T, field: value, ...} or a prefab {"name", "active",
+    // "components": [{"type": T, field: value, ...}], "children": [...]}; .xml, .txt and .csv are TextAssets.
+    // A reference to an object is "@Path" (another asset), "#Child/Path" (inside the same prefab), or, for a
+    // Sprite, AudioClip, Texture or Material, a plain name (a blank placeholder of that name).
+    public static class Resources
+    {
+        private static readonly string[] Extensions = { ".json", ".xml", ".txt", ".csv" };
+        private static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
+        private static readonly Dictionary<string, Object> _placeholders = new Dictionary<string, Object>();
+        private static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
+        private static readonly Dictionary<KeyValuePair<Type, string>, MemberInfo> _members = new Dictionary<KeyValuePair<Type, string>, MemberInfo>();
+
+        private static string Root
+        {
+            get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
+        }
+
+        public static Object Load(string path)
+        {
+            Object asset;
+            if (_cache.TryGetValue(path, out asset))
+                return asset;
+            foreach (string extension in Extensions)
+            {
+                string file = Path.Combine(Root, path + extension);
+                if (File.Exists(file))
+                    return LoadFile(path, file);
+            }
+            return null;
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return As<T>(Load(path));
+        }
+
+        // Every asset under the folder, its sub-folders included, that is a T.
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var found = new List<T>();
+            string folder = Path.Combine(Root, path);
+            if (!Directory.Exists(folder))
+                return found.ToArray();
+            var paths = Directory.GetFiles(folder, "*", SearchOption.AllDirectories)
+                .Where(f => Extensions.Contains(Path.GetExtension(f)))
+                .Select(f => Path.ChangeExtension(Path.GetRelativePath(Root, f), null).Replace(Path.DirectorySeparatorChar, '/'))
+                .Distinct().OrderBy(p => p, StringComparer.Ordinal);
+            foreach (string assetPath in paths)
+            {
+                T asset = As<T>(Load(assetPath));
+                if (asset is not null)
+                    found.Add(asset);
+            }
+            return found.ToArray();
+        }
+
+        private static T As<T>(Object asset) where T : Object
+        {
+            T found = asset as T;
+            if (found is null && asset is GameObject go && typeof(Component).IsAssignableFrom(typeof(T)))
+                found = (T)(Object)go.GetComponent(typeof(T));
+            return found;
+        }
+
+        private static Object LoadFile(string path, string file)
+        {
+            string name = Path.GetFileNameWithoutExtension(file);
+            if (Path.GetExtension(file) != ".json")
+            {
+                var textAsset = new TextAsset(File.ReadAllText(file));
+                textAsset.name = name;
+                _cache[path] = textAsset;
+                return textAsset;
+            }
+            var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
+            using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(file), options))
+            {
+                JsonElement root = document.RootElement;
+                Engine.AssetDepth++;
+                try
+                {
+                    if (!root.TryGetProperty("components", out _) && root.TryGetProperty("type", out JsonElement typeName))
+                    {
+                        Object asset = (Object)Cloner.Create(ResolveType(typeName.GetString()));
+                        asset.name = name;
+                        _cache[path] = asset;
+                        SetMembers(asset, root, null);
+                        return asset;
+                    }
+                    var built = new List<KeyValuePair<Component, JsonElement>>();
+                    GameObject prefab = Build(root, name, null, built);
+                    _cache[path] = prefab;
+                    foreach (KeyValuePair<Component, JsonElement> pair in built)
+                        SetMembers(pair.Key, pair.Value, prefab);
+                    return prefab;
+                }
+                finally
+                {
+                    Engine.AssetDepth--;
+                }
+            }
+        }
+
+        private static GameObject Build(JsonElement element, string defaultName, Transform parent, List<KeyValuePair<Component, JsonElement>> built)
+        {
+            string name = element.TryGetProperty("name", out JsonElement nameElement) ? nameElement.GetString() : defaultName;
+            var components = new List<KeyValuePair<Type, JsonElement>>();
+            Type transformType = typeof(Transform);
+            if (element.TryGetProperty("components", out JsonElement list))
+            {
+                foreach (JsonElement entry in list.EnumerateArray())
+                {
+                    Type type = ResolveType(entry.GetProperty("type").GetString());
+                    components.Add(new KeyValuePair<Type, JsonElement>(type, entry));
+                    if (typeof(Transform).IsAssignableFrom(type))
+                        transformType = type;
+                }
+            }
+            var go = new GameObject(name, transformType);
+            if (element.TryGetProperty("active", out JsonElement active))
+                go._activeSelf = active.GetBoolean();
+            if (parent is not null)
+                go._transform.SetParent(parent, false);
+            foreach (KeyValuePair<Type, JsonElement> entry in components)
+            {
+                Component c = typeof(Transform).IsAssignableFrom(entry.Key) ? go._transform : go.AddComponent(entry.Key);
+                built.Add(new KeyValuePair<Component, JsonElement>(c, entry.Value));
+            }
+            if (element.TryGetProperty("children", out JsonElement children))
+            {
+                foreach (JsonElement child in children.EnumerateArray())
+                    Build(child, "GameObject", go._transform, built);
+            }
+            return go;
+        }
+
+        private static void SetMembers(object target, JsonElement element, GameObject prefab)
+        {
+            foreach (JsonProperty property in element.EnumerateObject())
+            {
+                if (property.Name == "type")
+                    continue;
+                MemberInfo member = FindMember(target.GetType(), property.Name);
+                FieldInfo field = member as FieldInfo;
+                PropertyInfo setter = member as PropertyInfo;
+                if (field != null)
+                    field.SetValue(target, Convert(property.Value, field.FieldType, prefab));
+                else if (setter != null)
+                    setter.SetValue(target, Convert(property.Value, setter.PropertyType, prefab));
+                else
+                    Debug.LogWarning("Resources: " + target.GetType().Name + " has no field " + property.Name);
+            }
+        }
+
+        // A public or [SerializeField] field, base classes included, else a public settable property.
+        private static MemberInfo FindMember(Type type, string name)
+        {
+            var key = new KeyValuePair<Type, string>(type, name);
+            MemberInfo member;
+            if (_members.TryGetValue(key, out member))
+                return member;
+            for (Type t = type; t != null && member == null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f != null && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                    member = f;
+            }
+            if (member == null)
+                member = type.GetProperties(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(p => p.Name == name && p.SetMethod != null && p.SetMethod.IsPublic);
+            _members[key] = member;
+            return member;
+        }
+
+        private static object Convert(JsonElement value, Type type, GameObject prefab)
+        {
+            if (value.ValueKind == JsonValueKind.Null)
+                return type.IsValueType ? Activator.CreateInstance(type) : null;
+            if (type == typeof(string))
+                return value.ValueKind == JsonValueKind.String ? value.GetString() : value.GetRawText();
+            if (type == typeof(bool))
+                return value.GetBoolean();
+            if (type.IsEnum)
+                return value.ValueKind == JsonValueKind.String ? Enum.Parse(type, value.GetString()) : Enum.ToObject(type, value.GetInt64());
+            if (type.IsPrimitive)
+                return System.Convert.ChangeType(value.GetDouble(), type);
+            if (typeof(Object).IsAssignableFrom(type))
+                return Reference(value.GetString(), type, prefab);
+            if (type.IsArray)
+            {
+                Type elementType = type.GetElementType();
+                JsonElement[] items = value.EnumerateArray().ToArray();
+                Array array = Array.CreateInstance(elementType, items.Length);
+                for (int i = 0; i < items.Length; i++)
+                    array.SetValue(Convert(items[i], elementType, prefab), i);
+                return array;
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                Type elementType = type.GetGenericArguments()[0];
+                IList list = (IList)Activator.CreateInstance(type);
+                foreach (JsonElement item in value.EnumerateArray())
+                    list.Add(Convert(item, elementType, prefab));
+                return list;
+            }
+            if (type.IsValueType && value.ValueKind == JsonValueKind.Array)
+                return Struct(value, type);
+            if (value.TryGetProperty("type", out JsonElement typeName))
+                type = ResolveType(typeName.GetString());
+            object result = type.IsValueType ? Activator.CreateInstance(type) : Cloner.Create(type);
+            SetMembers(result, value, prefab);
+            return result;
+        }
+
+        // [x, y, z] and the like: a constructor taking that many numbers, else the fields in order.
+        private static object Struct(JsonElement value, Type type)
+        {
+            double[] numbers = value.EnumerateArray().Select(e => e.GetDouble()).ToArray();
+            foreach (ConstructorInfo constructor in type.GetConstructors())
+            {
+                ParameterInfo[] parameters = constructor.GetParameters();
+                if (parameters.Length == numbers.Length && parameters.All(p => p.ParameterType.IsPrimitive))
+                    return constructor.Invoke(parameters.Select((p, i) => System.Convert.ChangeType(numbers[i], p.ParameterType)).ToArray());
+            }
+            object result = Activator.CreateInstance(type);
+            FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public);
+            for (int i = 0; i < numbers.Length && i < fields.Length; i++)
+                fields[i].SetValue(result, System.Convert.ChangeType(numbers[i], fields[i].FieldType));
+            return result;
+        }
+
+        private static object Reference(string text, Type type, GameObject prefab)
+        {
+            if (text == null)
+                return null;
+            if (text.StartsWith("#"))
+            {
+                Transform t = prefab._transform;
+                if (text.Length > 1)
+                {
+                    foreach (string part in text.Substring(1).Split('/'))
+                        t = t?.Find(part);
+                }
+                if (t is null)
+                {
+                    Debug.LogWarning("Resources: no object " + text + " in " + prefab.name);
+                    return null;
+                }
+                return Pick(t._gameObject, type);
+            }
+            bool placeholder = type == typeof(Sprite) || type == typeof(AudioClip) || type == typeof(Material) || typeof(Texture).IsAssignableFrom(type);
+            if (placeholder && !text.StartsWith("@"))
+                return Placeholder(text, type);
+            Object asset = Load(text.StartsWith("@") ? text.Substring(1) : text);
+            if (asset is null)
+            {
+                Debug.LogWarning("Resources: no asset " + text);
+                return null;
+            }
+            GameObject go = asset as GameObject;
+            if (go is not null)
+                return Pick(go, type);
+            return type.IsInstanceOfType(asset) ? asset : null;
+        }
+
+        private static object Pick(GameObject go, Type type)
+        {
+            return type.IsAssignableFrom(typeof(GameObject)) ? go : go.GetComponent(type);
+        }
+
+        private static Object Placeholder(string name, Type type)
+        {
+            if (type == typeof(Texture))
+                type = typeof(Texture2D);
+            string key = type.Name + ":" + name;
+            Object placeholder;
+            if (!_placeholders.TryGetValue(key, out placeholder))
+            {
+                placeholder = (Object)Activator.CreateInstance(type, true);
+                placeholder.name = name;
+                _placeholders[key] = placeholder;
+            }
+            return placeholder;
+        }
+
+        // The game's classes by name (global namespace), the engine's by short name.
+        private static Type ResolveType(string name)
+        {
+            Type type;
+            if (_types.TryGetValue(name, out type))
+                return type;
+            type = SearchType(name);
+            if (type == null)
+            {
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    foreach (AssemblyName reference in assembly.GetReferencedAssemblies())
+                    {
+                        try
+                        {
+                            Assembly.Load(reference);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                }
+                type = SearchType(name);
+            }
+            if (type == null)
+                throw new InvalidOperationException("Resources: unknown type " + name);
+            _types[name] = type;
+            return type;
+        }
+
+        private static Type SearchType(string name)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type type = assembly.GetType(name);
+                if (type != null)
+                    return type;
+            }
+            return typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsNested);
+        }
+    }
+}

@@ -1,0 +1,191 @@
+// Plain stand-in for Steamworks.NET's SteamUserStats: keeps stats, achievements and leaderboards in
+// memory for the run. Stats and achievements are read and set in a local copy that RequestCurrentStats
+// loads from the stored values and StoreStats writes back to them; tests read the stored values.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Steamworks
+{
+    public static class SteamUserStats
+    {
+        private class Leaderboard
+        {
+            public string Name;
+            public ELeaderboardSortMethod SortMethod;
+            public int? Score;
+        }
+
+        // The only user on every leaderboard: the local one.
+        private static readonly CSteamID _localUser = new CSteamID(1);
+
+        private static readonly Dictionary<string, int> _storedStats = new Dictionary<string, int>();
+        private static readonly HashSet<string> _storedAchievements = new HashSet<string>();
+        private static readonly Dictionary<string, int> _stats = new Dictionary<string, int>();
+        private static readonly HashSet<string> _achievements = new HashSet<string>();
+        private static readonly List<Leaderboard> _leaderboards = new List<Leaderboard>();
+        private static readonly List<LeaderboardEntry_t[]> _downloads = new List<LeaderboardEntry_t[]>();
+        private static bool _statsReceived;
+
+        // What StoreStats has stored, for tests.
+        public static IReadOnlyDictionary<string, int> Stats
+        {
+            get { return _storedStats; }
+        }
+
+        public static IReadOnlySet<string> Achievements
+        {
+            get { return _storedAchievements; }
+        }
+
+        // Leaderboard name to the local user's score, for boards that hold one.
+        public static IReadOnlyDictionary<string, int> LeaderboardScores
+        {
+            get { return _leaderboards.Where(b => b.Score.HasValue).ToDictionary(b => b.Name, b => b.Score.Value); }
+        }
+
+        // Forgets everything, for tests.
+        public static void Reset()
+        {
+            _storedStats.Clear();
+            _storedAchievements.Clear();
+            _stats.Clear();
+            _achievements.Clear();
+            _leaderboards.Clear();
+            _downloads.Clear();
+            _statsReceived = false;
+        }
+
+        private static ulong GameID
+        {
+            get { return (ulong)new CGameID(SteamUtils.GetAppID()); }
+        }
+
+        public static bool RequestCurrentStats()
+        {
+            SteamAPI.Queue(() =>
+            {
+                _stats.Clear();
+                foreach (KeyValuePair<string, int> stat in _storedStats)
+                    _stats[stat.Key] = stat.Value;
+                _achievements.Clear();
+                _achievements.UnionWith(_storedAchievements);
+                _statsReceived = true;
+                Callback<UserStatsReceived_t>.Dispatch(new UserStatsReceived_t { m_nGameID = GameID, m_eResult = EResult.k_EResultOK });
+            });
+            return true;
+        }
+
+        // Until the current stats are received, reads and writes fail as they do on Steam.
+        public static bool GetStat(string pchName, out int pData)
+        {
+            pData = 0;
+            if (!_statsReceived)
+                return false;
+            _stats.TryGetValue(pchName, out pData);
+            return true;
+        }
+
+        public static bool SetStat(string pchName, int nData)
+        {
+            if (_statsReceived)
+                _stats[pchName] = nData;
+            return _statsReceived;
+        }
+
+        public static bool GetAchievement(string pchName, out bool pbAchieved)
+        {
+            pbAchieved = _statsReceived && _achievements.Contains(pchName);
+            return _statsReceived;
+        }
+
+        public static bool SetAchievement(string pchName)
+        {
+            if (_statsReceived)
+                _achievements.Add(pchName);
+            return _statsReceived;
+        }
+
+        // No display data is configured here: the name is the API name and other keys are empty.
+        public static string GetAchievementDisplayAttribute(string pchName, string pchKey)
+        {
+            return pchKey == "name" ? pchName : string.Empty;
+        }
+
+        public static bool StoreStats()
+        {
+            if (!_statsReceived)
+                return false;
+            foreach (KeyValuePair<string, int> stat in _stats)
+                _storedStats[stat.Key] = stat.Value;
+            List<string> unlocked = _achievements.Where(a => !_storedAchievements.Contains(a)).ToList();
+            _storedAchievements.UnionWith(unlocked);
+            ulong gameID = GameID;
+            SteamAPI.Queue(() =>
+            {
+                Callback<UserStatsStored_t>.Dispatch(new UserStatsStored_t { m_nGameID = gameID, m_eResult = EResult.k_EResultOK });
+                foreach (string name in unlocked)
+                    Callback<UserAchievementStored_t>.Dispatch(new UserAchievementStored_t { m_nGameID = gameID, m_rgchAchievementName = name });
+            });
+            return true;
+        }
+
+        public static SteamAPICall_t FindOrCreateLeaderboard(string pchLeaderboardName, ELeaderboardSortMethod eLeaderboardSortMethod, ELeaderboardDisplayType eLeaderboardDisplayType)
+        {
+            int index = _leaderboards.FindIndex(b => b.Name == pchLeaderboardName);
+            if (index < 0)
+            {
+                _leaderboards.Add(new Leaderboard { Name = pchLeaderboardName, SortMethod = eLeaderboardSortMethod });
+                index = _leaderboards.Count - 1;
+            }
+            return SteamAPI.Call(new LeaderboardFindResult_t { m_hSteamLeaderboard = new SteamLeaderboard_t((ulong)index + 1), m_bLeaderboardFound = 1 });
+        }
+
+        public static SteamAPICall_t UploadLeaderboardScore(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardUploadScoreMethod eLeaderboardUploadScoreMethod, int nScore, int[] pScoreDetails, int cScoreDetailsCount)
+        {
+            Leaderboard board = _leaderboards[(int)hSteamLeaderboard.m_SteamLeaderboard - 1];
+            bool hadScore = board.Score.HasValue;
+            bool changed;
+            if (eLeaderboardUploadScoreMethod == ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodForceUpdate)
+                changed = !hadScore || nScore != board.Score.Value;
+            else
+                changed = !hadScore || (board.SortMethod == ELeaderboardSortMethod.k_ELeaderboardSortMethodDescending ? nScore > board.Score.Value : nScore < board.Score.Value);
+            if (changed)
+                board.Score = nScore;
+            return SteamAPI.Call(new LeaderboardScoreUploaded_t
+            {
+                m_bSuccess = 1,
+                m_hSteamLeaderboard = hSteamLeaderboard,
+                m_nScore = nScore,
+                m_bScoreChanged = (byte)(changed ? 1 : 0),
+                m_nGlobalRankNew = 1,
+                m_nGlobalRankPrevious = hadScore ? 1 : 0
+            });
+        }
+
+        // The local user is the board's only entry, at rank 1; around the user, offset 0 is that entry.
+        public static SteamAPICall_t DownloadLeaderboardEntries(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardDataRequest eLeaderboardDataRequest, int nRangeStart, int nRangeEnd)
+        {
+            Leaderboard board = _leaderboards[(int)hSteamLeaderboard.m_SteamLeaderboard - 1];
+            LeaderboardEntry_t[] entries = board.Score.HasValue && nRangeStart <= 0 && nRangeEnd >= 0
+                ? new[] { new LeaderboardEntry_t { m_steamIDUser = _localUser, m_nGlobalRank = 1, m_nScore = board.Score.Value } }
+                : new LeaderboardEntry_t[0];
+            _downloads.Add(entries);
+            return SteamAPI.Call(new LeaderboardScoresDownloaded_t
+            {
+                m_hSteamLeaderboard = hSteamLeaderboard,
+                m_hSteamLeaderboardEntries = new SteamLeaderboardEntries_t((ulong)_downloads.Count),
+                m_cEntryCount = entries.Length
+            });
+        }
+
+        public static bool GetDownloadedLeaderboardEntry(SteamLeaderboardEntries_t hSteamLeaderboardEntries, int index, out LeaderboardEntry_t pLeaderboardEntry, int[] pDetails, int cDetailsMax)
+        {
+            pLeaderboardEntry = default(LeaderboardEntry_t);
+            int download = (int)hSteamLeaderboardEntries.m_SteamLeaderboardEntries - 1;
+            if (download < 0 || download >= _downloads.Count || index < 0 || index >= _downloads[download].Length)
+                return false;
+            pLeaderboardEntry = _downloads[download][index];
+            return true;
+        }
+    }
+}

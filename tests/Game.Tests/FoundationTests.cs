@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using Xunit;
+
+public class FoundationTests
+{
+    [Fact]
+    public void NameFactoryDrawsEachCategoryFromTheNamesFile()
+    {
+        string male = NameFactory.GenerateName(NameType.HEROFIRST);
+        string female = NameFactory.GenerateName(NameType.HEROFIRSTFEMALE);
+        Assert.False(string.IsNullOrEmpty(male));
+        Assert.NotEqual(male, female);
+        Assert.False(string.IsNullOrEmpty(NameFactory.GenerateName(NameType.FINALBOSS)));
+        Assert.Equal("Other", NameFactory.GenerateName(NameType.TOTAL));
+    }
+
+    [Fact]
+    public void TopScoreSurvivesARoundTripAndIsZeroWithoutAFile()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        string old = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
+        try
+        {
+            Assert.Equal(0, SaveLoadManager.LoadData());
+            Assert.True(SaveLoadManager.SaveData(4321));
+            Assert.Equal(4321, SaveLoadManager.LoadData());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", old);
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
+    public void DirectionsAndCoordsAgree()
+    {
+        for (int i = 0; i < DirectionHelper.SideDirections.Length; i++)
+        {
+            Direction side = DirectionHelper.SideDirections[i];
+            Assert.Equal(Coords.SideCoords[i], Coords.DirectionToCoords(side));
+            Direction found;
+            Assert.True(Coords.CoordsToDirection(new Coords(2, 3) + side - new Coords(2, 3), out found));
+            Assert.Equal(side, found);
+            Assert.Equal(new Coords(2, 3), new Coords(2, 3) + side + side.Flip());
+        }
+        Direction none;
+        Assert.False(Coords.CoordsToDirection(new Coords(2, 2), out none));
+        Assert.Equal(25f, new Coords(1, 2).SqrDistance(new Coords(4, 6)));
+    }
+}
