@@ -25,9 +25,10 @@ public class CharacterController : MonoBehaviour
     {
     }
 
+    // A character with no will of its own stays where it is.
     public virtual void RefreshPossibleMoves(bool mustMove = false, bool includeBorderPaths = true)
     {
-        throw new System.NotImplementedException();
+        TargetNode = _character.HostNode;
     }
 
     public virtual void SaveObjects(BinaryWriter writer)
@@ -38,13 +39,48 @@ public class CharacterController : MonoBehaviour
     {
     }
 
+    // The node one step away in that direction, if the character may go there; else null.
+    protected Node GetMove(Direction direction, bool includeBorderPaths)
+    {
+        Node result = null;
+        WorldArea area = _character.HostWorldArea;
+
+        if (area != null)
+        {
+            Coords coords = _character.WorldAreaCoords + direction;
+
+            if (area.InRange(coords))
+            {
+                Node node = area.GetNodeAt(coords);
+
+                if (node != null && node.CharacterCanMoveTo(_character) && (includeBorderPaths || node.type != NodeType.BorderPath))
+                {
+                    result = node;
+                }
+            }
+        }
+
+        return result;
+    }
+
+    // The target node is saved by its world position, like the other links between objects.
     public virtual void SaveConnections(BinaryWriter writer)
     {
-        throw new System.NotImplementedException();
+        writer.Write(TargetNode != null);
+        if (TargetNode != null)
+        {
+            writer.Write(TargetNode.transform.position.x);
+            writer.Write(TargetNode.transform.position.y);
+        }
     }
 
     public virtual void LoadConnections(BinaryReader reader)
     {
-        throw new System.NotImplementedException();
+        TargetNode = null;
+        if (reader.ReadBoolean())
+        {
+            Vector2 position = new Vector2(reader.ReadSingle(), reader.ReadSingle());
+            TargetNode = _character.HostWorldArea.HostWorld.GetNode(position);
+        }
     }
 }

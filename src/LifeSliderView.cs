@@ -1,10 +1,42 @@
+using UnityEngine;
+using UnityEngine.UI;
+
 /// <summary>
-/// Shows the remaining life of a LifespanTracker as a bar. Null clears it.
+/// Shows the remaining life of a LifespanTracker as a bar, full at its initial lifespan, following
+/// it as it changes. Null empties it.
 /// </summary>
+[RequireComponent(typeof(Slider))]
 public class LifeSliderView : DataBinding<LifespanTracker>
 {
+    private LifespanTracker _life;
+
     public override void SetTargetValue(LifespanTracker value)
     {
-        throw new System.NotImplementedException();
+        if (_life != null)
+        {
+            _life.RemainingLifeChanged -= OnRemainingLifeChanged;
+        }
+
+        _life = value;
+
+        if (_life != null)
+        {
+            _life.RemainingLifeChanged += OnRemainingLifeChanged;
+        }
+
+        OnRemainingLifeChanged(_life != null ? _life.RemainingLife : 0);
+    }
+
+    private void OnRemainingLifeChanged(int remainingLife)
+    {
+        Slider slider = GetComponent<Slider>();
+        slider.minValue = 0;
+        slider.maxValue = _life != null ? Mathf.Max(_life.InitialLifeSpan, remainingLife) : 1;
+        slider.value = remainingLife;
+    }
+
+    private void OnDestroy()
+    {
+        SetTargetValue(null);
     }
 }

@@ -6,4 +6,17 @@ using UnityEngine;
 /// </summary>
 public class WorldInput : MonoBehaviour
 {
+    private void Update()
+    {
+        if (Input.GetMouseButtonDown(0))
+        {
+            WorldArea area = GameManager.Instance.PlayerHostWorldArea;
+            Coords coords = area.PositionToCoords(Camera.main.ScreenToWorldPoint(Input.mousePosition));
+
+            if (area.InRange(coords))
+            {
+                GameManager.Instance.OnNodeClicked(area.GetNodeAt(coords));
+            }
+        }
+    }
 }
