@@ -130,9 +130,10 @@ public static class CharacterFactory
         return Create<Thunderstorm>("Thunderstorm");
     }
 
+    // A hero with the spirit look.
     public static Hero CreateSpiritMate(CharacterType type, int strength)
     {
-        Hero mate = Create<Hero>("Spirit Mate");
+        Hero mate = Create<Hero>("Hero");
         mate.Strength = strength;
         RanomizeCharacter(mate, type);
         return mate;

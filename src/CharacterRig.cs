@@ -16,7 +16,7 @@ public class CharacterRig : MonoBehaviour
     // Raised on any change of appearance.
     public event Action Changed;
 
-    public CharacterSkin[] Skins;
+    public CharacterSkin[] Skins = new CharacterSkin[0];
 
     [SerializeField]
     private Color _hairColor = Color.white;
