@@ -1,4 +1,4 @@
-// Part of the plain stand-in for the Unity engine: Input, holding the keys and mouse buttons the host pressed for one frame.
+// Part of the plain stand-in for the Unity engine: Input, holding the keys and mouse buttons the host pressed for one frame, and the mouse position it set.
 using System;
 using System.Collections.Generic;
 
@@ -64,6 +64,13 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>();
         private static readonly HashSet<int> _buttons = new HashSet<int>();
+        private static Vector3 _mousePosition;
+
+        // In screen pixels; stays where the host last put it.
+        public static Vector3 mousePosition
+        {
+            get { return _mousePosition; }
+        }
 
         public static bool GetKey(KeyCode key)
         {
@@ -98,6 +105,11 @@ namespace UnityEngine
         internal static void PressButton(int button)
         {
             _buttons.Add(button);
+        }
+
+        internal static void MoveMouse(Vector3 position)
+        {
+            _mousePosition = position;
         }
 
         internal static void Clear()

@@ -41,6 +41,11 @@ namespace UnityEngine
             Input.PressButton(button);
         }
 
+        public static void SetMousePosition(Vector3 screenPosition)
+        {
+            Input.MoveMouse(screenPosition);
+        }
+
         public static bool QuitRequested
         {
             get { return Engine.QuitRequested; }

@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityPlayer;
+
+// A run of the game from the start, in a fresh data folder; Output holds all it printed (Debug output included).
+public sealed class GameRun : IDisposable
+{
+    private readonly string _folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly string _oldPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+    private readonly TextWriter _oldOut = Console.Out;
+    private readonly StringWriter _output = new StringWriter();
+    private Session _session;
+
+    public GameRun()
+    {
+        Directory.CreateDirectory(_folder);
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", _folder);
+        Console.SetOut(_output);
+        Restart();
+    }
+
+    public string Output
+    {
+        get { return _output.ToString(); }
+    }
+
+    // What these commands printed.
+    public string Do(params string[] lines)
+    {
+        int start = _output.GetStringBuilder().Length;
+        foreach (string line in lines)
+            _session.Execute(line);
+        return _output.ToString().Substring(start);
+    }
+
+    // A new start of the program on the same data folder.
+    public void Restart()
+    {
+        EngineHost.Reset();
+        EngineHost.SetSeed(1);
+        _session = new Session(_output);
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        Console.SetOut(_oldOut);
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", _oldPath);
+        Directory.Delete(_folder, true);
+    }
+}
