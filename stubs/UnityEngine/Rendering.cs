@@ -147,12 +147,16 @@ namespace UnityEngine
             Array.Copy(particles, _particles, size);
         }
 
+        public bool isPlaying { get; private set; }
+
         public void Play()
         {
+            isPlaying = true;
         }
 
         public void Stop()
         {
+            isPlaying = false;
         }
 
         public void Clear()
