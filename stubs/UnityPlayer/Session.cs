@@ -184,11 +184,14 @@ namespace UnityPlayer
         private void Print(Transform t, int depth)
         {
             GameObject go = t.gameObject;
+            SpriteRenderer spriteRenderer = go.GetComponent<SpriteRenderer>();
+            // A sprite renderer that draws nothing and holds nothing is left out.
+            if (spriteRenderer != null && (spriteRenderer.sprite == null || !spriteRenderer.enabled) && t.childCount == 0)
+                return;
             var line = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
             Text text = go.GetComponent<Text>();
             if (text != null)
                 line.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
-            SpriteRenderer spriteRenderer = go.GetComponent<SpriteRenderer>();
             Image image = go.GetComponent<Image>();
             Sprite sprite = spriteRenderer != null ? spriteRenderer.sprite : image != null ? image.sprite : null;
             if (sprite != null)
