@@ -70,15 +70,19 @@ namespace UnityPlayer
             return !_quit && !EngineHost.QuitRequested;
         }
 
-        private void Key(string name)
+        // Several keys joined by + are held together, e.g. LeftControl+LeftAlt+L.
+        private void Key(string names)
         {
-            KeyCode key;
-            if (!Enum.TryParse(name, true, out key) || int.TryParse(name, out _))
+            foreach (string name in names.Split('+'))
             {
-                Error("unknown key: " + name);
-                return;
+                KeyCode key;
+                if (!Enum.TryParse(name, true, out key) || int.TryParse(name, out _))
+                {
+                    Error("unknown key: " + name);
+                    return;
+                }
+                EngineHost.PressKey(key);
             }
-            EngineHost.PressKey(key);
             EngineHost.RunFrame();
         }
 
