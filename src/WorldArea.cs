@@ -16,6 +16,8 @@ public class WorldArea : MonoBehaviour
 
     public int Difficulty = 1;
 
+    public int TownCount = 3;
+
     public WorldAreaSkin Skin;
 
     public AudioClip ThemeMusic;

@@ -5,6 +5,9 @@ using UnityEngine;
 /// </summary>
 public class WorldAreaBorder : MonoBehaviour
 {
+    // The sides with a BorderPath in their middle.
+    public Direction[] Paths;
+
     public void Generate()
     {
         throw new System.NotImplementedException();

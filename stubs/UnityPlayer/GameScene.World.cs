@@ -1,0 +1,67 @@
+// Part of the start (stands in for the game scene's data): GameManager's object, "World" and "Tutorial World" with
+// their areas, and the cameras.
+using System;
+using Colorful;
+using UnityEngine;
+using UnityStandardAssets.ImageEffects;
+using static UnityPlayer.SceneKit;
+
+namespace UnityPlayer
+{
+    public static partial class GameScene
+    {
+        static partial void BuildGameManager()
+        {
+            _gameManager = Obj("GameManager", null, typeof(GameManager), typeof(QuestManager), typeof(WorldInput),
+                typeof(SpecialEventManager), typeof(AudioSource));
+            GameManager gameManager = _gameManager.GetComponent<GameManager>();
+            gameManager.SpecialEventManager = _gameManager.GetComponent<SpecialEventManager>();
+            string[] music = Enum.GetNames(typeof(GameManager.MusicChangeType));
+            gameManager.MusicClips = new AudioClip[music.Length];
+            for (int i = 0; i < music.Length; i++)
+                gameManager.MusicClips[i] = new AudioClip { name = music[i] };
+        }
+
+        // The areas of the game world lie side by side, two columns wide, with a border path where
+        // neighbours meet: Meadow (the start) > Forest > Desert > Swamp > Island > Volcano.
+        static partial void BuildWorlds()
+        {
+            _world = Obj("World", null, typeof(World));
+            Area<MeadowWorldArea>(_world, "Meadow", 0, 0, 1, Direction.East);
+            Area<ForestWorldArea>(_world, "Forest", 1, 0, 2, Direction.West, Direction.North);
+            Area<DesertWorldArea>(_world, "Desert", 1, 1, 3, Direction.South, Direction.West);
+            Area<SwampWorldArea>(_world, "Swamp", 0, 1, 4, Direction.East, Direction.North);
+            Area<IslandWorldArea>(_world, "Island", 0, 2, 5, Direction.South, Direction.East);
+            Area<VolcanoWorldArea>(_world, "Volcano", 1, 2, 6, Direction.West);
+            Obj("CloudParticles", _world.transform, typeof(ParticleSystem), typeof(CloudParticleManager));
+
+            _tutorialWorld = Obj("Tutorial World", null, typeof(TutorialWorld));
+            Area<TutorialWorldArea>(_tutorialWorld, "Tutorial", 0, 0, 1, Direction.East).GetComponent<TutorialWorldArea>().TownCount = 0;
+            Area<WorldArea>(_tutorialWorld, "Wilderness", 1, 0, 1, Direction.West);
+            Obj("CloudParticles", _tutorialWorld.transform, typeof(ParticleSystem), typeof(CloudParticleManager));
+        }
+
+        static GameObject Area<T>(GameObject world, string name, int column, int row, int difficulty, params Direction[] paths) where T : WorldArea
+        {
+            GameObject go = Obj(name, world.transform, typeof(T), typeof(WorldAreaBorder));
+            T area = go.GetComponent<T>();
+            area.WorldWidth = 12;
+            area.WorldHeight = 10;
+            go.transform.position = new Vector3(column * area.WorldWidth, row * area.WorldHeight, 0f);
+            area.Difficulty = difficulty;
+            area.Skin = Resources.Load<WorldAreaSkin>("Skins/" + (typeof(T) == typeof(WorldArea) || typeof(T) == typeof(TutorialWorldArea) ? "Meadow" : name));
+            area.ThemeMusic = new AudioClip { name = name + " Theme" };
+            go.GetComponent<WorldAreaBorder>().Paths = paths;
+            Obj("Clouds", go.transform, typeof(Clouds));
+            return go;
+        }
+
+        static partial void BuildCameras()
+        {
+            GameObject main = Obj("Main Camera", null, typeof(Camera), typeof(CameraController), typeof(FastVignette),
+                typeof(BloomOptimized), typeof(TiltShift), typeof(VintageFast), typeof(ContrastVignette));
+            main.transform.position = new Vector3(0f, 0f, -50f);
+            Obj("GUI Camera", null, typeof(Camera));
+        }
+    }
+}
