@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -11,24 +12,69 @@ public class EventView : MonoBehaviour
 
     public bool Active { get; private set; }
 
+    private Dictionary<EventType, EventSequence> _sequences;
+    private EventSequence _currentSequence;
+    private GameObject _letterbox;
+
+    void Awake()
+    {
+        // Sequences stay hidden until started, so inactive children are registered too.
+        _sequences = new Dictionary<EventType, EventSequence>();
+        foreach (EventSequence sequence in GetComponentsInChildren<EventSequence>(true))
+        {
+            _sequences[sequence.Type] = sequence;
+        }
+
+        _letterbox = transform.Find("Letterbox").gameObject;
+    }
+
     public void StartEvent(EventType type, IActionable source)
     {
-        throw new NotImplementedException();
+        _currentSequence = _sequences[type];
+        _letterbox.SetActive(true);
+        _currentSequence.gameObject.SetActive(true);
+
+        Active = true;
+        if (ActiveChanged != null)
+        {
+            ActiveChanged(true);
+        }
+
+        _currentSequence.StartSequence(source);
+        _currentSequence.PlaySequence();
     }
 
     public EventSequence GetEvent(EventType type)
     {
-        throw new NotImplementedException();
+        EventSequence sequence;
+        _sequences.TryGetValue(type, out sequence);
+        return sequence;
     }
 
     // Null while no sequence is shown.
     public EventSequence GetCurrentSequence()
     {
-        throw new NotImplementedException();
+        return _currentSequence;
     }
 
+    /// <summary>
+    /// Also the way every sequence ends. The view is idle again before ActiveChanged(false) is
+    /// raised, so a listener may start the next event at once.
+    /// </summary>
     public void ForceClose()
     {
-        throw new NotImplementedException();
+        if (_currentSequence != null)
+        {
+            EventSequence sequence = _currentSequence;
+            _currentSequence = null;
+            sequence.Close();
+            _letterbox.SetActive(false);
+
+            Active = false;
+            if (ActiveChanged != null)
+            {
+                ActiveChanged(false);
+            }
+        }
     }
 }
