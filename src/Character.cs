@@ -721,6 +721,10 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 			eventView.ActiveChanged += OnCombatEventActiveChanged;
 			eventView.StartEvent(EventType.Combat, this);
 		}
+		else
+		{
+			ReportActionComplete();
+		}
 	}
 
 	/// <summary>

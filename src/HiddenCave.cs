@@ -54,6 +54,7 @@ public class HiddenCave : ClearableNode
 
 	void OnDiscoveryComplete( IActionable obj )
 	{
+		GameManager.Instance.SpecialEventManager.ActionComplete -= OnDiscoveryComplete;
 		ReportActionComplete();
 	}
 

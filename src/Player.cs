@@ -120,7 +120,7 @@ public class Player : Hero
         Equipment Conch = Equipment[equipmentIndex];
         if (Conch.SummonAirship)
         {
-            // An item with SummonAirship that is not a Conch starts no event and reports nothing.
+            // An item with SummonAirship that is not a Conch starts no event.
             if (Conch.Type == EquipmentType.Conch)
             {
                 PlayVictory();
@@ -132,6 +132,10 @@ public class Player : Hero
                 GameManager.Instance.SpecialEventManager.ActionComplete += OnAirshipComplete;
                 GameManager.Instance.SpecialEventManager.DoEvent(SpecialEventManager.SpecialEventType.Airship1, gameObject);
                 yield return new WaitForSeconds(1);
+            }
+            else
+            {
+                ReportActionComplete();
             }
         }
         else

@@ -24,6 +24,19 @@ public class Shop : Node {
     }
 
     /// <summary>
+    /// A placed shop is stocked with three items of its area's rarity, each priced in money at
+    /// the item's price. A missing item leaves its slot empty.
+    /// </summary>
+    public override void Initialize() {
+        base.Initialize();
+        for (int i = 0; i < 3; i++) {
+            Equipment item = LootFactory.RandomItem(LootCategory.General, 0, HostWorldArea.Difficulty - 1);
+            Items.Add(item);
+            Prices.Add(item != null ? LootFactory.Create(StatBonusType.Money, item.Price) : null);
+        }
+    }
+
+    /// <summary>
     /// Subscribes before starting the event so a change in active state raised by StartEvent is not
     /// missed.
     /// </summary>

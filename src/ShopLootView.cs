@@ -99,8 +99,8 @@ public class ShopLootView : MonoBehaviour
     {
         // The label lives on a Text under the selector arrow, so it is visible only while the slot
         // is highlighted.
-        get { return _selectorArrow.GetComponentInChildren<Text>().text; }
-        set { _selectorArrow.GetComponentInChildren<Text>().text = value; }
+        get { return _selectorArrow.GetComponentInChildren<Text>(true).text; }
+        set { _selectorArrow.GetComponentInChildren<Text>(true).text = value; }
     }
 
     private void Awake()

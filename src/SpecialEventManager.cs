@@ -78,8 +78,8 @@ public class SpecialEventManager : MonoBehaviour, IActionable
         if (!_shownEvents.Contains(type))
         {
             _shownEvents.Add(type);
-            title = ScriptLocalization.Get(type.ToString());
-            message = ScriptLocalization.Get(type.ToString() + " Message");
+            title = ScriptLocalization.Get("SpecialEvent/" + type);
+            message = ScriptLocalization.Get("SpecialEvent/" + type + " Message");
         }
 
         yield return StartCoroutine(DoScene(target.transform.position, title, message, MessageBox.GetIcon(IconType.MessageBasic)));

@@ -25,6 +25,7 @@ public class SpiritStatue : ClearableNode {
     }
 
     private void OnDiscoveryComplete(IActionable obj) {
+        GameManager.Instance.SpecialEventManager.ActionComplete -= OnDiscoveryComplete;
         ReportActionComplete();
     }
 
