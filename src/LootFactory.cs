@@ -210,9 +210,32 @@ public static class LootFactory
         LootPack lp = null;
         if (_lootPacks.ContainsKey(packType))
         {
-            lp = GameObject.Instantiate(_lootPacks[packType]);
+            lp = (LootPack)Copy(_lootPacks[packType]);
         }
         return lp;
+    }
+
+    /// <summary>
+    /// A copy that shares nothing with the original: a StatBonus keeps its Value, which
+    /// Instantiate does not copy, and a pack's contents are copied too.
+    /// </summary>
+    public static Loot Copy(Loot loot)
+    {
+        StatBonus sb = loot as StatBonus;
+        if (sb != null)
+        {
+            return Create(sb.Type, sb.Value);
+        }
+        Loot copy = GameObject.Instantiate(loot);
+        LootPack lp = copy as LootPack;
+        if (lp != null)
+        {
+            for (int i = 0; i < lp.Loot.Count; ++i)
+            {
+                lp.Loot[i] = Copy(lp.Loot[i]);
+            }
+        }
+        return copy;
     }
 
     public static LootHost RandomLootHost(int rarity = 1, bool allowMisses = false, bool haunted=false)

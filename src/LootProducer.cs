@@ -27,38 +27,71 @@ public class LootProducer : MonoBehaviour
         set { _spawnDelay = value; }
     }
 
+    private Node _node;
+    private bool _producing = true;
+    private int _lastSpawnYear;
+    private LootHost _producedHost;
+
     protected virtual void Awake()
     {
-        throw new NotImplementedException();
+        _node = GetComponent<Node>();
+        _lastSpawnYear = GameManager.Instance.CurrentYear;
+        GameManager.Instance.YearChanged += OnYearChanged;
+    }
+
+    void OnDestroy()
+    {
+        GameManager.Instance.YearChanged -= OnYearChanged;
     }
 
     public void StartProduction()
     {
-        throw new NotImplementedException();
+        _producing = true;
     }
 
     public void StopProduction()
     {
-        throw new NotImplementedException();
+        _producing = false;
+    }
+
+    void OnYearChanged(int currentYear)
+    {
+        // One drop at a time: nothing more is made while the last one still lies on the node.
+        if (_producing && _spawnDelay > 0 && _loot != null && _producedHost == null && currentYear - _lastSpawnYear >= _spawnDelay)
+        {
+            _lastSpawnYear = currentYear;
+            _producedHost = LootFactory.CreateHost(LootFactory.Copy(_loot));
+            _node.AddLoot(_producedHost);
+            if (LootProduced != null)
+            {
+                LootProduced(_producedHost);
+            }
+        }
     }
 
     public void Save(BinaryWriter writer)
     {
-        throw new NotImplementedException();
+        writer.Write(_producing);
+        writer.Write(_lastSpawnYear);
     }
 
     public void Load(BinaryReader reader)
     {
-        throw new NotImplementedException();
+        _producing = reader.ReadBoolean();
+        _lastSpawnYear = reader.ReadInt32();
     }
 
+    /// <summary>
+    /// The drop still lying on the node is kept as its index in the node's LootHosts, -1 for none.
+    /// </summary>
     public void SaveConnections(BinaryWriter writer)
     {
-        throw new NotImplementedException();
+        writer.Write(_producedHost != null ? _node.LootHosts.IndexOf(_producedHost) : -1);
     }
 
     public void LoadConnections(BinaryReader reader)
     {
-        throw new NotImplementedException();
+        int index = reader.ReadInt32();
+        _producedHost = index >= 0 && index < _node.LootHosts.Count ? _node.LootHosts[index] : null;
     }
 }
