@@ -185,6 +185,11 @@ public class CalloutHost : MonoBehaviour
         yield return callout.ShrinkDown(player.HostNode.transform);
         player.HostNode.AddLoot(loot);
       }
+      else if (statBonus != null)
+      {
+        // A bonus with no panel to fly to (Armor) is granted all the same.
+        player.ReceiveLoot(loot);
+      }
 
       Destroy(callout.gameObject);
 

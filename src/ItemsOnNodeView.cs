@@ -112,14 +112,16 @@ public class ItemsOnNodeView : MonoBehaviour
     public void ItemClicked(int index)
     {
         Player player = GameManager.Instance.Player;
-        // With both item slots full, DropItem(1) is called before the pickup.
-        if (player.Item1 != null && player.Item2 != null)
+        // Slot i shows the i-th Equipment host, as Refresh lists them.
+        LootHost host = _targetNode.LootHosts.FindAll(h => h.Loot is Equipment)[index];
+        // With both item slots full, DropItem(1) is called before the pickup of an item.
+        if (player.Item1 != null && player.Item2 != null && !((Equipment)host.Loot).IsTrait)
         {
             player.DropItem(1);
         }
         // The pickup is queued as an action rather than applied here; the slot is hidden right
         // away.
-        GameManager.Instance.AddAction(_targetNode.LootHosts[index]);
+        GameManager.Instance.AddAction(host);
         _itemsOnNodeViews[index].gameObject.SetActive(false);
     }
 }
