@@ -315,8 +315,6 @@ public class GameManager : MonoBehaviour
     /// </summary>
     void StartWorld(WorldBase world)
     {
-        QuestManager.Clear();
-
         if (World != null)
         {
             World.gameObject.SetActive(false);
@@ -334,6 +332,7 @@ public class GameManager : MonoBehaviour
 
         World = world;
         World.gameObject.SetActive(true);
+        QuestManager.Clear();
         World.Generate();
 
         foreach (WorldArea area in World.WorldAreas)
@@ -778,7 +777,10 @@ public class GameManager : MonoBehaviour
             Platform.Instance.CheckAndUpdateLeaderboardScore((int)player.Fame); //submit fame to the leaderboard.
             Platform.Instance.CheckAchievementConditions();
         }
-        SaveLoadManager.Save(this, GameControl.Instance.SaveSlotIndex);
+        if (!GameControl.Instance.Tutorial)
+        {
+            SaveLoadManager.Save(this, GameControl.Instance.SaveSlotIndex);
+        }
         StartCoroutine(DoGameOver());
     }
 
@@ -786,6 +788,7 @@ public class GameManager : MonoBehaviour
     {
         yield return ScreenFader.FadeTo(Color.white, 4);
         GameControl.Instance.MenuGameOver = true;
+        GameControl.Instance.Tutorial = false;
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex - 1);
     }
 

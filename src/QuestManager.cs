@@ -61,6 +61,9 @@ public class QuestManager : MonoBehaviour, IActionable {
 				quest.DicoveredChanged += OnQuestDicoveredChanged;
 				quest.CompleteChanged += OnQuestCompleteChanged;
 				quest.NewInfoChanged += OnQuestNewInfoChanged;
+				if (quest.NewInfo) {
+					NewInfoCount++;
+				}
 			}
 
 			// Only quests flagged for the window get a recorded world-area index, so other quests
@@ -156,7 +159,14 @@ public class QuestManager : MonoBehaviour, IActionable {
 	}
 
 	public void Clear() {
+		for (var i = 0; i < _quests.Count; i++) {
+			_quests[i].DicoveredChanged -= OnQuestDicoveredChanged;
+			_quests[i].CompleteChanged -= OnQuestCompleteChanged;
+			_quests[i].NewInfoChanged -= OnQuestNewInfoChanged;
+		}
 		_quests.Clear();
+		_pendingCompletedQuests.Clear();
+		NewInfoCount = 0;
 		_questWorldAreaIndices.Clear();
 		QuestsWindow.Clear();
 	}
@@ -179,6 +189,7 @@ public class QuestManager : MonoBehaviour, IActionable {
 	}
 
 	public void LoadObjects(BinaryReader reader) {
+		Clear();
 		var count = reader.ReadByte();
 		for (int i = 0; i < count; i++) {
 			var quest = QuestFactory.Load(reader);
@@ -188,14 +199,7 @@ public class QuestManager : MonoBehaviour, IActionable {
 			if (index >= 0) {
 				worldArea = GameManager.Instance.World.WorldAreas[index];
 			}
-			// AddQuest subscribes to NewInfoChanged, but loading does not raise it, so the count
-			// is updated by hand below.
 			AddQuest(quest, worldArea);
-
-			// A null quest from a NULL record would throw here.
-			if (quest.NewInfo) {
-				NewInfoCount++;
-			}
 		}
 	}
 

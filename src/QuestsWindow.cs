@@ -229,6 +229,8 @@ public class QuestsWindow : MonoBehaviour
         }
         _pages.Clear();
         _pageDictionary.Clear();
+        _currentPage = null;
+        _currentPageIndex = -1;
         // The general page is added first so it is always index 0, followed by the world areas in
         // their array order.
         AddPage(null);
@@ -240,5 +242,6 @@ public class QuestsWindow : MonoBehaviour
                 AddPage(worldAreas[i]);
             }
         }
+        CurrentPageIndex = 0;
     }
 }
