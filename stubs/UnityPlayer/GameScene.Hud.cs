@@ -224,9 +224,9 @@ namespace UnityPlayer
             Ui("Icon", content.transform, typeof(Image));
             Ui("NameInputField", content.transform, typeof(Image), typeof(InputField)).GetComponent<InputField>().onEndEdit.AddListener(messageBox.OnEndEdit);
             Transform buttons = Ui("Buttons", content.transform).transform;
-            TextButton("Button0", buttons, null, () => messageBox.OnButtonClicked(0));
-            TextButton("Button1", buttons, null, () => messageBox.OnButtonClicked(1));
-            TextButton("Button2", buttons, null, () => messageBox.OnButtonClicked(2));
+            TextButton("Button 0", buttons, null, () => messageBox.OnButtonClicked(0));
+            TextButton("Button 1", buttons, null, () => messageBox.OnButtonClicked(1));
+            TextButton("Button 2", buttons, null, () => messageBox.OnButtonClicked(2));
         }
 
         // A button with a label; a term is shown in the current language, as the scene's localize components would.
