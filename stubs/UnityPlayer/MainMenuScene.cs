@@ -119,7 +119,7 @@ namespace UnityPlayer
             Label("Text", Ui("Fame", slot.StatIcons.transform, typeof(Image)).transform);
             slot.GenerationsText = Label("Generation", t).gameObject;
             slot.Character = Ui("Character", t);
-            Obj("Rig", slot.Character.transform, typeof(CharacterRig));
+            GameScene.BuildRig(slot.Character.transform);
             Button play = MenuButton(menu, "Play Button", t, slot.OnPlayClicked);
             Label("Text", play.transform);
             slot.PlayButton = play.gameObject;

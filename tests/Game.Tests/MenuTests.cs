@@ -12,13 +12,15 @@ public class MenuTests
     const string Back = "click Canvas/Back Button";
     const string Fade = "wait 1.5";
 
-    // A slot file as the game writes it, up to its header.
+    // A slot file as the game writes it, up to its header; the hero wears the first torso.
     static void SaveSlot(int index, string name, short life, int fame, short generation)
     {
+        var rig = new sbyte[] { -1, -1, -1, -1, -1, -1, 0 };
+        var colors = new Color32[rig.Length];
         using (var writer = new BinaryWriter(File.Create(Path.Combine(Application.persistentDataPath, "SavedGame" + index + ".hgsave"))))
         {
             writer.Write(SaveLoadManager.SAVE_FILE_VERSION);
-            new GameSaveInfo { Name = name, RemainingLife = life, Fame = fame, CurrentGeneration = generation, PlayerRigIndices = new sbyte[0], PlayerRigColors = new Color32[0] }.Save(writer);
+            new GameSaveInfo { Name = name, RemainingLife = life, Fame = fame, CurrentGeneration = generation, PlayerRigIndices = rig, PlayerRigColors = colors }.Save(writer);
         }
     }
 
@@ -36,6 +38,27 @@ public class MenuTests
             run.Do(Back, Fade, Back, Fade);
             Assert.Contains("Game Slots", run.Do("show Canvas"));
             Assert.Contains("\"Click to Start\"", run.Do(Back, Fade, "show Canvas"));
+        }
+    }
+
+    [Fact]
+    public void TheSlotsShowEachSavedGameOrAnEmptySlot()
+    {
+        using (var run = new GameRun())
+        {
+            SaveSlot(0, "Ada", 30, 120, 2);
+            SaveSlot(1, "Bo", 0, 80, 5);
+            run.Do(Fade, OpenSlots, Fade);
+            string saved = run.Do("show Canvas/Game Slots/Slot 0");
+            foreach (string shown in new[] { "Name \"Ada\"", "Text \"30\"", "Text \"120\"", "Generation \"Generation 2\"", "Torso sprite:Hero Torso 1", "Text \"Load\"", "Delete Button" })
+                Assert.Contains(shown, saved);
+            string over = run.Do("show Canvas/Game Slots/Slot 1");
+            Assert.Contains("Generation \"Game Over\"", over);
+            Assert.Contains("Text \"Stats\"", over);
+            string empty = run.Do("show Canvas/Game Slots/Slot 2");
+            Assert.Contains("Name \"Empty Slot\"", empty);
+            Assert.Contains("Text \"Play\"", empty);
+            Assert.DoesNotContain("Stat Icons", empty);
         }
     }
 
