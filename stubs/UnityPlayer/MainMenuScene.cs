@@ -34,11 +34,10 @@ namespace UnityPlayer
 
             Obj("MenuCloudParticles", null, typeof(ParticleSystem));
 
-            GameObject platforms = Obj("PlatformSelector", null, typeof(PlatformSelector));
-            PlatformSelector selector = platforms.GetComponent<PlatformSelector>();
-            selector._steamPlatform = Obj("Steam", platforms.transform, typeof(SteamPlatform));
-            selector._iosPlatform = Obj("iOS", platforms.transform, typeof(iOSPlatform));
-            selector._androidPlatform = Obj("Android", platforms.transform, typeof(AndroidPlatform));
+            PlatformSelector selector = Obj("PlatformSelector", null, typeof(PlatformSelector)).GetComponent<PlatformSelector>();
+            selector._steamPlatform = Obj("SteamPlatform", null, typeof(SteamPlatform));
+            selector._iosPlatform = Obj("iOSPlatform", null, typeof(iOSPlatform));
+            selector._androidPlatform = Obj("AndroidPlatform", null, typeof(AndroidPlatform));
 
             GameObject canvas = Ui("Canvas", null, typeof(Canvas), typeof(MainMenu), typeof(QuitScript));
             MainMenu menu = canvas.GetComponent<MainMenu>();
