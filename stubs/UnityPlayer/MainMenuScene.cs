@@ -30,7 +30,6 @@ namespace UnityPlayer
                 soundEffects.SfxClips[i] = new AudioClip { name = soundNames[i] };
 
             GameObject music = Obj("Music", null, typeof(AudioSource), typeof(MusicManager));
-            music.GetComponent<AudioSource>().clip = new AudioClip { name = "MenuTheme" };
 
             Obj("MenuCloudParticles", null, typeof(ParticleSystem));
 
@@ -43,15 +42,14 @@ namespace UnityPlayer
             MainMenu menu = canvas.GetComponent<MainMenu>();
             Transform root = canvas.transform;
 
-            menu.menuScreenFader = Ui("Screen Fader", root, typeof(Image), typeof(Animator));
+            menu.menuScreenFader = Ui("Screen Fader", root, typeof(Animator));
             menu.menuTitleGroup = Panel("Title", root, true);
-            Ui("Logo", menu.menuTitleGroup.transform, typeof(Image)).GetComponent<Image>().sprite = new Sprite { name = "title" };
 
             menu.menuStartButtonGroup = Panel("Start Button Group", root, true);
             Label("Text", MenuButton(menu, "Start Button", menu.menuStartButtonGroup.transform, menu.OnTitleScreenClicked).transform);
             MenuButton(menu, "More Button", menu.menuStartButtonGroup.transform, () => menu.SwitchToMenuState((int)MainMenu.MenuState.Menu));
 
-            menu.menuBackSplashPanel = Panel("Back Splash", root, false, typeof(Image));
+            menu.menuBackSplashPanel = Panel("Back Splash", root, false);
             menu.menuHeaderPanel = Panel("Header", root, false);
             Label("Text", menu.menuHeaderPanel.transform);
             menu.menuBackButton = MenuButton(menu, "Back Button", root, menu.GoBack, typeof(Fader)).gameObject;
@@ -173,10 +171,9 @@ namespace UnityPlayer
         }
 
         // A panel the menu switches and fades.
-        static GameObject Panel(string name, Transform parent, bool active, params Type[] components)
+        static GameObject Panel(string name, Transform parent, bool active)
         {
-            GameObject panel = Ui(name, parent, components);
-            Add<Fader>(panel);
+            GameObject panel = Ui(name, parent, typeof(Fader));
             panel.SetActive(active);
             return panel;
         }
