@@ -493,7 +493,7 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 	{
 		float startTime = Time.time;
 		
-		while (Renderer.Alpha != 0.0f)
+		while (Renderer != null && Renderer.Alpha != 0.0f)
 		{
 			yield return null;
 			float time = Time.time - startTime;

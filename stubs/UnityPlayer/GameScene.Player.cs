@@ -20,10 +20,11 @@ namespace UnityPlayer
             foreach (Direction direction in Enum.GetValues(typeof(Direction)))
             {
                 GameObject cell = SceneKit.Obj(direction == Direction.None ? "Center" : direction.ToString(), grid.transform, typeof(SpriteRenderer));
+                cell.GetComponent<SpriteRenderer>().sprite = new Sprite { name = "move" };
                 Coords offset = Coords.DirectionToCoords(direction);
                 cell.transform.localPosition = new Vector3(offset.x, offset.y, 0f);
             }
-            SceneKit.Obj("Cursor", grid.transform, typeof(SpriteRenderer));
+            SceneKit.Obj("Cursor", grid.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = new Sprite { name = "cursor" };
         }
 
         // A hero's rig: one SpriteRenderer a part, with the hero prefab's skins.
