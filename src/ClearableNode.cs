@@ -1,3 +1,5 @@
+using System.Collections;
+using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -6,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class ClearableNode : Node
 {
-    // A value above zero blocks movement onto the node.
+    // A value above zero blocks movement onto the node for weaker characters.
     public int RequiredStrength;
 
     protected NodeClearedHandler _clearedHandler;
@@ -36,6 +38,11 @@ public class ClearableNode : Node
         base.Initialize();
     }
 
+    public override bool CharacterCanMoveTo(Character character)
+    {
+        return base.CharacterCanMoveTo(character) && (Cleared || character.Strength >= RequiredStrength);
+    }
+
     public override bool HasAction()
     {
         return !Cleared && Characters.Contains(_player);
@@ -43,11 +50,33 @@ public class ClearableNode : Node
 
     public override void DoAction()
     {
-        throw new System.NotImplementedException();
+        StartCoroutine(DoClear());
     }
 
-    public override void OnNewGenerationStarted()
+    IEnumerator DoClear()
     {
-        throw new System.NotImplementedException();
+        Cleared = true;
+
+        if (Loot != null)
+        {
+            _player.PlayVictory();
+            yield return GameManager.Instance.HudCalloutHost.GiveToPlayer(Loot);
+        }
+
+        ReportActionComplete();
+    }
+
+    public override void SaveObjects(BinaryWriter writer)
+    {
+        base.SaveObjects(writer);
+
+        LootFactory.Save(Loot, writer);
+    }
+
+    public override void LoadObjects(BinaryReader reader)
+    {
+        base.LoadObjects(reader);
+
+        Loot = LootFactory.Load(reader);
     }
 }

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 /// <summary>
 /// One area of the world map: a grid of WorldWidth x WorldHeight nodes under its own clouds.
-/// Coordinates are local to the area.
+/// Coordinates are local to the area, one world unit a cell.
 /// </summary>
 public class WorldArea : MonoBehaviour
 {
@@ -22,8 +23,13 @@ public class WorldArea : MonoBehaviour
 
     public AudioClip ThemeMusic;
 
+    // The prefab of this area's boss.
+    public Character BossPrefab;
+
     protected bool _hasLairs;
     protected bool _hasDoomTower;
+
+    private Node[,] _nodes;
 
     public WorldBase HostWorld { get; private set; }
 
@@ -35,13 +41,22 @@ public class WorldArea : MonoBehaviour
 
     public List<Town> Towns { get; private set; }
 
-    public Character Boss { get; private set; }
+    // Every character in the area, in the order they move.
+    public List<Character> Characters { get; private set; }
+
+    private Character _boss;
+
+    // Reads as null once the boss is dead.
+    public Character Boss
+    {
+        get { return _boss != null && !_boss.Dead ? _boss : null; }
+    }
 
     public bool IsDiscovered { get; private set; }
 
     public Vector2 Center
     {
-        get { throw new NotImplementedException(); }
+        get { return CoordsToPosition(0, 0) + new Vector3(WorldWidth - 1, WorldHeight - 1, 0f) / 2f; }
     }
 
     protected virtual void Awake()
@@ -51,19 +66,76 @@ public class WorldArea : MonoBehaviour
         Border = GetComponentInChildren<WorldAreaBorder>();
         Quests = new List<Quest>();
         Towns = new List<Town>();
+        Characters = new List<Character>();
+        _nodes = new Node[WorldWidth, WorldHeight];
         _hasLairs = true;
     }
 
+    /// <summary>
+    /// Fills every empty cell: the border, plain ground, the towns with their build locations, the
+    /// lairs and the doom tower. Nodes and towns that are already there are kept.
+    /// </summary>
     public virtual void Generate()
     {
-        throw new NotImplementedException();
+        Border.Generate();
+
+        for (int y = 0; y < WorldHeight; y++)
+        {
+            for (int x = 0; x < WorldWidth; x++)
+            {
+                if (_nodes[x, y] == null)
+                {
+                    PlaceNode(NodeType.Blank, new Coords(x, y));
+                }
+            }
+        }
+
+        while (Towns.Count < TownCount)
+        {
+            Town town = (Town)PlaceNodesRandomly(NodeType.Town, 1)[0];
+            Towns.Add(town);
+
+            List<Node> neighbors = GetNeighbors(town);
+            for (int i = 0; i < neighbors.Count; i++)
+            {
+                if (neighbors[i].type == NodeType.Blank)
+                {
+                    PlaceNode(NodeType.BuildLocation, neighbors[i].WorldAreaCoords);
+                }
+            }
+        }
+
+        if (_hasLairs)
+        {
+            PlaceNodesRandomly(NodeType.Lair, 2);
+            Quests.Add(QuestFactory.CreateClearLairs(this));
+        }
+
+        if (_hasDoomTower)
+        {
+            // The tower finds its pots when it is initialized.
+            PlaceNodesRandomly(NodeType.OfferingPot, 3);
+            Node tower = PlaceNodesRandomly(NodeType.DoomTower, 1)[0];
+            tower.Quest = QuestFactory.CreateDoomClock();
+            Quests.Add(tower.Quest);
+        }
     }
 
     #region Placing
 
+    /// <summary>
+    /// Puts the node at coords in place of the one there, which hands over its characters and loot
+    /// and is destroyed. A node that already stands in the scene keeps its place there.
+    /// </summary>
     public void PlaceNode(Node node, Coords coords, bool existing = false)
     {
-        throw new NotImplementedException();
+        if (SetNode(node, coords, !existing))
+        {
+            node.Initialize();
+
+            if (NodePlaced != null)
+                NodePlaced(node);
+        }
     }
 
     public void PlaceNode(NodeType type, Coords coords)
@@ -71,34 +143,159 @@ public class WorldArea : MonoBehaviour
         PlaceNode(NodeFactory.CreateNode(type), coords);
     }
 
+    private bool SetNode(Node node, Coords coords, bool move)
+    {
+        if (!InRange(coords))
+        {
+            Destroy(node.gameObject);
+            return false;
+        }
+
+        node.HostWorldArea = this;
+        if (move)
+        {
+            node.transform.SetParent(transform);
+            node.transform.position = CoordsToPosition(coords.x, coords.y);
+        }
+        node.SortingOrder = (WorldHeight - coords.y) * 1000;
+
+        Node old = _nodes[coords.x, coords.y];
+        _nodes[coords.x, coords.y] = node;
+        if (old != null && old != node)
+        {
+            node.AddContents(old);
+            Destroy(old.gameObject);
+        }
+
+        node.SetActive(Clouds.IsOpen(coords));
+        return true;
+    }
+
+    /// <summary>
+    /// Puts the nodes on free ground, keeping every open cell reachable when the node blocks the
+    /// way.
+    /// </summary>
     protected List<Node> PlaceNodesRandomly(NodeType type, int count)
     {
-        throw new NotImplementedException();
+        List<Node> placed = new List<Node>();
+        bool blocks = NodeFactory.BlocksMovement(type);
+
+        for (int i = 0; i < count; i++)
+        {
+            List<Coords> free = new List<Coords>();
+            foreach (Node node in _nodes)
+            {
+                if (node.type == NodeType.Blank && node.Characters.Count == 0)
+                {
+                    free.Add(node.WorldAreaCoords);
+                }
+            }
+
+            if (free.Count == 0)
+                break;
+
+            Coords coords = free[UnityEngine.Random.Range(0, free.Count)];
+            if (blocks)
+            {
+                List<Coords> open = free.FindAll(c => KeepsPathsOpen(c));
+                if (open.Count > 0)
+                    coords = open[UnityEngine.Random.Range(0, open.Count)];
+            }
+
+            Node placedNode = NodeFactory.CreateNode(type);
+            PlaceNode(placedNode, coords);
+            placed.Add(placedNode);
+        }
+
+        return placed;
+    }
+
+    // Whether every passable cell can still reach every other once coords is blocked.
+    private bool KeepsPathsOpen(Coords blocked)
+    {
+        bool[,] seen = new bool[WorldWidth, WorldHeight];
+        Queue<Coords> queue = new Queue<Coords>();
+        int passable = 0;
+
+        foreach (Node node in _nodes)
+        {
+            Coords coords = node.WorldAreaCoords;
+            if (coords != blocked && !BlocksPath(node))
+            {
+                passable++;
+                if (queue.Count == 0)
+                {
+                    seen[coords.x, coords.y] = true;
+                    queue.Enqueue(coords);
+                }
+            }
+        }
+
+        int reached = 0;
+        while (queue.Count > 0)
+        {
+            Coords coords = queue.Dequeue();
+            reached++;
+            for (int i = 0; i < Coords.SideCoords.Length; i++)
+            {
+                Coords next = coords + Coords.SideCoords[i];
+                if (InRange(next) && next != blocked && !seen[next.x, next.y] && !BlocksPath(_nodes[next.x, next.y]))
+                {
+                    seen[next.x, next.y] = true;
+                    queue.Enqueue(next);
+                }
+            }
+        }
+
+        return reached == passable;
+    }
+
+    private bool BlocksPath(Node node)
+    {
+        return node.type == NodeType.Border || NodeFactory.BlocksMovement(node.type);
     }
 
     protected void PlaceRuinsRandomly(int count)
     {
-        throw new NotImplementedException();
+        List<Node> ruins = PlaceNodesRandomly(NodeType.Ruin, count);
+        for (int i = 0; i < ruins.Count; i++)
+        {
+            Quests.Add(ruins[i].Quest);
+        }
     }
 
     protected void PlaceForestsRandomly(int count)
     {
-        throw new NotImplementedException();
+        PlaceNodesRandomly(NodeType.Forest, count);
+        Quests.Add(QuestFactory.CreateClearForests(this));
     }
 
     protected void SpawnThunderstormsRandomly(int count)
     {
-        throw new NotImplementedException();
+        for (int i = 0; i < count; i++)
+        {
+            RandomNode().AddCharacter(CharacterFactory.CreateThunderstorm(), true, true);
+        }
     }
 
+    /// <summary>
+    /// Creates the boss and puts it on a random node of the area; callers may move it on.
+    /// </summary>
     public void SpawnBoss()
     {
-        throw new NotImplementedException();
+        RandomNode().AddCharacter(CreateBoss(), true, true);
     }
 
     public Character CreateBoss()
     {
-        throw new NotImplementedException();
+        _boss = Instantiate(BossPrefab);
+        return _boss;
+    }
+
+    private Node RandomNode()
+    {
+        List<Node> ground = FindNodes(NodeType.Blank);
+        return ground[UnityEngine.Random.Range(0, ground.Count)];
     }
 
     #endregion
@@ -107,12 +304,13 @@ public class WorldArea : MonoBehaviour
 
     public Coords PositionToCoords(Vector3 position)
     {
-        throw new NotImplementedException();
+        Vector3 local = position - transform.position;
+        return new Coords(Mathf.RoundToInt(local.x), Mathf.RoundToInt(local.y));
     }
 
     public Vector3 CoordsToPosition(int x, int y)
     {
-        throw new NotImplementedException();
+        return transform.position + new Vector3(x, y, 0f);
     }
 
     public bool InRange(Coords coords)
@@ -122,27 +320,49 @@ public class WorldArea : MonoBehaviour
 
     public Node GetNodeAt(Coords coords)
     {
-        throw new NotImplementedException();
+        return InRange(coords) ? _nodes[coords.x, coords.y] : null;
     }
 
     public Node GetNodeAt(Vector2 position)
     {
-        throw new NotImplementedException();
+        return GetNodeAt(PositionToCoords(position));
     }
 
     public List<Node> FindNodes(NodeType type)
     {
-        throw new NotImplementedException();
+        List<Node> found = new List<Node>();
+        foreach (Node node in _nodes)
+        {
+            if (node != null && node.type == type)
+                found.Add(node);
+        }
+        return found;
     }
 
     public List<T> FindNodes<T>() where T : Node
     {
-        throw new NotImplementedException();
+        List<T> found = new List<T>();
+        foreach (Node node in _nodes)
+        {
+            T match = node as T;
+            if (match != null)
+                found.Add(match);
+        }
+        return found;
     }
 
+    // The side neighbours, west, north, east and south.
     public List<Node> GetNeighbors(Node node)
     {
-        throw new NotImplementedException();
+        List<Node> neighbors = new List<Node>();
+        Coords coords = node.WorldAreaCoords;
+        for (int i = 0; i < Coords.SideCoords.Length; i++)
+        {
+            Node neighbor = GetNodeAt(coords + Coords.SideCoords[i]);
+            if (neighbor != null)
+                neighbors.Add(neighbor);
+        }
+        return neighbors;
     }
 
     #endregion
@@ -151,27 +371,53 @@ public class WorldArea : MonoBehaviour
 
     public void Open(Coords coords)
     {
-        throw new NotImplementedException();
+        Node node = GetNodeAt(coords);
+        if (node != null)
+        {
+            Clouds.SetOpen(coords, true);
+            node.SetActive(true);
+            node.OnDiscovered();
+        }
     }
 
     public void OpenNeighbors(Coords coords)
     {
-        throw new NotImplementedException();
+        Open(coords);
+        for (int i = 0; i < Coords.SideCoords.Length; i++)
+        {
+            Open(coords + Coords.SideCoords[i]);
+        }
     }
 
     public void OpenAll()
     {
-        throw new NotImplementedException();
+        foreach (Node node in _nodes)
+        {
+            Open(node.WorldAreaCoords);
+        }
     }
 
     public void CloseAll()
     {
-        throw new NotImplementedException();
+        foreach (Node node in _nodes)
+        {
+            if (node != null)
+            {
+                Clouds.SetOpen(node.WorldAreaCoords, false);
+                node.SetActive(false);
+            }
+        }
     }
 
     public void RevealTowns(bool openNeighbors)
     {
-        throw new NotImplementedException();
+        for (int i = 0; i < Towns.Count; i++)
+        {
+            if (openNeighbors)
+                OpenNeighbors(Towns[i].WorldAreaCoords);
+            else
+                Open(Towns[i].WorldAreaCoords);
+        }
     }
 
     /// <summary>
@@ -189,14 +435,97 @@ public class WorldArea : MonoBehaviour
 
     #region Characters
 
+    /// <summary>
+    /// A character with no node yet is hosted on the node at its position.
+    /// </summary>
     public void AddCharacter(Character character, bool initialize)
     {
-        throw new NotImplementedException();
+        if (!Characters.Contains(character))
+        {
+            Characters.Add(character);
+        }
+
+        if (character.HostNode == null)
+        {
+            character.HostNode = GetNodeAt((Vector2)character.transform.position);
+        }
+
+        if (initialize)
+        {
+            character.Initialize();
+        }
     }
 
     public void RemoveCharacter(Character character)
     {
-        throw new NotImplementedException();
+        Characters.Remove(character);
+    }
+
+    #endregion
+
+    #region Saving and Loading
+
+    /// <summary>
+    /// Each cell is written as its node type and the node's objects; the fog and the discovery
+    /// come first.
+    /// </summary>
+    public void SaveObjects(BinaryWriter writer)
+    {
+        writer.Write(IsDiscovered);
+        foreach (Node node in _nodes)
+        {
+            writer.Write(Clouds.IsOpen(node.WorldAreaCoords));
+        }
+        foreach (Node node in _nodes)
+        {
+            writer.Write((byte)node.type);
+            node.SaveObjects(writer);
+        }
+    }
+
+    /// <summary>
+    /// Rebuilds the grid from the saved types; the nodes are not initialized, since their saved
+    /// state replaces it.
+    /// </summary>
+    public void LoadObjects(BinaryReader reader)
+    {
+        IsDiscovered = reader.ReadBoolean();
+        for (int x = 0; x < WorldWidth; x++)
+        {
+            for (int y = 0; y < WorldHeight; y++)
+            {
+                Clouds.SetOpen(new Coords(x, y), reader.ReadBoolean());
+            }
+        }
+
+        for (int x = 0; x < WorldWidth; x++)
+        {
+            for (int y = 0; y < WorldHeight; y++)
+            {
+                Node node = NodeFactory.CreateNode((NodeType)reader.ReadByte());
+                SetNode(node, new Coords(x, y), true);
+                node.LoadObjects(reader);
+
+                if (node.type == NodeType.Town)
+                    Towns.Add((Town)node);
+            }
+        }
+    }
+
+    public void SaveConnections(BinaryWriter writer)
+    {
+        foreach (Node node in _nodes)
+        {
+            node.SaveConnections(writer);
+        }
+    }
+
+    public void LoadConnections(BinaryReader reader)
+    {
+        foreach (Node node in _nodes)
+        {
+            node.LoadConnections(reader);
+        }
     }
 
     #endregion

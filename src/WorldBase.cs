@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -11,6 +12,9 @@ public class WorldBase : MonoBehaviour
     public event Action MoveCharactersComplete;
 
     public WorldArea[] WorldAreas { get; private set; }
+
+    // The characters whose move has not completed yet.
+    private List<Character> _moving = new List<Character>();
 
     protected virtual void Awake()
     {
@@ -28,7 +32,19 @@ public class WorldBase : MonoBehaviour
 
     public virtual void OnNewGenerationStarted()
     {
-        throw new NotImplementedException();
+        List<Node> nodes = new List<Node>();
+        for (int i = 0; i < WorldAreas.Length; i++)
+        {
+            nodes.AddRange(WorldAreas[i].FindNodes<Node>());
+        }
+
+        for (int i = 0; i < nodes.Count; i++)
+        {
+            if (nodes[i] != null)
+            {
+                nodes[i].OnNewGenerationStarted();
+            }
+        }
     }
 
     public void CloseAll()
@@ -39,14 +55,83 @@ public class WorldBase : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Every character chooses its move for the turn.
+    /// </summary>
     public void TurnStarted()
     {
-        throw new NotImplementedException();
+        List<Character> characters = GetLivingCharacters();
+        for (int i = 0; i < characters.Count; i++)
+        {
+            if (characters[i] != null)
+            {
+                characters[i].Controller.RefreshPossibleMoves();
+            }
+        }
     }
 
+    /// <summary>
+    /// Moves every character and raises MoveCharactersComplete once all of them have arrived. A move
+    /// still running from an earlier call no longer counts.
+    /// </summary>
     public void MoveCharacters()
     {
-        throw new NotImplementedException();
+        for (int i = 0; i < _moving.Count; i++)
+        {
+            if (_moving[i] != null)
+            {
+                _moving[i].MoveComplete -= OnCharacterMoveComplete;
+            }
+        }
+
+        _moving = GetLivingCharacters();
+        List<Character> characters = new List<Character>(_moving);
+        for (int i = 0; i < characters.Count; i++)
+        {
+            characters[i].MoveComplete += OnCharacterMoveComplete;
+        }
+
+        if (characters.Count == 0)
+        {
+            OnMoveCharactersComplete();
+        }
+
+        for (int i = 0; i < characters.Count; i++)
+        {
+            characters[i].Move();
+        }
+    }
+
+    void OnCharacterMoveComplete(Character character)
+    {
+        character.MoveComplete -= OnCharacterMoveComplete;
+
+        if (_moving.Remove(character) && _moving.Count == 0)
+        {
+            OnMoveCharactersComplete();
+        }
+    }
+
+    void OnMoveCharactersComplete()
+    {
+        if (MoveCharactersComplete != null)
+        {
+            MoveCharactersComplete();
+        }
+    }
+
+    // The living characters of every area. A character that has left an area, or is gone, is
+    // dropped from its list.
+    List<Character> GetLivingCharacters()
+    {
+        List<Character> characters = new List<Character>();
+        for (int i = 0; i < WorldAreas.Length; i++)
+        {
+            WorldArea area = WorldAreas[i];
+            area.Characters.RemoveAll(c => c == null || c.HostWorldArea != area);
+            characters.AddRange(area.Characters.FindAll(c => !c.Dead));
+        }
+        return characters;
     }
 
     public virtual Node GetNode(Vector2 position)
@@ -78,21 +163,33 @@ public class WorldBase : MonoBehaviour
 
     public virtual void SaveObjects(BinaryWriter writer)
     {
-        throw new NotImplementedException();
+        for (int i = 0; i < WorldAreas.Length; i++)
+        {
+            WorldAreas[i].SaveObjects(writer);
+        }
     }
 
     public virtual void LoadObjects(BinaryReader reader)
     {
-        throw new NotImplementedException();
+        for (int i = 0; i < WorldAreas.Length; i++)
+        {
+            WorldAreas[i].LoadObjects(reader);
+        }
     }
 
     public virtual void SaveConnections(BinaryWriter writer)
     {
-        throw new NotImplementedException();
+        for (int i = 0; i < WorldAreas.Length; i++)
+        {
+            WorldAreas[i].SaveConnections(writer);
+        }
     }
 
     public virtual void LoadConnections(BinaryReader reader)
     {
-        throw new NotImplementedException();
+        for (int i = 0; i < WorldAreas.Length; i++)
+        {
+            WorldAreas[i].LoadConnections(reader);
+        }
     }
 }

@@ -27,6 +27,7 @@ namespace UnityEngine
 
     // <path>.json is a ScriptableObject {"type": T, field: value, ...} or a prefab {"name", "active",
     // "components": [{"type": T, field: value, ...}], "children": [...]}; .xml, .txt and .csv are TextAssets.
+    // The first "type" names the class; a second one sets a field called type (Node.type).
     // A reference to an object is "@Path" (another asset), "#Child/Path" (inside the same prefab), or, for a
     // Sprite, AudioClip, Texture or Material, a plain name (a blank placeholder of that name).
     public static class Resources
@@ -137,7 +138,7 @@ namespace UnityEngine
             {
                 foreach (JsonElement entry in list.EnumerateArray())
                 {
-                    Type type = ResolveType(entry.GetProperty("type").GetString());
+                    Type type = ResolveType(entry.EnumerateObject().First(p => p.Name == "type").Value.GetString());
                     components.Add(new KeyValuePair<Type, JsonElement>(type, entry));
                     if (typeof(Transform).IsAssignableFrom(type))
                         transformType = type;
@@ -163,10 +164,14 @@ namespace UnityEngine
 
         private static void SetMembers(object target, JsonElement element, GameObject prefab)
         {
+            bool named = false;
             foreach (JsonProperty property in element.EnumerateObject())
             {
-                if (property.Name == "type")
+                if (property.Name == "type" && !named)
+                {
+                    named = true;
                     continue;
+                }
                 MemberInfo member = FindMember(target.GetType(), property.Name);
                 FieldInfo field = member as FieldInfo;
                 PropertyInfo setter = member as PropertyInfo;
