@@ -27,12 +27,12 @@ namespace UnityPlayer
         static partial void BuildWorlds()
         {
             _world = Obj("World", null, typeof(World));
-            Area<MeadowWorldArea>(_world, "Meadow", 0, 0, 1, Direction.East);
-            Area<ForestWorldArea>(_world, "Forest", 1, 0, 2, Direction.West, Direction.North);
-            Area<DesertWorldArea>(_world, "Desert", 1, 1, 3, Direction.South, Direction.West);
-            Area<SwampWorldArea>(_world, "Swamp", 0, 1, 4, Direction.East, Direction.North);
-            Area<IslandWorldArea>(_world, "Island", 0, 2, 5, Direction.South, Direction.East);
-            Area<VolcanoWorldArea>(_world, "Volcano", 1, 2, 6, Direction.West);
+            Boss(Area<MeadowWorldArea>(_world, "Meadow", 0, 0, 1, Direction.East), Character.BossType.SpiritStatue);
+            Boss(Area<ForestWorldArea>(_world, "Forest", 1, 0, 2, Direction.West, Direction.North), Character.BossType.Dragon);
+            Boss(Area<DesertWorldArea>(_world, "Desert", 1, 1, 3, Direction.South, Direction.West), Character.BossType.SandWurm);
+            Boss(Area<SwampWorldArea>(_world, "Swamp", 0, 1, 4, Direction.East, Direction.North), Character.BossType.ShadowKing);
+            Boss(Area<IslandWorldArea>(_world, "Island", 0, 2, 5, Direction.South, Direction.East), Character.BossType.Crab);
+            Boss(Area<VolcanoWorldArea>(_world, "Volcano", 1, 2, 6, Direction.West), Character.BossType.Demon);
             Obj("CloudParticles", _world.transform, typeof(ParticleSystem), typeof(CloudParticleManager));
 
             _tutorialWorld = Obj("Tutorial World", null, typeof(TutorialWorld));
@@ -54,6 +54,11 @@ namespace UnityPlayer
             go.GetComponent<WorldAreaBorder>().Paths = paths;
             Obj("Clouds", go.transform, typeof(Clouds));
             return go;
+        }
+
+        static void Boss(GameObject area, Character.BossType boss)
+        {
+            area.GetComponent<WorldArea>().BossPrefab = Resources.Load<Character>("Characters/Bosses/" + boss);
         }
 
         static partial void BuildCameras()
