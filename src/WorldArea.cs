@@ -135,6 +135,8 @@ public class WorldArea : MonoBehaviour
 
             if (NodePlaced != null)
                 NodePlaced(node);
+
+            node.SetActive(Clouds.IsOpen(coords));
         }
     }
 
@@ -167,7 +169,6 @@ public class WorldArea : MonoBehaviour
             Destroy(old.gameObject);
         }
 
-        node.SetActive(Clouds.IsOpen(coords));
         return true;
     }
 
@@ -505,6 +506,7 @@ public class WorldArea : MonoBehaviour
                 Node node = NodeFactory.CreateNode((NodeType)reader.ReadByte());
                 SetNode(node, new Coords(x, y), true);
                 node.LoadObjects(reader);
+                node.SetActive(Clouds.IsOpen(new Coords(x, y)));
 
                 if (node.type == NodeType.Town)
                     Towns.Add((Town)node);
