@@ -1,4 +1,3 @@
-using System.Collections;
 using System.IO;
 using UnityEngine;
 
@@ -48,19 +47,15 @@ public class ClearableNode : Node
         return !Cleared && Characters.Contains(_player);
     }
 
+    // The reward is left on the node, where the player picks it up.
     public override void DoAction()
-    {
-        StartCoroutine(DoClear());
-    }
-
-    IEnumerator DoClear()
     {
         Cleared = true;
 
         if (Loot != null)
         {
             _player.PlayVictory();
-            yield return GameManager.Instance.HudCalloutHost.GiveToPlayer(Loot);
+            AddLoot(Instantiate(Loot));
         }
 
         ReportActionComplete();

@@ -8,7 +8,7 @@ public class Lair : ClearableNode
     {
         if (!Cleared)
         {
-            AddCharacter(CharacterFactory.CreateFodder(CharacterType.All, HostWorldArea.Difficulty), true, true);
+            AddCharacter(CharacterFactory.CreateFodder(CharacterType.All, 20 * HostWorldArea.Difficulty), true, true);
         }
     }
 }
