@@ -19,8 +19,6 @@ public class DoomTower : Town
 
 		// The tower offers at most one mate.
 		_mateCountLimit = 1;
-
-		GameManager.Instance.YearChanged += OnYearChanged;
 	}
 
 	public override void Initialize()
@@ -151,7 +149,7 @@ public class DoomTower : Town
 		RefreshMates( false );
 	}
 
-	void OnYearChanged( int currentYear )
+	protected override void OnYearChanged( int currentYear )
 	{
 		Debug.Log("DoomTower year changed");
 

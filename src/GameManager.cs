@@ -913,7 +913,7 @@ public class GameManager : MonoBehaviour
     void OnPlayerMovedDuringAction(Character player)
     {
         Debug.Log("in OnPlayerMovedDuringAction " + Player.Controller.TargetNode);
-        PlayerHostWorldArea.Open(Player.Controller.TargetNode.WorldAreaCoords);
+        Player.Controller.TargetNode.HostWorldArea.Open(Player.Controller.TargetNode.WorldAreaCoords);
         _actionList.Clear();
     }
     
