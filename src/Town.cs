@@ -1286,7 +1286,15 @@ public class Town : Node
             _ownerDeathYear = reader.ReadInt16();
         }
 
-        // Create mates.
+        // Create mates, in place of those the loaded haunt flag made.
+        for (int i = 0; i < Mates.Count; i++)
+        {
+            if (Mates[i] != null)
+            {
+                Destroy(Mates[i].gameObject);
+            }
+        }
+
         Mates.Clear();
 
         byte count = reader.ReadByte();

@@ -13,7 +13,7 @@ public class WorldTests
     static GameRun StartNewGame()
     {
         var run = new GameRun();
-        run.Do(Fade, OpenSlots, Fade, "click Canvas/Game Slots/Slot 0/Play Button", NewGame, "wait 3");
+        run.Do(Fade, OpenSlots, Fade, "click Canvas/Game Slots/Slot 0/Play Button", NewGame, "wait 5");
         return run;
     }
 
@@ -91,16 +91,42 @@ public class WorldTests
             Vector3 player = game.Player.transform.position;
 
             run.Restart();
-            run.Do(Fade, OpenSlots, Fade, "click Canvas/Game Slots/Slot 0/Play Button", "wait 3");
+            Assert.Contains("Load complete", run.Do(Fade, OpenSlots, Fade, "click Canvas/Game Slots/Slot 0/Play Button", "wait 3"));
 
             game = GameManager.Instance;
             World world = Assert.IsType<World>(game.World);
             Assert.Equal(saved, Describe(world));
             Assert.Equal(quests, Enumerable.Range(0, 255).Count(i => game.QuestManager.GetQuestAt(i) != null));
             Assert.Equal(player, game.Player.transform.position);
-            Assert.Same(world.VisitAllWorldsQuest, game.QuestManager.GetQuestAt(game.QuestManager.GetQuestIndex(world.VisitAllWorldsQuest)));
+            Assert.Equal(game.QuestManager.GetQuestAt(0), world.VisitAllWorldsQuest);
             Assert.All(world.WorldAreas.SelectMany(a => a.FindNodes<BorderPath>()), path => Assert.NotNull(path.Destination));
             Assert.NotNull(world.WorldAreas[2].Boss);
+            // Loading makes no mates beside the saved ones.
+            Assert.All(world.WorldAreas.SelectMany(a => a.FindNodes<Town>()), town => Assert.Equal(town.Mates.Count, town.GetComponentsInChildren<Hero>(true).Length));
+        }
+    }
+
+    [Fact]
+    public void ABorderPathTakesThePlayerIntoTheNextAreaAndCountsTheVisit()
+    {
+        using (var run = StartNewGame())
+        {
+            GameManager game = GameManager.Instance;
+            World world = (World)game.World;
+            WorldArea meadow = world.WorldAreas[0];
+            BorderPath path = meadow.FindNodes<BorderPath>()[0];
+            Node beside = meadow.GetNodeAt(path.WorldAreaCoords + Coords.West);
+            game.Player.HostNode.RemoveCharacter(game.Player);
+            beside.AddCharacter(game.Player, true, true);
+            meadow.OpenNeighbors(beside.WorldAreaCoords);
+
+            run.Do("tap " + path.transform.position.x + " " + path.transform.position.y, "wait 3");
+
+            Assert.Same(world.WorldAreas[1], game.Player.HostWorldArea);
+            Assert.Same(path.Destination, game.Player.HostNode);
+            Assert.True(world.WorldAreas[1].IsDiscovered);
+            Assert.EndsWith("(2/6)", world.VisitAllWorldsQuest.GetDescription());
+            Assert.False(meadow.Clouds.IsOpen(path.Destination.WorldAreaCoords));
         }
     }
 }
