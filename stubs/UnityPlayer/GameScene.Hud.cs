@@ -149,7 +149,7 @@ namespace UnityPlayer
             Transform left = techTree._leftPageContent.transform;
             Transform techButtons = Ui("Buttons", left).transform;
             // One button per town improvement that can be built, in the order they unlock.
-            TownImprovement[] improvements = Resources.LoadAll<TownImprovement>("Nodes").Where(i => i.GetNodeType() != NodeType.BuildLocation).OrderBy(i => i.RequiredGeneration).ToArray();
+            TownImprovement[] improvements = Resources.LoadAll<TownImprovement>("Nodes").Where(i => i.GetComponent<Node>().type != NodeType.BuildLocation).OrderBy(i => i.RequiredGeneration).ToArray();
             for (int i = 0; i < improvements.Length; i++)
             {
                 GameObject go = Ui(improvements[i].name, techButtons, typeof(Image), typeof(Button), typeof(TechTreeButton));
