@@ -8,6 +8,7 @@ public class GiantGrave : ClearableNode
 		if( _player.Strength >= RequiredStrength )
 		{
 			_clearedHandler.Cleared = true;
+			AddLoot( Loot );
 		}
 
 		ReportActionComplete();
