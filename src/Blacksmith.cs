@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 public class Blacksmith : Node
@@ -56,6 +57,14 @@ public class Blacksmith : Node
 				}
 			}
 		}
+	}
+
+	// Loading skips Initialize, so repairs count from the loaded year.
+	public override void LoadObjects( BinaryReader reader )
+	{
+		base.LoadObjects( reader );
+
+		_prevRepairYear = GameManager.Instance.CurrentYear;
 	}
 
 	/// <summary>
