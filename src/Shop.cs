@@ -24,13 +24,14 @@ public class Shop : Node {
     }
 
     /// <summary>
-    /// A placed shop is stocked with three items of its area's rarity, each priced in money at
-    /// the item's price. A missing item leaves its slot empty.
+    /// A placed shop is stocked with an item and two traits up to its area's rarity, each priced
+    /// in money at its price. A missing one leaves its slot empty.
     /// </summary>
     public override void Initialize() {
         base.Initialize();
+        int rarity = HostWorldArea.Difficulty;
         for (int i = 0; i < 3; i++) {
-            Equipment item = LootFactory.RandomItem(LootCategory.General, 0, HostWorldArea.Difficulty - 1);
+            Equipment item = i == 0 ? LootFactory.RandomItem(LootCategory.General, 0, rarity) : LootFactory.RandomTrait(0, rarity);
             Items.Add(item);
             Prices.Add(item != null ? LootFactory.Create(StatBonusType.Money, item.Price) : null);
         }
