@@ -146,10 +146,10 @@ public class SpecialEventManager : MonoBehaviour, IActionable
 
         for (int i = 0; i < areas.Length && partner == null; i++)
         {
-            List<Node> locations = areas[i].FindNodes(NodeType.BuildLocation);
-            if (areas[i] != area && locations.Count > 0)
+            List<Node> ground = areas[i].FindNodes(NodeType.Blank);
+            if (areas[i] != area && ground.Count > 0)
             {
-                partner = PlaceAirship(areas[i], locations[UnityEngine.Random.Range(0, locations.Count)].WorldAreaCoords);
+                partner = PlaceAirship(areas[i], ground[UnityEngine.Random.Range(0, ground.Count)].WorldAreaCoords);
             }
         }
 
@@ -157,14 +157,14 @@ public class SpecialEventManager : MonoBehaviour, IActionable
         return airship.gameObject;
     }
 
-    // An airship takes an empty place or a build location.
+    // An airship takes a place of free ground.
     private Airship PlaceAirship(WorldArea area, Coords coords)
     {
         Airship airship = null;
         if (area.InRange(coords))
         {
             Node node = area.GetNodeAt(coords);
-            if (node == null || node.type == NodeType.BuildLocation)
+            if (node.type == NodeType.Blank && node.Characters.Count == 0)
             {
                 area.PlaceNode(NodeType.Airship, coords);
                 airship = area.GetNodeAt(coords) as Airship;

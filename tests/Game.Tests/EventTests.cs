@@ -1,0 +1,300 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EventTests
+{
+    static readonly string[] ArrowKeys = { "", "key LeftArrow", "key UpArrow", "key RightArrow", "key DownArrow" };
+
+    static GameRun StartNewGame()
+    {
+        var run = new GameRun();
+        run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 0/Play Button",
+            "click MessageBox/MessageBox/Buttons/Button 1", "wait 5");
+        return run;
+    }
+
+    // The first node the player may step onto, and the key that steps there.
+    static Node Beside(out string key)
+    {
+        Player player = GameManager.Instance.Player;
+        var controller = (CharacterControllerHuman)player.Controller;
+        Direction direction = DirectionHelper.SideDirections.First(d => controller.CanMoveInDiection(d));
+        key = ArrowKeys[(int)direction];
+        return player.HostWorldArea.GetNodeAt(player.WorldAreaCoords + Coords.DirectionToCoords(direction));
+    }
+
+    static string KeyTowards(Node node)
+    {
+        Direction direction;
+        Coords.CoordsToDirection(node.WorldAreaCoords - GameManager.Instance.Player.WorldAreaCoords, out direction);
+        return ArrowKeys[(int)direction];
+    }
+
+    static T Place<T>(NodeType type, Coords coords) where T : Node
+    {
+        WorldArea area = GameManager.Instance.Player.HostWorldArea;
+        area.PlaceNode(type, coords);
+        return (T)area.GetNodeAt(coords);
+    }
+
+    static Character MonsterBeside(int strength, out string key)
+    {
+        Character monster = CharacterFactory.CreateFodder(CharacterType.Troll, strength);
+        Beside(out key).AddCharacter(monster, true, true);
+        return monster;
+    }
+
+    [Fact]
+    public void WinningAFightKillsTheMonsterForFame()
+    {
+        using (var run = StartNewGame())
+        {
+            GameManager game = GameManager.Instance;
+            Player player = game.Player;
+            string key;
+            Character monster = MonsterBeside(1, out key);
+            int fame = player.Fame;
+
+            string shown = run.Do(key, "wait 1", "show HUDCanvas/EventView/Combat/Enemy");
+            Assert.True(game.EventView.Active);
+            Assert.Contains("Name \"" + monster.Name + "\"", shown);
+            run.Do("key Return", "wait 5");
+
+            Assert.True(monster.Dead);
+            Assert.Equal(1, game.TotalKills);
+            Assert.True(player.Fame >= fame + 5);
+            Assert.False(game.EventView.Active);
+            Assert.Equal(GameManager.GameState.WaitingForPlayer, game.State);
+            Assert.Equal(player.HostNode.transform.position, player.transform.position);
+            Assert.Equal(Vector3.one, player.transform.localScale);
+        }
+    }
+
+    [Fact]
+    public void RunningCostsHalfTheFameAndTheLoserOfAFightLosesLifeAndFlees()
+    {
+        using (var run = StartNewGame())
+        {
+            GameManager game = GameManager.Instance;
+            Player player = game.Player;
+            player.Fame = 1000;
+            string key;
+            Character monster = MonsterBeside(50, out key);
+            Node monsterNode = monster.HostNode;
+
+            run.Do(key, "wait 1", "click HUDCanvas/EventView/Combat/Run", "wait 5");
+            Assert.Equal(1000 - 5 * 50 / 2, player.Fame);
+            Assert.NotEqual(monsterNode, player.HostNode);
+            Assert.Equal(86, player.Life.Lifespan);
+
+            // Strength 1 against 50 loses: the monster's blow of 5 years, and the player is knocked off its node.
+            run.Do(KeyTowards(monsterNode), "wait 1", "key Return", "wait 6");
+            Assert.Equal(81, player.Life.Lifespan);
+            Assert.NotEqual(monsterNode, player.HostNode);
+            Assert.False(monster.Dead);
+            Assert.Equal(0, game.TotalKills);
+            Assert.Equal(GameManager.GameState.WaitingForPlayer, game.State);
+        }
+    }
+
+    [Fact]
+    public void ClosingAFightFromOutsideStillEndsTheTurn()
+    {
+        using (var run = StartNewGame())
+        {
+            GameManager game = GameManager.Instance;
+            string key;
+            MonsterBeside(1, out key);
+            run.Do(key, "wait 1");
+            Assert.True(game.EventView.Active);
+
+            game.EventView.ForceClose();
+            run.Do("wait 3");
+            Assert.Null(game.EventView.GetCurrentSequence());
+            Assert.Equal(GameManager.GameState.WaitingForPlayer, game.State);
+            Assert.Equal(Vector3.one, game.Player.transform.localScale);
+        }
+    }
+
+    [Fact]
+    public void ActionsWithNothingToPlayStillComplete()
+    {
+        using (var run = StartNewGame())
+        {
+            GameManager game = GameManager.Instance;
+            Character monster = CharacterFactory.CreateFodder(CharacterType.Troll, 1);
+            game.Player.HostNode.AddCharacter(monster, true, true);
+            monster.Life.Lifespan = 0;
+            game.AddAction(monster);
+            run.Do("wait 1");
+            Assert.False(game.ExecutingActions);
+            Assert.False(game.EventView.Active);
+
+            // An item that summons an airship but is not a conch calls none.
+            Equipment item = LootFactory.Create(EquipmentType.Golden);
+            item.SummonAirship = true;
+            game.Player.ReceiveLoot(item);
+            game.AddAction(game.Player);
+            run.Do("wait 3");
+            Assert.False(game.ExecutingActions);
+        }
+    }
+
+    [Fact]
+    public void AShopSellsItsStockForMoney()
+    {
+        using (var run = StartNewGame())
+        {
+            Player player = GameManager.Instance.Player;
+            string key;
+            Shop shop = Place<Shop>(NodeType.Shop, Beside(out key).WorldAreaCoords);
+            Equipment first = (Equipment)shop.Items[0];
+            int price = ((StatBonus)shop.Prices[0]).Value;
+
+            Assert.Contains("Action \"Buy\"", run.Do(key, "wait 1", "key Return", "wait 1", "show HUDCanvas/EventView/Shop/Item1"));
+            run.Do("key Return", "wait 3", "click HUDCanvas/EventView/Shop/Exit", "wait 2");
+            Assert.Equal(1000 - price, player.Money);
+            Assert.True(player.HasEquipment(first.Type));
+            Assert.Null(shop.Items[0]);
+            Assert.False(GameManager.Instance.EventView.Active);
+        }
+    }
+
+    [Fact]
+    public void ATraderBuysTheHeldItemForHalfItsPrice()
+    {
+        using (var run = StartNewGame())
+        {
+            Player player = GameManager.Instance.Player;
+            string key;
+            Place<TraderShop>(NodeType.TraderShop, Beside(out key).WorldAreaCoords);
+            Equipment item = LootFactory.Create(EquipmentType.Golden);
+            player.ReceiveLoot(item);
+
+            Assert.Contains("Action \"Sell\"", run.Do(key, "wait 1", "key Return", "wait 1", "show HUDCanvas/EventView/Shop/Item1"));
+            run.Do("key Return", "wait 3", "click HUDCanvas/EventView/Shop/Exit", "wait 2");
+            Assert.Equal(1000 + item.Price / 2, player.Money);
+            Assert.Null(player.Item1);
+        }
+    }
+
+    // The town the player starts in gets a district beside it, which brings mates.
+    static Town HomeTownWithMates(GameRun run)
+    {
+        Player player = GameManager.Instance.Player;
+        Town town = (Town)player.HostNode;
+        string key;
+        Place<Node>(NodeType.District, Beside(out key).WorldAreaCoords);
+        town.RefreshTownType();
+        run.Do(key, "wait 1");
+        run.Do(KeyTowards(town), "wait 1");
+        return town;
+    }
+
+    [Fact]
+    public void ChoosingAMateMakesTheirChildTheHeroSixteenYearsOn()
+    {
+        using (var run = StartNewGame())
+        {
+            GameManager game = GameManager.Instance;
+            Player player = game.Player;
+            Town town = HomeTownWithMates(run);
+            player.Fame = 5000;
+            Hero mate = town.Mates[0];
+            int year = game.CurrentYear;
+            string parent = player.Name;
+
+            Assert.Contains(mate.name, run.Do("key Return", "wait 1", "show HUDCanvas/EventView/Town/Mate1"));
+            Assert.Contains("Card6", run.Do("key Return", "wait 3", "show HUDCanvas/EventView/Town/Cards"));
+            Assert.Equal(2, game.CurrentGeneration);
+            Assert.Equal(year + 16, game.CurrentYear);
+            Assert.Equal(16, player.Life.Age);
+            Assert.NotEqual(parent, player.Name);
+            Assert.True(player.Fame >= 5000 - 300 * 6);
+
+            run.Do("key Return", "wait 30");
+            Assert.False(game.EventView.Active);
+            Assert.Equal(GameManager.GameState.WaitingForPlayer, game.State);
+        }
+    }
+
+    [Fact]
+    public void AMateAskingForMoreThanThePlayerHasIsRefusedUnlessTheTownHasAMonument()
+    {
+        using (var run = StartNewGame())
+        {
+            GameManager game = GameManager.Instance;
+            Player player = game.Player;
+            Town town = HomeTownWithMates(run);
+            player.Fame = 0;
+            Assert.False(player.HasLoot(town.Mates[0].GetMateRequirement(player)));
+
+            run.Do("key Return", "wait 1", "key Return", "wait 3");
+            Assert.Equal(1, game.CurrentGeneration);
+            Assert.True(game.EventView.Active);
+            run.Do("click HUDCanvas/EventView/Town/Leave", "wait 2");
+            Assert.False(game.EventView.Active);
+
+            Coords free = Coords.SideCoords.Select(c => town.WorldAreaCoords + c).First(c => town.HostWorldArea.GetNodeAt(c).type == NodeType.BuildLocation);
+            Place<Node>(NodeType.Monument, free);
+            town.RefreshTownType();
+            Assert.True(town.HasMonument);
+            run.Do("key Return", "wait 1", "key Return", "wait 3");
+            Assert.Equal(2, game.CurrentGeneration);
+        }
+    }
+
+    [Fact]
+    public void SpecialEventsPlayInTurnAndASaveTakenAfterThemLoads()
+    {
+        using (var run = StartNewGame())
+        {
+            GameManager game = GameManager.Instance;
+            Player player = game.Player;
+            Coords at = player.WorldAreaCoords;
+            SpiritStatue statue = Place<SpiritStatue>(NodeType.SpiritStatue, at + new Coords(2, 2));
+            HiddenCave cave = Place<HiddenCave>(NodeType.HiddenCave, at + new Coords(-2, 2));
+            Volcano volcano = Place<Volcano>(NodeType.Volcano, at + new Coords(2, -2));
+            typeof(Volcano).GetField("_eruptionYear", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(volcano, game.CurrentYear + 1);
+            player.Strength = 200;
+            player.Fame = 13000;
+            player.ReceiveLoot(LootFactory.Create(EquipmentType.Conch));
+            string key;
+            Beside(out key);
+
+            // Each node reports once, for its own event, and not again for the events after it.
+            int statueReports = 0, caveReports = 0;
+            statue.ActionComplete += a => statueReports++;
+            cave.ActionComplete += a => caveReports++;
+
+            run.Do(key, "wait 30");
+            Assert.Equal(1, statueReports);
+            Assert.Equal(1, caveReports);
+            Assert.True(statue.Cleared);
+            Assert.False(cave.Hidden);
+            Assert.True(volcano.Cleared);
+            Assert.Equal("Kingdom", player.HomeTown.TownType.name);
+            Assert.False(player.HasEquipment(EquipmentType.Conch));
+            Airship airship = player.HostWorldArea.FindNodes<Airship>().Single();
+            Assert.NotNull(airship.ConnectedAirship);
+            Assert.NotEqual(airship.HostWorldArea, airship.ConnectedAirship.HostWorldArea);
+            Assert.Equal(GameManager.GameState.WaitingForPlayer, game.State);
+            byte[] shown = SavedEvents(game);
+            Assert.Equal(new byte[] { 5, 1, 0, 2, 3, 4 }.OrderBy(b => b), shown.OrderBy(b => b));
+
+            run.Restart();
+            run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 0/Play Button", "wait 5");
+            game = GameManager.Instance;
+            Assert.Equal(shown, SavedEvents(game));
+            Assert.NotNull(game.Player.HostWorldArea.FindNodes<Airship>().Single().ConnectedAirship);
+        }
+    }
+
+    static byte[] SavedEvents(GameManager game)
+    {
+        var stream = new System.IO.MemoryStream();
+        game.SpecialEventManager.Save(new System.IO.BinaryWriter(stream));
+        return stream.ToArray();
+    }
+}
