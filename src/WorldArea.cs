@@ -467,8 +467,8 @@ public class WorldArea : MonoBehaviour
     #region Saving and Loading
 
     /// <summary>
-    /// Each cell is written as its node type and the node's objects; the fog and the discovery
-    /// come first.
+    /// Each cell is written as its node type, name and objects; the fog and the discovery come
+    /// first.
     /// </summary>
     public void SaveObjects(BinaryWriter writer)
     {
@@ -480,6 +480,7 @@ public class WorldArea : MonoBehaviour
         foreach (Node node in _nodes)
         {
             writer.Write((byte)node.type);
+            writer.Write(node.name);
             node.SaveObjects(writer);
         }
     }
@@ -504,6 +505,7 @@ public class WorldArea : MonoBehaviour
             for (int y = 0; y < WorldHeight; y++)
             {
                 Node node = NodeFactory.CreateNode((NodeType)reader.ReadByte());
+                node.name = reader.ReadString();
                 SetNode(node, new Coords(x, y), true);
                 node.LoadObjects(reader);
                 node.SetActive(Clouds.IsOpen(new Coords(x, y)));

@@ -24,7 +24,7 @@ public class WorldTests
                 yield return new Coords(x, y);
     }
 
-    // What a load must rebuild: every cell's node type and open fog, and who stands where.
+    // What a load must rebuild: every cell's node, its name and fog, and who stands where.
     static string Describe(WorldBase world)
     {
         var text = new System.Text.StringBuilder();
@@ -33,7 +33,7 @@ public class WorldTests
             foreach (Coords c in Cells(area))
             {
                 Node node = area.GetNodeAt(c);
-                text.Append(node.type).Append(area.Clouds.IsOpen(c) ? "+" : "-");
+                text.Append(node.type).Append(node.name).Append(area.Clouds.IsOpen(c) ? "+" : "-");
                 foreach (Character character in node.Characters)
                     text.Append(character.name).Append(character.IsBoss ? "!" : "");
                 text.Append(' ');
