@@ -71,14 +71,9 @@ public class WorldTests
             Assert.True(world.VisitAllWorldsQuest.Complete == false && world.KillAllBossesQuest != null);
 
             // The debug keys open the whole map and close it again around the player.
-            EngineHost.PressKey(KeyCode.LeftControl);
-            EngineHost.PressKey(KeyCode.LeftAlt);
-            run.Do("key C");
+            run.Do("key LeftControl+LeftAlt+C");
             Assert.All(world.WorldAreas, area => Assert.All(Cells(area), c => Assert.True(area.Clouds.IsOpen(c))));
-            EngineHost.PressKey(KeyCode.LeftControl);
-            EngineHost.PressKey(KeyCode.LeftAlt);
-            EngineHost.PressKey(KeyCode.LeftShift);
-            run.Do("key C");
+            run.Do("key LeftControl+LeftAlt+LeftShift+C");
             Assert.Equal(5, Cells(start).Count(c => start.Clouds.IsOpen(c)));
             Assert.False(world.WorldAreas[1].Clouds.IsOpen(new Coords(5, 5)));
         }
