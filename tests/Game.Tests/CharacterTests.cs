@@ -1,0 +1,220 @@
+using System.Globalization;
+using UnityEngine;
+using Xunit;
+
+public class CharacterTests
+{
+    const string Ctrl = "key LeftControl+LeftAlt+";
+
+    // A new game in slot 1, run until the player may move.
+    static GameManager NewGame(GameRun run)
+    {
+        run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5",
+            "click Canvas/Game Slots/Slot 1/Play Button", "click MessageBox/MessageBox/Buttons/Button 1", "wait 4");
+        Assert.True(GameManager.Instance.WaitingForPlayerMove());
+        return GameManager.Instance;
+    }
+
+    static string Tap(Node node)
+    {
+        Vector3 p = node.transform.position;
+        return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", p.x, p.y);
+    }
+
+    static Node Neighbor(Character character, Direction direction)
+    {
+        return character.HostWorldArea.GetNodeAt(character.WorldAreaCoords + direction);
+    }
+
+    // The first side the player may step to.
+    static Node FreeNeighbor(Player player)
+    {
+        CharacterControllerHuman controller = (CharacterControllerHuman)player.Controller;
+        foreach (Direction side in DirectionHelper.SideDirections)
+        {
+            if (controller.CanMoveInDiection(side))
+                return Neighbor(player, side);
+        }
+        return null;
+    }
+
+    [Fact]
+    public void TappingANeighbourMovesTheHeroAndAdvancesTheYearWhileFarNodesAndWaterAreRefused()
+    {
+        using (var run = new GameRun())
+        {
+            GameManager game = NewGame(run);
+            Player player = game.Player;
+            Node start = player.HostNode;
+            int year = game.CurrentYear;
+
+            Node far = null;
+            foreach (Direction side in DirectionHelper.SideDirections)
+            {
+                Coords coords = player.WorldAreaCoords + side + side;
+                if (far == null && player.HostWorldArea.InRange(coords))
+                    far = player.HostWorldArea.GetNodeAt(coords);
+            }
+            run.Do(Tap(far), "wait 2");
+            Assert.Same(start, player.HostNode);
+            Assert.Equal(year, game.CurrentYear);
+
+            Node next = FreeNeighbor(player);
+            player.HostWorldArea.PlaceNode(NodeType.Water, next.WorldAreaCoords);
+            Node water = player.HostWorldArea.GetNodeAt(next.WorldAreaCoords);
+            player.Controller.RefreshPossibleMoves();
+            run.Do(Tap(water), "wait 2");
+            Assert.Same(start, player.HostNode);
+
+            next = FreeNeighbor(player);
+            run.Do(Tap(next), "wait 3");
+            Assert.Same(next, player.HostNode);
+            Assert.Equal(next.transform.position, player.transform.position);
+            Assert.Equal(year + 1, game.CurrentYear);
+            Assert.True(game.WaitingForPlayerMove());
+        }
+    }
+
+    // Waits a turn on the player's own node.
+    static void Turn(GameRun run, Player player)
+    {
+        run.Do(Tap(player.HostNode), "wait 3");
+    }
+
+    [Fact]
+    public void MonstersMoveEachTurnAsTheirControllersSay()
+    {
+        using (var run = new GameRun())
+        {
+            GameManager game = NewGame(run);
+            Player player = game.Player;
+            WorldArea area = player.HostWorldArea;
+
+            // A troll far from the player, with a free node two steps away.
+            Character troll = CharacterFactory.CreateFodder(CharacterType.Troll, 20);
+            Node home = null, target = null;
+            foreach (Node node in area.FindNodes<Node>())
+            {
+                if (home == null && node.type == NodeType.Blank && node.WorldAreaCoords.SqrDistance(player.WorldAreaCoords) >= 25)
+                {
+                    foreach (Direction side in DirectionHelper.SideDirections)
+                    {
+                        Coords coords = node.WorldAreaCoords + side + side;
+                        if (target == null && area.InRange(coords) && area.GetNodeAt(node.WorldAreaCoords + side).type == NodeType.Blank && area.GetNodeAt(coords).type == NodeType.Blank)
+                        {
+                            home = node;
+                            target = area.GetNodeAt(coords);
+                        }
+                    }
+                }
+            }
+            home.AddCharacter(troll, true, true);
+            troll.Life.Lifespan = 50;
+            CharacterControllerAI controller = (CharacterControllerAI)troll.Controller;
+            controller.UseDestination = true;
+            controller.Destination = home.WorldAreaCoords;
+            // Moves are chosen as each turn starts; this one was chosen before the orders.
+            controller.RefreshPossibleMoves();
+            Turn(run, player);
+            Assert.Same(home, troll.HostNode);
+
+            controller.Destination = target.WorldAreaCoords;
+            controller.RefreshPossibleMoves();
+            Turn(run, player);
+            Assert.Equal(1f, troll.WorldAreaCoords.SqrDistance(target.WorldAreaCoords));
+            Turn(run, player);
+            Assert.Same(target, troll.HostNode);
+            Turn(run, player);
+            Assert.Same(target, troll.HostNode);
+
+            controller.UseDestination = false;
+            for (int i = 0; i < 3; i++)
+            {
+                Coords before = troll.WorldAreaCoords;
+                controller.RefreshPossibleMoves(true);
+                Assert.NotSame(troll.HostNode, controller.TargetNode);
+                Assert.Equal(1f, before.SqrDistance(controller.TargetNode.WorldAreaCoords));
+                Turn(run, player);
+                Assert.True(before.SqrDistance(troll.WorldAreaCoords) <= 1f);
+            }
+        }
+    }
+
+    [Fact]
+    public void TheHeroAgesEachYearAndGrowsThroughEachLifeStageWithItsMilestone()
+    {
+        using (var run = new GameRun())
+        {
+            GameManager game = NewGame(run);
+            Player player = game.Player;
+            player.Life.Lifespan = 120;
+            int age = player.Life.Age;
+            Turn(run, player);
+            Assert.Equal(age + 1, player.Life.Age);
+            Assert.Equal(LifeStage.Child, player.CurrentLifeStage);
+
+            int[] bonus = { 0, 10, 20, 10, 0 };
+            int[] ages = { 34, 51, 76, 90 };
+            for (int stage = 1; stage <= 4; stage++)
+            {
+                int strength = player.Strength;
+                player.Life.BirthYear -= ages[stage - 1] - player.Life.Age;
+                Assert.Equal((LifeStage)(stage - 1), player.CurrentLifeStage);
+                run.Do(Tap(player.HostNode));
+                string shown = "";
+                for (int i = 0; i < 40 && !shown.Contains(" Milestone"); i++)
+                    shown = run.Do("wait 0.25", "show HUDCanvas/Toaster");
+                Assert.Contains("\"" + (LifeStage)stage + " Milestone\"", shown);
+                Assert.Contains("Icon_Text \"" + (bonus[stage] - bonus[stage - 1]) + "\"", shown);
+                run.Do("wait 8");
+                Assert.Equal((LifeStage)stage, player.CurrentLifeStage);
+                if (stage == 3)
+                    Assert.Equal(new Color(177f / 255f, 177f / 255f, 177f / 255f), player.Rig.GetPart(CharacterRigPart.Hair).color);
+                Assert.Equal(strength + bonus[stage] - bonus[stage - 1], player.Strength);
+            }
+            Assert.Equal(new Color(238f / 255f, 238f / 255f, 238f / 255f), player.Rig.GetPart(CharacterRigPart.Hair).color);
+            Assert.Contains(" Sage Hair ", player.Rig.GetPart(CharacterRigPart.Hair).sprite.name);
+        }
+    }
+
+    [Fact]
+    public void TheSlotPortraitInTheMenuShowsTheSavedLook()
+    {
+        using (var run = new GameRun())
+        {
+            Player player = NewGame(run).Player;
+            string head = player.Rig.GetPart(CharacterRigPart.Head).sprite.name;
+            string torso = player.Rig.GetPart(CharacterRigPart.Torso).sprite.name;
+
+            run.Restart();
+            string slot = run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "show Canvas/Game Slots/Slot 1/Character");
+            Assert.Contains("Head sprite:" + head, slot);
+            Assert.Contains("Torso sprite:" + torso, slot);
+            Assert.DoesNotContain("Item_Front", slot);
+        }
+    }
+
+    [Fact]
+    public void TheDebugKeysChangeTheHero()
+    {
+        using (var run = new GameRun())
+        {
+            GameManager game = NewGame(run);
+            Player player = game.Player;
+            int lifespan = player.Life.Lifespan, fame = player.Fame, strength = player.Strength, damage = player.Damage, money = player.Money;
+
+            run.Do(Ctrl + "L", Ctrl + "V", Ctrl + "S", Ctrl + "D", Ctrl + "M", Ctrl + "LeftShift+M");
+            Assert.Equal(lifespan + 10, player.Life.Lifespan);
+            Assert.Equal(fame + 100, player.Fame);
+            Assert.Equal(strength + 10, player.Strength);
+            Assert.Equal(damage + 1, player.Damage);
+            Assert.Equal(money, player.Money);
+
+            Node next = FreeNeighbor(player);
+            game.Sidebar.TargetNode = next;
+            run.Do(Ctrl + "T", "wait 1");
+            Assert.Same(next, player.HostNode);
+            Assert.Equal(next.transform.position, player.transform.position);
+        }
+    }
+}
