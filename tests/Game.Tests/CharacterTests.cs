@@ -72,6 +72,15 @@ public class CharacterTests
             Assert.Equal(next.transform.position, player.transform.position);
             Assert.Equal(year + 1, game.CurrentYear);
             Assert.True(game.WaitingForPlayerMove());
+
+            // The arrow keys step the same way.
+            string[] arrows = { "", "LeftArrow", "UpArrow", "RightArrow", "DownArrow" };
+            next = FreeNeighbor(player);
+            Direction direction;
+            Coords.CoordsToDirection(next.WorldAreaCoords - player.WorldAreaCoords, out direction);
+            run.Do("key " + arrows[(int)direction], "wait 3");
+            Assert.Same(next, player.HostNode);
+            Assert.Equal(year + 2, game.CurrentYear);
         }
     }
 
@@ -215,6 +224,38 @@ public class CharacterTests
             run.Do(Ctrl + "T", "wait 1");
             Assert.Same(next, player.HostNode);
             Assert.Equal(next.transform.position, player.transform.position);
+        }
+    }
+
+    [Fact]
+    public void AContinuedGameKeepsTheHerosLookStageAndHomeAndGoesOnSaving()
+    {
+        using (var run = new GameRun())
+        {
+            Player player = NewGame(run).Player;
+            player.Life.BirthYear -= 20;
+            Turn(run, player);
+            run.Do("wait 8");
+            Assert.Equal(LifeStage.Youth, player.CurrentLifeStage);
+            sbyte[] look = player.Rig.GetIndices();
+            Vector3 home = player.HomeTown.transform.position;
+            int strength = player.Strength;
+
+            run.Restart();
+            run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 1/Play Button", "wait 4");
+            GameManager game = GameManager.Instance;
+            player = game.Player;
+            Assert.True(player.gameObject.activeSelf);
+            Assert.Equal(look, player.Rig.GetIndices());
+            Assert.Equal(LifeStage.Youth, player.CurrentLifeStage);
+            Assert.Equal(strength, player.Strength);
+            Assert.Equal(home, player.HomeTown.transform.position);
+
+            int year = game.CurrentYear;
+            Turn(run, player);
+            Assert.Equal(year + 1, game.CurrentYear);
+            Assert.Equal(LifeStage.Youth, player.CurrentLifeStage);
+            Assert.True(SaveLoadManager.SaveFileExists(1));
         }
     }
 }
