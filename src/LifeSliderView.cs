@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Shows the remaining life of a LifespanTracker as a bar, full at its initial lifespan, following
-/// it as it changes. Null empties it.
+/// Shows the remaining life of a LifespanTracker as a bar, full at the longest lifespan it
+/// reached, following it as it changes. Null empties it.
 /// </summary>
 [RequireComponent(typeof(Slider))]
 public class LifeSliderView : DataBinding<LifespanTracker>
@@ -31,7 +31,7 @@ public class LifeSliderView : DataBinding<LifespanTracker>
     {
         Slider slider = GetComponent<Slider>();
         slider.minValue = 0;
-        slider.maxValue = _life != null ? Mathf.Max(_life.InitialLifeSpan, remainingLife) : 1;
+        slider.maxValue = _life != null ? Mathf.Max(_life.TopLifespanReached, remainingLife) : 1;
         slider.value = remainingLife;
     }
 
