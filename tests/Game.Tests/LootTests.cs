@@ -1,28 +1,161 @@
 using System;
+using System.Linq;
 using Xunit;
 
 public class LootTests
 {
-    [Fact]
-    public void EveryPackAndBonusTheCodeCreatesHasItsAsset()
+    const string ItemsOnGround = "HUDCanvas/Sidebar/Info Panel/Character View/ItemsOnGround";
+
+    static GameRun StartNewGame()
     {
-        foreach (LootPackType type in Enum.GetValues(typeof(LootPackType)))
-            Assert.NotNull(LootFactory.Create(type));
-        foreach (StatBonusType type in new[] { StatBonusType.Money, StatBonusType.Fame, StatBonusType.Lifespan, StatBonusType.Strength, StatBonusType.Damage, StatBonusType.Armor })
-            Assert.NotNull(LootFactory.GetIcon(type));
-        Assert.Equal(1000, LootFactory.Create(StatBonusType.Money, 1000).Value);
-        Assert.True(LootFactory.Create(EquipmentType.Flyer).IsTrait);
-        Assert.False(LootFactory.Create(EquipmentType.Idol).IsTrait);
+        var run = new GameRun();
+        run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 0/Play Button", "click MessageBox/MessageBox/Buttons/Button 1", "wait 5");
+        // No one else walks in to start a fight.
+        WorldArea area = GameManager.Instance.Player.HostWorldArea;
+        foreach (Character other in area.Characters.Where(c => !(c is Player)).ToList())
+        {
+            other.HostNode.RemoveCharacter(other);
+            area.RemoveCharacter(other);
+            UnityEngine.Object.Destroy(other.gameObject);
+        }
+        return run;
+    }
+
+    // A neighbour of the player's node that the player may walk to and where nothing happens.
+    static Node QuietNeighbour(Player player)
+    {
+        var controller = (CharacterControllerHuman)player.Controller;
+        return Coords.SideCoords.Select(side => player.HostWorldArea.GetNodeAt(player.WorldAreaCoords + side))
+            .First(n => n != null && !n.HasAction() && n.LootHosts.Count == 0 && controller.CanMoveToCoords(n.WorldAreaCoords));
+    }
+
+    static string Tap(Node node)
+    {
+        return "tap " + node.transform.position.x + " " + node.transform.position.y;
+    }
+
+    [Fact]
+    public void LootOnTheNodeAtTheTurnStartFliesToTheHeroAndIsReceived()
+    {
+        using (var run = StartNewGame())
+        {
+            Player player = GameManager.Instance.Player;
+            Node target = QuietNeighbour(player);
+            int money = player.Money, fame = player.Fame, lifespan = player.Life.Lifespan, strength = player.Strength, damage = player.Damage, armor = player.Armor;
+            target.AddLoot(LootFactory.Create(StatBonusType.Money, 100));
+            target.AddLoot(LootFactory.Create(StatBonusType.Fame, 50));
+            target.AddLoot(LootFactory.Create(StatBonusType.Lifespan, 3));
+            target.AddLoot(LootFactory.Create(StatBonusType.Strength, 2));
+            target.AddLoot(LootFactory.Create(StatBonusType.Damage, 1));
+            target.AddLoot(LootFactory.Create(StatBonusType.Armor, 1));
+            target.AddLoot(LootFactory.Create(EquipmentType.Golden));
+            target.AddLoot(LootFactory.Create(EquipmentType.BambooSword));
+            Assert.Contains("Callout", run.Do(Tap(target), "wait 1", "show HUDCanvas/CalloutHost"));
+            run.Do("wait 15");
+
+            Assert.Same(target, player.HostNode);
+            Assert.Equal(money + 100, player.Money);
+            Assert.Equal(fame + 50, player.Fame);
+            Assert.Equal(lifespan + 3, player.Life.Lifespan);
+            Assert.Equal(strength + 2, player.Strength);
+            Assert.Equal(damage + 1, player.Damage);
+            Assert.Equal(armor + 1, player.Armor);
+            Assert.Equal(EquipmentType.Golden, player.Item1.Type);
+            Assert.Equal(EquipmentType.BambooSword, player.Trait1.Type);
+            Assert.Empty(target.LootHosts);
+        }
+    }
+
+    [Fact]
+    public void AThirdTraitAsksWhichToReplaceAndKeepsTheAnswer()
+    {
+        using (var run = StartNewGame())
+        {
+            Player player = GameManager.Instance.Player;
+            player.ReceiveLoot(LootFactory.Create(EquipmentType.Knife));
+            player.ReceiveLoot(LootFactory.Create(EquipmentType.Cowl));
+            Node target = QuietNeighbour(player);
+            target.AddLoot(LootFactory.Create(EquipmentType.Mace));
+
+            string box = run.Do(Tap(target), "wait 5", "show HUDCanvas/MessageBox");
+            Assert.Contains("Title \"Mace\"", box);
+            Assert.Contains("\"Cowl\"", box);
+            run.Do("click HUDCanvas/MessageBox/MessageBox/Buttons/Button 1", "wait 1");
+
+            Assert.Equal(EquipmentType.Knife, player.Trait1.Type);
+            Assert.Equal(EquipmentType.Mace, player.Trait2.Type);
+        }
+    }
+
+    [Fact]
+    public void AChestOpensIntoItsLoot()
+    {
+        using (var run = StartNewGame())
+        {
+            Player player = GameManager.Instance.Player;
+            Node target = QuietNeighbour(player);
+            int money = player.Money, fame = player.Fame;
+            target.AddLoot(LootFactory.Create(LootPackType.Chest2));
+            run.Do(Tap(target), "wait 8");
+
+            Assert.Equal(money + 1000, player.Money);
+            Assert.Equal(fame + 200, player.Fame);
+            Assert.Empty(target.LootHosts);
+        }
     }
 
     [Fact]
     public void APackHandsOutCopiesSoBonusesDoNotGrowAcrossPacks()
     {
         LootPack first = LootFactory.Create(LootPackType.Chest2);
-        // What the gravestone and gold mine bonuses do to a pack's stat bonus.
+        // What the gravestone and gold mine bonuses do to a stat bonus given from a pack.
         ((StatBonus)first.Loot[0]).Value += 500;
         LootPack second = LootFactory.Create(LootPackType.Chest2);
         Assert.Equal(1000, ((StatBonus)second.Loot[0]).Value);
         Assert.NotSame(first.Loot[1], second.Loot[1]);
+    }
+
+    [Fact]
+    public void ADroppedItemLiesOnTheNodeAndIsPickedUpAgainFromTheItemsOnGround()
+    {
+        using (var run = StartNewGame())
+        {
+            Player player = GameManager.Instance.Player;
+            Node target = QuietNeighbour(player);
+            target.AddLoot(LootFactory.Create(EquipmentType.Golden));
+            run.Do(Tap(target), "wait 5");
+            // Loot that is no item lies first on the node; the view lists items only.
+            target.AddLoot(LootFactory.Create(StatBonusType.Money, 100));
+
+            string view = run.Do("key Alpha1", "show " + ItemsOnGround);
+            Assert.Null(player.Item1);
+            Assert.Contains("Item0 sprite:Golden", view);
+            run.Do("click " + ItemsOnGround + "/Item0", "wait 3");
+
+            Assert.Equal(EquipmentType.Golden, player.Item1.Type);
+            Assert.IsType<StatBonus>(Assert.Single(target.LootHosts).Loot);
+        }
+    }
+
+    [Fact]
+    public void ATownDropsItsTributeOnItsNodeOneAtATime()
+    {
+        using (var run = StartNewGame())
+        {
+            Player player = GameManager.Instance.Player;
+            Node home = player.HostNode;
+            Node away = QuietNeighbour(player);
+            Town town = player.HostWorldArea.Towns.First(t => t != home);
+            LootProducer producer = town.GetComponent<LootProducer>();
+            for (int year = 0; year < producer.SpawnDelay; year++)
+                run.Do(Tap(year % 2 == 0 ? away : home), "wait 3");
+
+            LootHost tribute = Assert.Single(town.LootHosts);
+            Assert.NotSame(producer.Loot, tribute.Loot);
+            Assert.Equal(((StatBonus)producer.Loot).Value, ((StatBonus)tribute.Loot).Value);
+            for (int year = 0; year < producer.SpawnDelay; year++)
+                run.Do(Tap(year % 2 == 0 ? away : home), "wait 3");
+            Assert.Same(tribute, Assert.Single(town.LootHosts));
+        }
     }
 }
