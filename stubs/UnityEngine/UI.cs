@@ -127,7 +127,7 @@ namespace UnityEngine.UI
         public virtual string text
         {
             get { return _text; }
-            set { _text = value; }
+            set { _text = value ?? string.Empty; }
         }
 
         public int fontSize
