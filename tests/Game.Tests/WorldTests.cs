@@ -24,7 +24,7 @@ public class WorldTests
                 yield return new Coords(x, y);
     }
 
-    // What a load must rebuild: every cell's node type and open fog, and who stands where.
+    // What a load must rebuild: every cell's node, its name and fog, and who stands where.
     static string Describe(WorldBase world)
     {
         var text = new System.Text.StringBuilder();
@@ -33,7 +33,7 @@ public class WorldTests
             foreach (Coords c in Cells(area))
             {
                 Node node = area.GetNodeAt(c);
-                text.Append(node.type).Append(area.Clouds.IsOpen(c) ? "+" : "-");
+                text.Append(node.type).Append(node.name).Append(area.Clouds.IsOpen(c) ? "+" : "-");
                 foreach (Character character in node.Characters)
                     text.Append(character.name).Append(character.IsBoss ? "!" : "");
                 text.Append(' ');
@@ -71,14 +71,9 @@ public class WorldTests
             Assert.True(world.VisitAllWorldsQuest.Complete == false && world.KillAllBossesQuest != null);
 
             // The debug keys open the whole map and close it again around the player.
-            EngineHost.PressKey(KeyCode.LeftControl);
-            EngineHost.PressKey(KeyCode.LeftAlt);
-            run.Do("key C");
+            run.Do("key LeftControl+LeftAlt+C");
             Assert.All(world.WorldAreas, area => Assert.All(Cells(area), c => Assert.True(area.Clouds.IsOpen(c))));
-            EngineHost.PressKey(KeyCode.LeftControl);
-            EngineHost.PressKey(KeyCode.LeftAlt);
-            EngineHost.PressKey(KeyCode.LeftShift);
-            run.Do("key C");
+            run.Do("key LeftControl+LeftAlt+LeftShift+C");
             Assert.Equal(5, Cells(start).Count(c => start.Clouds.IsOpen(c)));
             Assert.False(world.WorldAreas[1].Clouds.IsOpen(new Coords(5, 5)));
         }
