@@ -17,12 +17,12 @@ namespace UnityPlayer
             // The player starts in the town, fetches the idol from the ruin south of it, brings it
             // back and leaves by the border path on the east side.
             Node town = TutorialTown(area, 8, 5);
-            Node north = HandPlaced("Blank", area, 8, 4);
-            Node south = HandPlaced("Blank", area, 8, 3);
-            Node ruin = HandPlaced("Ruin", area, 8, 2);
-            Node east = HandPlaced("Blank", area, 9, 5);
-            Node farEast = HandPlaced("Blank", area, 10, 5);
-            Node borderPath = HandPlaced("BorderPath", area, 11, 5);
+            Node north = HandPlaced<Node>(area, NodeType.Blank, "blank", 8, 4);
+            Node south = HandPlaced<Node>(area, NodeType.Blank, "blank", 8, 3);
+            Node ruin = HandPlaced<Ruin>(area, NodeType.Ruin, "ruin", 8, 2);
+            Node east = HandPlaced<Node>(area, NodeType.Blank, "blank", 9, 5);
+            Node farEast = HandPlaced<Node>(area, NodeType.Blank, "blank", 10, 5);
+            Node borderPath = HandPlaced<BorderPath>(area, NodeType.BorderPath, "border_path", 11, 5);
             Obj("Player Start Position", world).transform.position = town.transform.position;
 
             Troll(area, 5, 3);
@@ -51,26 +51,26 @@ namespace UnityPlayer
             _tutorialWorld.GetComponent<TutorialWorld>().SkipTutorialButton = skip.gameObject;
         }
 
-        // A node prefab put in the scene by hand, under its area at the cell (x, y).
-        static Node HandPlaced(string prefab, Transform area, int x, int y)
+        // A node put in the scene by hand, under its area at the cell (x, y).
+        static T HandPlaced<T>(Transform area, NodeType type, string sprite, int x, int y) where T : Node
         {
-            GameObject node = Object.Instantiate(Resources.Load<GameObject>("Nodes/" + prefab));
-            node.name = prefab;
-            node.transform.SetParent(area, false);
-            node.transform.position = area.position + new Vector3(x, y, 0f);
-            return node.GetComponent<Node>();
+            GameObject go = Obj(type.ToString(), area, typeof(SpriteRenderer), typeof(T));
+            go.GetComponent<SpriteRenderer>().sprite = Art(sprite);
+            go.transform.position = area.position + new Vector3(x, y, 0f);
+            T node = go.GetComponent<T>();
+            node.type = type;
+            node.NameKey = "Nodes/" + type;
+            node.DescriptionKey = "Nodes/" + type + " Description";
+            return node;
         }
 
-        // The town prefab's parts, with the tutorial's own town class.
+        // The town's parts, with the tutorial's own town class.
         static Node TutorialTown(Transform area, int x, int y)
         {
-            GameObject go = Obj("Base", area, typeof(SpriteRenderer), typeof(TutorialTown), typeof(LootProducer), typeof(Fader), typeof(Scaler));
-            go.GetComponent<SpriteRenderer>().sprite = Art("town");
-            go.transform.position = area.position + new Vector3(x, y, 0f);
-            TutorialTown town = go.GetComponent<TutorialTown>();
-            town.type = NodeType.Town;
-            town.NameKey = "Nodes/Town";
-            town.DescriptionKey = "Nodes/Town Description";
+            TutorialTown town = HandPlaced<TutorialTown>(area, NodeType.Town, "town", x, y);
+            Add<LootProducer>(town.gameObject);
+            Add<Fader>(town.gameObject);
+            Add<Scaler>(town.gameObject);
             town.Enterable = true;
             town.MateCountCalloutPrefab = Resources.Load<GameObject>("Nodes/Mate Count Callout");
             return town;
