@@ -85,11 +85,13 @@ public static class QuestFactory {
 
 	public static ChecklistQuest CreateVisitAllWorlds() {
 		var quest = CloneResource<ChecklistQuest>("Quests/Visit All Worlds");
+		quest.Discovered = true;
 		return quest;
 	}
 
 	public static KillAllBossesQuest CreateKillAllBosses() {
 		var quest = CloneResource<KillAllBossesQuest>("Quests/Kill All Bosses");
+		quest.Discovered = true;
 		return quest;
 	}
 
