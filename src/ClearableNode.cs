@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -6,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class ClearableNode : Node
 {
-    // A value above zero blocks movement onto the node.
+    // A value above zero blocks movement onto the node for weaker characters.
     public int RequiredStrength;
 
     protected NodeClearedHandler _clearedHandler;
@@ -36,18 +37,41 @@ public class ClearableNode : Node
         base.Initialize();
     }
 
+    public override bool CharacterCanMoveTo(Character character)
+    {
+        return base.CharacterCanMoveTo(character) && (Cleared || character.Strength >= RequiredStrength);
+    }
+
     public override bool HasAction()
     {
         return !Cleared && Characters.Contains(_player);
     }
 
+    // The reward is left on the node, where the player picks it up.
     public override void DoAction()
     {
-        throw new System.NotImplementedException();
+        Cleared = true;
+
+        if (Loot != null)
+        {
+            _player.PlayVictory();
+            AddLoot(Instantiate(Loot));
+        }
+
+        ReportActionComplete();
     }
 
-    public override void OnNewGenerationStarted()
+    public override void SaveObjects(BinaryWriter writer)
     {
-        throw new System.NotImplementedException();
+        base.SaveObjects(writer);
+
+        LootFactory.Save(Loot, writer);
+    }
+
+    public override void LoadObjects(BinaryReader reader)
+    {
+        base.LoadObjects(reader);
+
+        Loot = LootFactory.Load(reader);
     }
 }
