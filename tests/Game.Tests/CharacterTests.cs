@@ -84,6 +84,20 @@ public class CharacterTests
         }
     }
 
+    // Takes the wandering monsters off the map, so that no fight breaks into a test's turns.
+    static void Calm(GameManager game)
+    {
+        foreach (WorldArea area in game.World.WorldAreas)
+        {
+            foreach (Character monster in area.Characters.FindAll(c => c.Controller is CharacterControllerAI))
+            {
+                monster.HostNode.RemoveCharacter(monster);
+                area.RemoveCharacter(monster);
+                Object.Destroy(monster.gameObject);
+            }
+        }
+    }
+
     // Waits a turn on the player's own node.
     static void Turn(GameRun run, Player player)
     {
@@ -96,6 +110,7 @@ public class CharacterTests
         using (var run = new GameRun())
         {
             GameManager game = NewGame(run);
+            Calm(game);
             Player player = game.Player;
             WorldArea area = player.HostWorldArea;
 
@@ -155,6 +170,7 @@ public class CharacterTests
         using (var run = new GameRun())
         {
             GameManager game = NewGame(run);
+            Calm(game);
             Player player = game.Player;
             player.Life.Lifespan = 120;
             int age = player.Life.Age;
@@ -232,7 +248,9 @@ public class CharacterTests
     {
         using (var run = new GameRun())
         {
-            Player player = NewGame(run).Player;
+            GameManager game = NewGame(run);
+            Calm(game);
+            Player player = game.Player;
             player.Life.BirthYear -= 20;
             Turn(run, player);
             run.Do("wait 8");
@@ -243,7 +261,7 @@ public class CharacterTests
 
             run.Restart();
             run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 1/Play Button", "wait 4");
-            GameManager game = GameManager.Instance;
+            game = GameManager.Instance;
             player = game.Player;
             Assert.True(player.gameObject.activeSelf);
             Assert.Equal(look, player.Rig.GetIndices());
