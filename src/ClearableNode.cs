@@ -19,8 +19,10 @@ public class ClearableNode : Node
         set { _clearedHandler.Cleared = value; }
     }
 
-    // The reward for clearing the node.
-    public Loot Loot { get; set; }
+    // The reward for clearing the node, serialized so that placed copies of a prefab keep it.
+    [SerializeField]
+    Loot _loot;
+    public Loot Loot { get { return _loot; } set { _loot = value; } }
 
     protected override void Awake()
     {
@@ -55,7 +57,7 @@ public class ClearableNode : Node
         if (Loot != null)
         {
             _player.PlayVictory();
-            AddLoot(Instantiate(Loot));
+            AddLoot(LootFactory.Copy(Loot));
         }
 
         ReportActionComplete();
