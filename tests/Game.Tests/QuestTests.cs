@@ -35,7 +35,7 @@ public class QuestTests
         string toast = run.Do("wait 0.5", "show " + Toaster);
         Assert.Contains("Title_Text \"Quest Complete!\"", toast);
         Assert.Contains("\"" + quest.GetName() + "\"", toast);
-        run.Do("wait 4");
+        run.Do("wait 6");
         Assert.True(GameManager.Instance.WaitingForPlayerMove());
     }
 
@@ -123,6 +123,57 @@ public class QuestTests
             foreach (WorldArea area in GameWorld.WorldAreas)
                 quest.OnItemChecked(area);
             AssertPaid(run, quest, 2);
+        }
+    }
+
+    // After the tutorial: the game world with the game's quest pages, no tutorial state left over.
+    static void AssertGameWorldStarted(GameRun run)
+    {
+        Assert.Contains("Title \"TUTORIAL COMPLETE!\"", run.Do("show HUDCanvas/MessageBox"));
+        run.Do("click HUDCanvas/MessageBox/MessageBox/Buttons/Button 0", "wait 6");
+        Assert.False(GameControl.Instance.Tutorial);
+        Assert.Same(GameWorld.WorldAreas[0], GameManager.Instance.PlayerHostWorldArea);
+        Transform pages = GameManager.Instance.QuestManager.QuestsWindow.transform.Find("Content").Find("QuestPages");
+        Assert.Equal(new[] { "World", "Meadow", "Forest", "Desert", "Swamp", "Island", "Volcano" },
+            Enumerable.Range(0, pages.childCount).Select(i => pages.GetChild(i).name.Replace(" Quests", "")));
+        QuestManager quests = GameManager.Instance.QuestManager;
+        Assert.Equal(Enumerable.Range(0, 255).Select(quests.GetQuestAt).Count(q => q != null && q.NewInfo), quests.NewInfoCount);
+        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SavedGame1.hgsave")));
+    }
+
+    [Fact]
+    public void TheTutorialLeadsToTheRuinAndHomeAndOutIntoTheGameWorld()
+    {
+        using (var run = Start(2))
+        {
+            run.Do("wait 6");
+            var world = (TutorialWorld)GameManager.Instance.World;
+            Node start = GameManager.Instance.Player.HostNode;
+            Assert.Contains("\"Follow the arrow to the ruin.\"", run.Do("key LeftArrow", "wait 1", "show " + Toaster));
+            Assert.Same(start, GameManager.Instance.Player.HostNode);
+
+            run.Do("key DownArrow", "wait 2", "key DownArrow", "wait 0.5");
+            Assert.Contains("\"New Quest!\"", run.Do("show " + Toaster));
+            Assert.Contains("Title \"Quests\"", run.Do("wait 3", "show HUDCanvas/MessageBox"));
+            run.Do("click HUDCanvas/MessageBox/MessageBox/Buttons/Button 0", "wait 3", "key DownArrow", "wait 3");
+            Assert.Contains(GameManager.Instance.Player.Equipment, e => e != null && e.Type == EquipmentType.Idol);
+
+            run.Do("key UpArrow", "wait 2", "key UpArrow", "wait 2", "key UpArrow", "wait 0.5");
+            AssertPaid(run, world.WorldAreas[0].Quests[0], 1);
+            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SavedGame1.hgsave")));
+
+            run.Do("key RightArrow", "wait 2", "key RightArrow", "wait 2", "key RightArrow", "wait 3");
+            AssertGameWorldStarted(run);
+        }
+    }
+
+    [Fact]
+    public void SkippingTheTutorialStartsTheGameWorld()
+    {
+        using (var run = Start(2))
+        {
+            run.Do("wait 6", "click HUDCanvas/SkipTutorialButton", "wait 1");
+            AssertGameWorldStarted(run);
         }
     }
 }
