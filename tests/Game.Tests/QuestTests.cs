@@ -126,6 +126,27 @@ public class QuestTests
         }
     }
 
+    [Fact]
+    public void ANewGenerationResetsTheQuestsThatAreNotOneTime()
+    {
+        using (var run = Start(1))
+        {
+            run.Do("wait 6");
+            Quest forests = AreaQuest(0, "Quests/Clear Forests");
+            foreach (Node forest in GameWorld.WorldAreas[0].FindNodes(NodeType.Forest))
+                forest.GetComponent<NodeClearedHandler>().Cleared = true;
+            AssertPaid(run, forests, 2);
+
+            // What choosing a mate in a town does.
+            GameManager.Instance.AdvanceGeneration();
+            Assert.False(forests.Complete);
+            Assert.EndsWith("(0/" + GameWorld.WorldAreas[0].FindNodes(NodeType.Forest).Count + ")", forests.GetDescription());
+            Assert.True(AreaQuest(0, "Quests/Discover World").Complete);
+            Assert.EndsWith("(1/6)", GameWorld.VisitAllWorldsQuest.GetDescription());
+            Assert.Equal(2, GameManager.Instance.TotalQuests);
+        }
+    }
+
     // After the tutorial: the game world with the game's quest pages, no tutorial state left over.
     static void AssertGameWorldStarted(GameRun run)
     {
