@@ -189,7 +189,6 @@ public class QuestManager : MonoBehaviour, IActionable {
 	}
 
 	public void LoadObjects(BinaryReader reader) {
-		Clear();
 		var count = reader.ReadByte();
 		for (int i = 0; i < count; i++) {
 			var quest = QuestFactory.Load(reader);

@@ -147,6 +147,41 @@ public class QuestTests
         }
     }
 
+    static string DescribeQuests()
+    {
+        QuestManager quests = GameManager.Instance.QuestManager;
+        return string.Join("\n", Enumerable.Range(0, 255).Select(quests.GetQuestAt).Where(q => q != null)
+            .Select(q => q.GetName() + " " + q.Discovered + q.Complete + q.NewInfo + " " + q.GetDescription())) + "\n" + quests.NewInfoCount;
+    }
+
+    [Fact]
+    public void QuestsSurviveSaveAndLoad()
+    {
+        using (var run = Start(1))
+        {
+            run.Do("wait 6");
+            GameWorld.WorldAreas[0].FindNodes(NodeType.Forest)[0].GetComponent<NodeClearedHandler>().Cleared = true;
+            Character boss = GameWorld.WorldAreas[2].Boss;
+            boss.OnLifespanReached(boss.Life);
+            run.Do("wait 8");
+            string before = DescribeQuests();
+
+            run.Restart();
+            run.Do(Fade, "click Canvas/Start Button Group/Start Button", Fade, "click Canvas/Game Slots/Slot 1/Play Button", "wait 6");
+            Assert.Equal(before, DescribeQuests());
+            QuestManager quests = GameManager.Instance.QuestManager;
+            Assert.Same(GameWorld.VisitAllWorldsQuest, quests.GetQuestAt(quests.GetQuestIndex(GameWorld.VisitAllWorldsQuest)));
+            Assert.Contains("Text \"Meadow Quests\"", run.Do("key Q", "wait 1", "show " + Book + "/Content/TopRow"));
+            Assert.Contains("Text \"World Quests\"", run.Do("click " + Book + "/MiddleRow/LeftArrow", "show " + Book + "/Content/TopRow"));
+
+            // The living forest boss is still the target of its quest.
+            Character forestBoss = GameWorld.WorldAreas[1].Boss;
+            KillQuest quest = Enumerable.Range(0, 255).Select(quests.GetQuestAt).OfType<KillQuest>().Single(q => q.Target == forestBoss);
+            forestBoss.OnLifespanReached(forestBoss.Life);
+            Assert.True(quest.Complete);
+        }
+    }
+
     // After the tutorial: the game world with the game's quest pages, no tutorial state left over.
     static void AssertGameWorldStarted(GameRun run)
     {
