@@ -39,6 +39,13 @@ public class QuestTests
         Assert.True(GameManager.Instance.WaitingForPlayerMove());
     }
 
+    // The fame panel's quest pip counts the quests with news the player has not clicked yet.
+    static void AssertNewInfoCounted()
+    {
+        QuestManager quests = GameManager.Instance.QuestManager;
+        Assert.Equal(Enumerable.Range(0, 255).Select(quests.GetQuestAt).Count(q => q != null && q.NewInfo), quests.NewInfoCount);
+    }
+
     [Fact]
     public void QOpensTheBookOnThePlayersAreaAndAClickShowsTheQuest()
     {
@@ -51,6 +58,7 @@ public class QuestTests
 
             run.Do("click " + Book + "/Content/QuestPages/World Quests/Row1/QuestView(Clone)");
             Assert.Contains("\"Set foot in every area of the world. (1/6)\"", run.Do("show " + Book + "/QuestInfoFooter"));
+            AssertNewInfoCounted();
             Assert.Contains("Text \"Forest Quests\"", run.Do("click " + Book + "/MiddleRow/RightArrow", "click " + Book + "/MiddleRow/RightArrow", "show " + Book + "/Content/TopRow"));
             Assert.Contains("\"Select a quest.\"", run.Do("show " + Book + "/QuestInfoFooter"));
 
@@ -182,6 +190,21 @@ public class QuestTests
         }
     }
 
+    [Fact]
+    public void DyingInTheTutorialNeitherSavesNorKeepsTheTutorialFlag()
+    {
+        using (var run = Start(2))
+        {
+            run.Do("wait 6");
+            Player player = GameManager.Instance.Player;
+            player.OnLifespanReached(player.Life);
+            run.Do("wait 6");
+            Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+            Assert.False(GameControl.Instance.Tutorial);
+            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SavedGame1.hgsave")));
+        }
+    }
+
     // After the tutorial: the game world with the game's quest pages, no tutorial state left over.
     static void AssertGameWorldStarted(GameRun run)
     {
@@ -192,8 +215,7 @@ public class QuestTests
         Transform pages = GameManager.Instance.QuestManager.QuestsWindow.transform.Find("Content").Find("QuestPages");
         Assert.Equal(new[] { "World", "Meadow", "Forest", "Desert", "Swamp", "Island", "Volcano" },
             Enumerable.Range(0, pages.childCount).Select(i => pages.GetChild(i).name.Replace(" Quests", "")));
-        QuestManager quests = GameManager.Instance.QuestManager;
-        Assert.Equal(Enumerable.Range(0, 255).Select(quests.GetQuestAt).Count(q => q != null && q.NewInfo), quests.NewInfoCount);
+        AssertNewInfoCounted();
         Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SavedGame1.hgsave")));
     }
 
