@@ -1059,6 +1059,12 @@ public class GameManager : MonoBehaviour
             }
         }
 
+        // Quest rewards whose action was dropped with the others when the player moved.
+        if (QuestManager.HasAction())
+        {
+            AddAction(QuestManager);
+        }
+
         if (Player.HasAction())
         {
             

@@ -121,15 +121,28 @@ public class QuestTests
     }
 
     [Fact]
-    public void VisitingEveryAreaCompletesTheVisitQuest()
+    public void CrossingIntoTheLastUnvisitedAreaCompletesTheVisitQuest()
     {
         using (var run = Start(1))
         {
             run.Do("wait 6");
             ChecklistQuest quest = GameWorld.VisitAllWorldsQuest;
-            // What each border path does as the player crosses it.
-            foreach (WorldArea area in GameWorld.WorldAreas)
+            foreach (WorldArea area in GameWorld.WorldAreas.Skip(2))
                 quest.OnItemChecked(area);
+            Assert.False(quest.Complete);
+
+            // The player steps from beside the Meadow's border path onto it, and crosses to the Forest.
+            WorldArea meadow = GameWorld.WorldAreas[0];
+            BorderPath path = meadow.FindNodes<BorderPath>()[0];
+            Player player = GameManager.Instance.Player;
+            Node beside = meadow.GetNeighbors(path).First(n => n.type != NodeType.Border && n.CharacterCanMoveTo(player));
+            meadow.OpenNeighbors(beside.WorldAreaCoords);
+            beside.AddCharacter(player, true, true);
+            player.Controller.RefreshPossibleMoves();
+            Direction direction;
+            Coords.CoordsToDirection(path.WorldAreaCoords - beside.WorldAreaCoords, out direction);
+            run.Do("key " + new[] { "", "LeftArrow", "UpArrow", "RightArrow", "DownArrow" }[(int)direction], "wait 1");
+            Assert.Same(GameWorld.WorldAreas[1], player.HostWorldArea);
             AssertPaid(run, quest, 2);
         }
     }
