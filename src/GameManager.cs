@@ -260,8 +260,8 @@ public class GameManager : MonoBehaviour
         _musicSource = GetComponent<AudioSource> ();
 
         // The tutorial runs with generation -1 and never loads. Otherwise the game loads the save
-        // slot if a file exists, or starts a new randomized character. If loading fails,
-        // DoGameStart is never started.
+        // slot if a file exists, or starts a new randomized character. If loading fails, the game
+        // goes back to the menu.
         if (GameControl.Instance.Tutorial)
         {
             CharacterFactory.RanomizeCharacter(Player, CharacterType.All);
@@ -283,6 +283,10 @@ public class GameManager : MonoBehaviour
                 if (success)
                 {
                     StartCoroutine(DoGameStart());
+                }
+                else
+                {
+                    SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex - 1);
                 }
             }
             else

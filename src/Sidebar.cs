@@ -171,11 +171,13 @@ public class Sidebar : MonoBehaviour {
 			}
 		}
 
+		// Tabs are counted apart from the characters, since the player may stand anywhere in the list.
+		int tabIndex = 0;
 		for (int i = 0; i < _targetNode.Characters.Count; i++) {
 			if (_targetNode.Characters[i] is Player) continue;
 			CharacterInspectionTab tab = null;
-			if (i < _enemyInspectionTabs.Count) {
-				tab = _enemyInspectionTabs[i];
+			if (tabIndex < _enemyInspectionTabs.Count) {
+				tab = _enemyInspectionTabs[tabIndex];
 			} else {
 				// Enemy tabs are created on demand and reused on later refreshes. Their events are
 				// subscribed once, when they are created.
@@ -187,6 +189,7 @@ public class Sidebar : MonoBehaviour {
 			}
 
 			tab.TargetCharacter = _targetNode.Characters[i];
+			tabIndex++;
 		}
 
 		int numEnemies = _targetNode.Characters.Count;

@@ -59,7 +59,7 @@ public class TechTreeWindow : MonoBehaviour
 
   public void CloseWindow()
   {
-  	this.gameObject.SetActive(false);
+  	SlidingPanel.Open = false;
   	CurrentPageIndex = 0;
   }
 
@@ -74,11 +74,17 @@ public class TechTreeWindow : MonoBehaviour
 	  _rightTab.GetComponent<Image> ().color = Color.gray;
 	  _leftTab.transform.localScale = new Vector3 (1f, 1f, 1f);
 	  _rightTab.transform.localScale = new Vector3 (0.95f, 0.95f, 1f);
-		int townImprovementsDiscovered = 22;
-		int totalTownImprovements = 22;
-		_blueprintsTitleText.text = string.Format(I2.Loc.ScriptLocalization.Get("Town Blueprints  0  of  1  Discovered"), townImprovementsDiscovered, totalTownImprovements);
-
 		TechTreeButton[] techButtons = _leftPageContent.GetComponentsInChildren<TechTreeButton>();
+		int townImprovementsDiscovered = 0;
+		int totalTownImprovements = 0;
+		for (int i = 0; i < techButtons.Length; i++) {
+			if (techButtons [i].NodePrefab != null) {
+				totalTownImprovements++;
+				if (techButtons [i].NodePrefab.GetComponent<TownImprovement>().RequiredGeneration <= GameManager.Instance.CurrentGeneration)
+					townImprovementsDiscovered++;
+			}
+		}
+		_blueprintsTitleText.text = string.Format(I2.Loc.ScriptLocalization.Get("Town Blueprints  0  of  1  Discovered"), townImprovementsDiscovered, totalTownImprovements);
 
 		if (techButtons.Length > 0) {
 			for (int i = 0; i < techButtons.Length; i ++) {

@@ -124,10 +124,11 @@ namespace UnityEngine.UI
         [SerializeField]
         private int _fontSize = 14;
 
+        // As in Unity, null is kept as an empty text.
         public virtual string text
         {
             get { return _text; }
-            set { _text = value; }
+            set { _text = value ?? string.Empty; }
         }
 
         public int fontSize

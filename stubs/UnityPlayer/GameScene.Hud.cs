@@ -18,11 +18,11 @@ namespace UnityPlayer
 
             Ui("CalloutHost", hud, typeof(CalloutHost));
             SlidingPanel sidebar = BuildSidebar(hud);
-            Button("OpenSidebarButton", hud, sidebar.ToggleOpen, typeof(SlidingPanel));
+            Place(Button("OpenSidebarButton", hud, sidebar.ToggleOpen, typeof(SlidingPanel)).gameObject, -8.5f, 0f);
             BuildFamePanel(hud);
 
             GameObject actionBar = Ui("ActionBar", hud, typeof(Image), typeof(SlidingPanel));
-            actionBar.GetComponent<SlidingPanel>().SlideDirection = SlideDirection.Down;
+            Place(actionBar, 0f, -4.3f).SlideDirection = SlideDirection.Down;
             TextButton("EnterButton", actionBar.transform, "Enter", _gameManager.GetComponent<GameManager>().OnEnterButtonClicked);
 
             BuildBuildBar(hud);
@@ -34,7 +34,7 @@ namespace UnityPlayer
             Label("Text", tooltip.transform);
 
             GameObject toaster = Ui("Toaster", hud, typeof(Image), typeof(SlidingPanel), typeof(Toaster));
-            toaster.GetComponent<SlidingPanel>().SlideDirection = SlideDirection.Up;
+            Place(toaster, 6f, 4f).SlideDirection = SlideDirection.Up;
             Label("Title_Text", toaster.transform);
             Label("Description_Text", toaster.transform);
             Label("Icon_Text", Ui("Icon", toaster.transform, typeof(Image)).transform);
@@ -60,7 +60,7 @@ namespace UnityPlayer
         static SlidingPanel BuildSidebar(Transform hud)
         {
             GameObject sidebar = Ui("Sidebar", hud, typeof(Image), typeof(SlidingPanel), typeof(Sidebar));
-            sidebar.GetComponent<SlidingPanel>().SlideDirection = SlideDirection.Left;
+            Place(sidebar, -7f, 0f).SlideDirection = SlideDirection.Left;
             sidebar.GetComponent<Sidebar>().EnemyInspectionTabPrefab = Prefab(() => CharacterTab("EnemyTab", null));
 
             Transform info = Ui("Info Panel", sidebar.transform, typeof(Image)).transform;
@@ -104,7 +104,7 @@ namespace UnityPlayer
         static void BuildFamePanel(Transform hud)
         {
             GameObject panel = Ui("FamePanel", hud, typeof(Image), typeof(SlidingPanel), typeof(FamePanel));
-            panel.GetComponent<SlidingPanel>().SlideDirection = SlideDirection.Up;
+            Place(panel, 0f, 4.3f).SlideDirection = SlideDirection.Up;
             Binding(Label("Fame", panel.transform), "Fame");
             Label("Text", Ui("TopFamePanel", panel.transform, typeof(Image)).transform);
             Inactive(Ui("QuestPip", panel.transform, typeof(Image)));
@@ -113,7 +113,7 @@ namespace UnityPlayer
         static void BuildBuildBar(Transform hud)
         {
             GameObject bar = Ui("BuildBar", hud, typeof(Image), typeof(SlidingPanel), typeof(BuildBar));
-            bar.GetComponent<SlidingPanel>().SlideDirection = SlideDirection.Down;
+            Place(bar, 0f, -3.8f).SlideDirection = SlideDirection.Down;
             Label("Title", bar.transform);
             Ui("BuildButtons", bar.transform);
             bar.GetComponent<BuildBar>().BuildButtonPrefab = Prefab(() =>
@@ -139,6 +139,7 @@ namespace UnityPlayer
         static void BuildBlueprintsWindow(Transform hud)
         {
             GameObject window = Ui("BlueprintsWindow", hud, typeof(Image), typeof(SlidingPanel), typeof(TechTreeWindow));
+            Place(window, 0f, 0.5f);
             TechTreeWindow techTree = window.GetComponent<TechTreeWindow>();
             techTree._leftTab = TextButton("LeftTab", window.transform, "Town Improvements", techTree.OnLeftTabClicked).gameObject;
             techTree._rightTab = TextButton("RightTab", window.transform, "Town Blueprints", techTree.OnRightTabClicked).gameObject;
@@ -235,6 +236,13 @@ namespace UnityPlayer
             Button button = Button(name, parent, onClick);
             Label("Text", button.transform, term != null ? ScriptLocalization.Get(term) : string.Empty);
             return button;
+        }
+
+        // Where a sliding panel sits on screen (GUI camera units); it slides away from there and back.
+        static SlidingPanel Place(GameObject panel, float x, float y)
+        {
+            panel.transform.position = new Vector3(x, y, 0f);
+            return panel.GetComponent<SlidingPanel>();
         }
 
         static void Binding(Text text, string propertyName)
