@@ -124,6 +124,7 @@ namespace UnityEngine.UI
         [SerializeField]
         private int _fontSize = 14;
 
+        // As in Unity, null is kept as an empty text.
         public virtual string text
         {
             get { return _text; }
