@@ -19,10 +19,10 @@ public class PlatformTests
         SteamUserStats.Reset();
         using (var run = new GameRun())
         {
-            string selector = run.Do("wait 0.5", "show PlatformSelector");
-            Assert.Contains("Steam", selector);
-            Assert.DoesNotContain("iOS", selector);
-            Assert.DoesNotContain("Android", selector);
+            string shown = run.Do("wait 0.5", "show");
+            Assert.Contains("SteamPlatform", shown);
+            Assert.DoesNotContain("iOSPlatform", shown);
+            Assert.DoesNotContain("AndroidPlatform", shown);
             Assert.IsType<SteamPlatform>(Platform.Instance);
             Assert.Contains("Received stats and achievements from Steam", run.Output);
             Assert.Contains("FindOrCreateLeaderboard " + Board, run.Output);
