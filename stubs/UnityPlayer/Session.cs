@@ -70,15 +70,22 @@ namespace UnityPlayer
             return !_quit && !EngineHost.QuitRequested;
         }
 
-        private void Key(string name)
+        // Keys joined by '+' are held together (LeftControl+LeftAlt+V).
+        private void Key(string names)
         {
-            KeyCode key;
-            if (!Enum.TryParse(name, true, out key) || int.TryParse(name, out _))
+            List<KeyCode> keys = new List<KeyCode>();
+            foreach (string name in names.Split('+'))
             {
-                Error("unknown key: " + name);
-                return;
+                KeyCode key;
+                if (!Enum.TryParse(name, true, out key) || int.TryParse(name, out _))
+                {
+                    Error("unknown key: " + name);
+                    return;
+                }
+                keys.Add(key);
             }
-            EngineHost.PressKey(key);
+            foreach (KeyCode key in keys)
+                EngineHost.PressKey(key);
             EngineHost.RunFrame();
         }
 

@@ -36,19 +36,31 @@ public class PlatformTests
         }
     }
 
+    // From the title to a new game in slot 0.
+    static void NewGame(GameRun run)
+    {
+        run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 0/Play Button", "click MessageBox/MessageBox/Buttons/Button 1", "wait 1");
+    }
+
+    static void Press(GameRun run, string keys, int times)
+    {
+        for (int i = 0; i < times; i++)
+            run.Do("key " + keys);
+    }
+
     [Fact]
     public void EachThresholdUnlocksItsAchievementOnceAndTheStatsAreStored()
     {
         SteamUserStats.Reset();
         using (var run = new GameRun())
         {
-            run.Do("wait 0.5");
+            NewGame(run);
+            Press(run, "LeftControl+LeftAlt+M", 19);
             Platform platform = Platform.Instance;
-            platform.m_nGold = 19999;
             platform.m_nGenerations = 4;
             Assert.Equal(0, Count(run.Do("wait 0.5"), "StoreStats - success"));
 
-            platform.m_nGold = 20000;
+            Press(run, "LeftControl+LeftAlt+M", 1);
             platform.m_nGenerations = 5;
             platform.m_nAnyBossKilled = 1;
             platform.m_nFinalBossKilled = 1;
@@ -56,7 +68,7 @@ public class PlatformTests
             platform.m_nTotalWorldsVisited = 6;
             string stored = run.Do("wait 1");
             Assert.Equal(1, Count(stored, "StoreStats - success"));
-            Assert.Equal(6, Count(stored, "' unlocked!"));
+            Assert.Equal(6, Count(run.Output, "' unlocked!"));
             Assert.Equal(new[] { "ACH_GENERATIONS_TIER_1", "ACH_GOLD_TIER_1", "ACH_QUEST_ALL_WORLDS", "ACH_QUEST_BOSS", "ACH_QUEST_END_BOSS", "ACH_QUEST_MONUMENT" }, SteamUserStats.Achievements.OrderBy(a => a));
             Assert.Equal(20000, SteamUserStats.Stats["TOTAL_GOLD"]);
             Assert.Equal(5, SteamUserStats.Stats["TOTAL_GENERATIONS"]);
