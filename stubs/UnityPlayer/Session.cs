@@ -70,10 +70,9 @@ namespace UnityPlayer
             return !_quit && !EngineHost.QuitRequested;
         }
 
-        // Keys joined by '+' are held together (LeftControl+LeftAlt+V).
+        // Several keys joined by + are held together, e.g. LeftControl+LeftAlt+L.
         private void Key(string names)
         {
-            List<KeyCode> keys = new List<KeyCode>();
             foreach (string name in names.Split('+'))
             {
                 KeyCode key;
@@ -82,10 +81,8 @@ namespace UnityPlayer
                     Error("unknown key: " + name);
                     return;
                 }
-                keys.Add(key);
-            }
-            foreach (KeyCode key in keys)
                 EngineHost.PressKey(key);
+            }
             EngineHost.RunFrame();
         }
 

@@ -7,6 +7,7 @@ using Xunit;
 public class PlatformTests
 {
     const string Board = "Top Fame Score";
+    const string Money = "key LeftControl+LeftAlt+M";
 
     static int Count(string text, string what)
     {
@@ -36,16 +37,10 @@ public class PlatformTests
         }
     }
 
-    // From the title to a new game in slot 0.
-    static void NewGame(GameRun run)
+    // From the title to a new game in an empty slot.
+    static void NewGame(GameRun run, int slot)
     {
-        run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 0/Play Button", "click MessageBox/MessageBox/Buttons/Button 1", "wait 1");
-    }
-
-    static void Press(GameRun run, string keys, int times)
-    {
-        for (int i = 0; i < times; i++)
-            run.Do("key " + keys);
+        run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot " + slot + "/Play Button", "click MessageBox/MessageBox/Buttons/Button 1", "wait 1");
     }
 
     [Fact]
@@ -54,13 +49,15 @@ public class PlatformTests
         SteamUserStats.Reset();
         using (var run = new GameRun())
         {
-            NewGame(run);
-            Press(run, "LeftControl+LeftAlt+M", 19);
+            NewGame(run, 0);
+            Player player = GameManager.Instance.Player;
+            while (player.Money < 19000)
+                run.Do(Money);
             Platform platform = Platform.Instance;
             platform.m_nGenerations = 4;
             Assert.Equal(0, Count(run.Do("wait 0.5"), "StoreStats - success"));
 
-            Press(run, "LeftControl+LeftAlt+M", 1);
+            run.Do(Money);
             platform.m_nGenerations = 5;
             platform.m_nAnyBossKilled = 1;
             platform.m_nFinalBossKilled = 1;
@@ -70,37 +67,48 @@ public class PlatformTests
             Assert.Equal(1, Count(stored, "StoreStats - success"));
             Assert.Equal(6, Count(run.Output, "' unlocked!"));
             Assert.Equal(new[] { "ACH_GENERATIONS_TIER_1", "ACH_GOLD_TIER_1", "ACH_QUEST_ALL_WORLDS", "ACH_QUEST_BOSS", "ACH_QUEST_END_BOSS", "ACH_QUEST_MONUMENT" }, SteamUserStats.Achievements.OrderBy(a => a));
-            Assert.Equal(20000, SteamUserStats.Stats["TOTAL_GOLD"]);
+            Assert.Equal(player.Money, SteamUserStats.Stats["TOTAL_GOLD"]);
             Assert.Equal(5, SteamUserStats.Stats["TOTAL_GENERATIONS"]);
             Assert.Equal(6, SteamUserStats.Stats["TOTAL_WORLDS_VISITED"]);
 
             run.Restart();
             Assert.Equal(0, Count(run.Do("wait 1"), "StoreStats"));
-            Assert.Equal(20000, Platform.Instance.m_nGold);
+            Assert.Equal(SteamUserStats.Stats["TOTAL_GOLD"], Platform.Instance.m_nGold);
         }
     }
 
+    // Ages the hero to death with the debug key.
+    static void Die(GameRun run, Player player)
+    {
+        while (!player.Dead)
+            run.Do("key LeftControl+LeftAlt+LeftShift+L");
+        run.Do("wait 0.5");
+    }
+
     [Fact]
-    public void TheFameGoesToTheLeaderboardAndTheOwnEntryComesBack()
+    public void TheHerosDeathUploadsItsFameAndTheOwnEntryDownloadsBack()
     {
         SteamUserStats.Reset();
         using (var run = new GameRun())
         {
-            run.Do("wait 0.5");
-            Platform.Instance.CheckAndUpdateLeaderboardScore(2500);
-            run.Do("wait 0.5");
-            Assert.Equal(2500, SteamUserStats.LeaderboardScores[Board]);
-            Assert.Equal(2500, SteamUserStats.Stats["TOP_FAME"]);
+            NewGame(run, 0);
+            Player player = GameManager.Instance.Player;
+            while (player.Fame < 2000)
+                run.Do("key LeftControl+LeftAlt+V");
+            int fame = (int)player.Fame;
+            Die(run, player);
+            Assert.Equal(fame, SteamUserStats.LeaderboardScores[Board]);
+            Assert.Equal(fame, SteamUserStats.Stats["TOP_FAME"]);
             Assert.Contains("ACH_FAME_TIER_1", SteamUserStats.Achievements);
             Assert.DoesNotContain("ACH_FAME_TIER_2", SteamUserStats.Achievements);
 
-            Platform.Instance.CheckAndUpdateLeaderboardScore(900);
-            run.Do("wait 0.5");
-            Assert.Equal(2500, SteamUserStats.LeaderboardScores[Board]);
-
             run.Restart();
-            Assert.Contains("score: 2500", run.Do("wait 0.5"));
-            Assert.Equal(2500, Platform.Instance.m_nFame);
+            Assert.Contains("score: " + fame, run.Do("wait 0.5"));
+            Assert.Equal(fame, Platform.Instance.m_nFame);
+
+            NewGame(run, 1);
+            Die(run, GameManager.Instance.Player);
+            Assert.Equal(fame, SteamUserStats.LeaderboardScores[Board]);
         }
     }
 }
