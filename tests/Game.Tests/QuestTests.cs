@@ -35,8 +35,15 @@ public class QuestTests
         string toast = run.Do("wait 0.5", "show " + Toaster);
         Assert.Contains("Title_Text \"Quest Complete!\"", toast);
         Assert.Contains("\"" + quest.GetName() + "\"", toast);
-        run.Do("wait 4");
+        run.Do("wait 6");
         Assert.True(GameManager.Instance.WaitingForPlayerMove());
+    }
+
+    // The fame panel's quest pip counts the quests with news the player has not clicked yet.
+    static void AssertNewInfoCounted()
+    {
+        QuestManager quests = GameManager.Instance.QuestManager;
+        Assert.Equal(Enumerable.Range(0, 255).Select(quests.GetQuestAt).Count(q => q != null && q.NewInfo), quests.NewInfoCount);
     }
 
     [Fact]
@@ -51,6 +58,7 @@ public class QuestTests
 
             run.Do("click " + Book + "/Content/QuestPages/World Quests/Row1/QuestView(Clone)");
             Assert.Contains("\"Set foot in every area of the world. (1/6)\"", run.Do("show " + Book + "/QuestInfoFooter"));
+            AssertNewInfoCounted();
             Assert.Contains("Text \"Forest Quests\"", run.Do("click " + Book + "/MiddleRow/RightArrow", "click " + Book + "/MiddleRow/RightArrow", "show " + Book + "/Content/TopRow"));
             Assert.Contains("\"Select a quest.\"", run.Do("show " + Book + "/QuestInfoFooter"));
 
@@ -113,16 +121,150 @@ public class QuestTests
     }
 
     [Fact]
-    public void VisitingEveryAreaCompletesTheVisitQuest()
+    public void CrossingIntoTheLastUnvisitedAreaCompletesTheVisitQuest()
     {
         using (var run = Start(1))
         {
             run.Do("wait 6");
             ChecklistQuest quest = GameWorld.VisitAllWorldsQuest;
-            // What each border path does as the player crosses it.
-            foreach (WorldArea area in GameWorld.WorldAreas)
+            foreach (WorldArea area in GameWorld.WorldAreas.Skip(2))
                 quest.OnItemChecked(area);
+            Assert.False(quest.Complete);
+
+            // The player steps from beside the Meadow's border path onto it, and crosses to the Forest.
+            WorldArea meadow = GameWorld.WorldAreas[0];
+            BorderPath path = meadow.FindNodes<BorderPath>()[0];
+            Player player = GameManager.Instance.Player;
+            Node beside = meadow.GetNeighbors(path).First(n => n.type != NodeType.Border && n.CharacterCanMoveTo(player));
+            meadow.OpenNeighbors(beside.WorldAreaCoords);
+            beside.AddCharacter(player, true, true);
+            player.Controller.RefreshPossibleMoves();
+            Direction direction;
+            Coords.CoordsToDirection(path.WorldAreaCoords - beside.WorldAreaCoords, out direction);
+            run.Do("key " + new[] { "", "LeftArrow", "UpArrow", "RightArrow", "DownArrow" }[(int)direction], "wait 1");
+            Assert.Same(GameWorld.WorldAreas[1], player.HostWorldArea);
             AssertPaid(run, quest, 2);
+        }
+    }
+
+    [Fact]
+    public void ANewGenerationResetsTheQuestsThatAreNotOneTime()
+    {
+        using (var run = Start(1))
+        {
+            run.Do("wait 6");
+            Quest forests = AreaQuest(0, "Quests/Clear Forests");
+            foreach (Node forest in GameWorld.WorldAreas[0].FindNodes(NodeType.Forest))
+                forest.GetComponent<NodeClearedHandler>().Cleared = true;
+            AssertPaid(run, forests, 2);
+
+            // What choosing a mate in a town does.
+            GameManager.Instance.AdvanceGeneration();
+            Assert.False(forests.Complete);
+            Assert.EndsWith("(0/" + GameWorld.WorldAreas[0].FindNodes(NodeType.Forest).Count + ")", forests.GetDescription());
+            Assert.True(AreaQuest(0, "Quests/Discover World").Complete);
+            Assert.EndsWith("(1/6)", GameWorld.VisitAllWorldsQuest.GetDescription());
+            Assert.Equal(2, GameManager.Instance.TotalQuests);
+        }
+    }
+
+    static string DescribeQuests()
+    {
+        QuestManager quests = GameManager.Instance.QuestManager;
+        return string.Join("\n", Enumerable.Range(0, 255).Select(quests.GetQuestAt).Where(q => q != null)
+            .Select(q => q.GetName() + " " + q.Discovered + q.Complete + q.NewInfo + " " + q.GetDescription())) + "\n" + quests.NewInfoCount;
+    }
+
+    [Fact]
+    public void QuestsSurviveSaveAndLoad()
+    {
+        using (var run = Start(1))
+        {
+            run.Do("wait 6");
+            GameWorld.WorldAreas[0].FindNodes(NodeType.Forest)[0].GetComponent<NodeClearedHandler>().Cleared = true;
+            Character boss = GameWorld.WorldAreas[2].Boss;
+            boss.OnLifespanReached(boss.Life);
+            run.Do("wait 8");
+            string before = DescribeQuests();
+
+            run.Restart();
+            run.Do(Fade, "click Canvas/Start Button Group/Start Button", Fade, "click Canvas/Game Slots/Slot 1/Play Button", "wait 6");
+            Assert.Equal(before, DescribeQuests());
+            QuestManager quests = GameManager.Instance.QuestManager;
+            Assert.Same(GameWorld.VisitAllWorldsQuest, quests.GetQuestAt(quests.GetQuestIndex(GameWorld.VisitAllWorldsQuest)));
+            Assert.Contains("Text \"Meadow Quests\"", run.Do("key Q", "wait 1", "show " + Book + "/Content/TopRow"));
+            Assert.Contains("Text \"World Quests\"", run.Do("click " + Book + "/MiddleRow/LeftArrow", "show " + Book + "/Content/TopRow"));
+
+            // The living forest boss is still the target of its quest.
+            Character forestBoss = GameWorld.WorldAreas[1].Boss;
+            KillQuest quest = Enumerable.Range(0, 255).Select(quests.GetQuestAt).OfType<KillQuest>().Single(q => q.Target == forestBoss);
+            forestBoss.OnLifespanReached(forestBoss.Life);
+            Assert.True(quest.Complete);
+        }
+    }
+
+    [Fact]
+    public void DyingInTheTutorialNeitherSavesNorKeepsTheTutorialFlag()
+    {
+        using (var run = Start(2))
+        {
+            run.Do("wait 6");
+            Player player = GameManager.Instance.Player;
+            player.OnLifespanReached(player.Life);
+            run.Do("wait 6");
+            Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+            Assert.False(GameControl.Instance.Tutorial);
+            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SavedGame1.hgsave")));
+        }
+    }
+
+    // After the tutorial: the game world with the game's quest pages, no tutorial state left over.
+    static void AssertGameWorldStarted(GameRun run)
+    {
+        Assert.Contains("Title \"TUTORIAL COMPLETE!\"", run.Do("show HUDCanvas/MessageBox"));
+        run.Do("click HUDCanvas/MessageBox/MessageBox/Buttons/Button 0", "wait 6");
+        Assert.False(GameControl.Instance.Tutorial);
+        Assert.Same(GameWorld.WorldAreas[0], GameManager.Instance.PlayerHostWorldArea);
+        Transform pages = GameManager.Instance.QuestManager.QuestsWindow.transform.Find("Content").Find("QuestPages");
+        Assert.Equal(new[] { "World", "Meadow", "Forest", "Desert", "Swamp", "Island", "Volcano" },
+            Enumerable.Range(0, pages.childCount).Select(i => pages.GetChild(i).name.Replace(" Quests", "")));
+        AssertNewInfoCounted();
+        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SavedGame1.hgsave")));
+    }
+
+    [Fact]
+    public void TheTutorialLeadsToTheRuinAndHomeAndOutIntoTheGameWorld()
+    {
+        using (var run = Start(2))
+        {
+            run.Do("wait 6");
+            var world = (TutorialWorld)GameManager.Instance.World;
+            Node start = GameManager.Instance.Player.HostNode;
+            Assert.Contains("\"Follow the arrow to the ruin.\"", run.Do("key LeftArrow", "wait 1", "show " + Toaster));
+            Assert.Same(start, GameManager.Instance.Player.HostNode);
+
+            run.Do("key DownArrow", "wait 2", "key DownArrow", "wait 0.5");
+            Assert.Contains("\"New Quest!\"", run.Do("show " + Toaster));
+            Assert.Contains("Title \"Quests\"", run.Do("wait 3", "show HUDCanvas/MessageBox"));
+            run.Do("click HUDCanvas/MessageBox/MessageBox/Buttons/Button 0", "wait 3", "key DownArrow", "wait 3");
+            Assert.Contains(GameManager.Instance.Player.Equipment, e => e != null && e.Type == EquipmentType.Idol);
+
+            run.Do("key UpArrow", "wait 2", "key UpArrow", "wait 2", "key UpArrow", "wait 0.5");
+            AssertPaid(run, world.WorldAreas[0].Quests[0], 1);
+            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SavedGame1.hgsave")));
+
+            run.Do("key RightArrow", "wait 2", "key RightArrow", "wait 2", "key RightArrow", "wait 3");
+            AssertGameWorldStarted(run);
+        }
+    }
+
+    [Fact]
+    public void SkippingTheTutorialStartsTheGameWorld()
+    {
+        using (var run = Start(2))
+        {
+            run.Do("wait 6", "click HUDCanvas/SkipTutorialButton", "wait 1");
+            AssertGameWorldStarted(run);
         }
     }
 }
