@@ -9,8 +9,7 @@ public class CharacterTests
     // A new game in slot 1, run until the player may move.
     static GameManager NewGame(GameRun run)
     {
-        run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5",
-            "click Canvas/Game Slots/Slot 1/Play Button", "click MessageBox/MessageBox/Buttons/Button 1", "wait 4");
+        run.NewGame();
         Assert.True(GameManager.Instance.WaitingForPlayerMove());
         return GameManager.Instance;
     }

@@ -34,6 +34,22 @@ public sealed class GameRun : IDisposable
         return _output.ToString().Substring(start);
     }
 
+    // New Game from the menu in that slot, then frames until the player may move.
+    public GameManager NewGame(int slot = 1)
+    {
+        Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5",
+            "click Canvas/Game Slots/Slot " + slot + "/Play Button", "click MessageBox/MessageBox/Buttons/Button 1");
+        return WaitForPlayer();
+    }
+
+    // Frames until the player may move (at most a minute of game time).
+    public GameManager WaitForPlayer()
+    {
+        for (int i = 0; i < 600 && (GameManager.Instance == null || !GameManager.Instance.WaitingForPlayerMove()); i++)
+            EngineHost.RunFor(0.1f);
+        return GameManager.Instance;
+    }
+
     // A new start of the program on the same data folder.
     public void Restart()
     {

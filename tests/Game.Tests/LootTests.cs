@@ -9,7 +9,7 @@ public class LootTests
     static GameRun StartNewGame()
     {
         var run = new GameRun();
-        run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 0/Play Button", "click MessageBox/MessageBox/Buttons/Button 1", "wait 5");
+        run.NewGame(0);
         // No one else walks in to start a fight.
         WorldArea area = GameManager.Instance.Player.HostWorldArea;
         foreach (Character other in area.Characters.Where(c => !(c is Player)).ToList())
@@ -121,9 +121,11 @@ public class LootTests
         using (var run = StartNewGame())
         {
             Player player = GameManager.Instance.Player;
-            Node target = QuietNeighbour(player);
+            // The hero waits in the home town, where no build bar takes the number keys.
+            Node target = player.HostNode;
             target.AddLoot(LootFactory.Create(EquipmentType.Golden));
-            run.Do(Tap(target), "wait 5");
+            run.Do(Tap(target));
+            run.WaitForPlayer();
             // Loot that is no item lies first on the node; the view lists items only.
             target.AddLoot(LootFactory.Create(StatBonusType.Money, 100));
 
