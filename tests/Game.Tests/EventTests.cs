@@ -9,8 +9,7 @@ public class EventTests
     static GameRun StartNewGame()
     {
         var run = new GameRun();
-        run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 0/Play Button",
-            "click MessageBox/MessageBox/Buttons/Button 1", "wait 5");
+        run.NewGame();
         return run;
     }
 
@@ -59,7 +58,8 @@ public class EventTests
             string shown = run.Do(key, "wait 1", "show HUDCanvas/EventView/Combat/Enemy");
             Assert.True(game.EventView.Active);
             Assert.Contains("Name \"" + monster.Name + "\"", shown);
-            run.Do("key Return", "wait 5");
+            run.Do("key Return");
+            run.WaitForPlayer();
 
             Assert.True(monster.Dead);
             Assert.Equal(1, game.TotalKills);
@@ -83,13 +83,15 @@ public class EventTests
             Character monster = MonsterBeside(50, out key);
             Node monsterNode = monster.HostNode;
 
-            run.Do(key, "wait 1", "click HUDCanvas/EventView/Combat/Run", "wait 5");
+            run.Do(key, "wait 1", "click HUDCanvas/EventView/Combat/Run");
+            run.WaitForPlayer();
             Assert.Equal(1000 - 5 * 50 / 2, player.Fame);
             Assert.NotEqual(monsterNode, player.HostNode);
             Assert.Equal(86, player.Life.Lifespan);
 
             // Strength 1 against 50 loses: the monster's blow of 5 years, and the player is knocked off its node.
-            run.Do(KeyTowards(monsterNode), "wait 1", "key Return", "wait 6");
+            run.Do(KeyTowards(monsterNode), "wait 1", "key Return");
+            run.WaitForPlayer();
             Assert.Equal(81, player.Life.Lifespan);
             Assert.NotEqual(monsterNode, player.HostNode);
             Assert.False(monster.Dead);
@@ -110,7 +112,7 @@ public class EventTests
             Assert.True(game.EventView.Active);
 
             game.EventView.ForceClose();
-            run.Do("wait 3");
+            run.WaitForPlayer();
             Assert.Null(game.EventView.GetCurrentSequence());
             Assert.Equal(GameManager.GameState.WaitingForPlayer, game.State);
             Assert.Equal(Vector3.one, game.Player.transform.localScale);
@@ -136,7 +138,7 @@ public class EventTests
             item.SummonAirship = true;
             game.Player.ReceiveLoot(item);
             game.AddAction(game.Player);
-            run.Do("wait 3");
+            run.WaitForPlayer();
             Assert.False(game.ExecutingActions);
         }
     }
@@ -180,15 +182,12 @@ public class EventTests
     }
 
     // The town the player starts in gets a district beside it, which brings mates.
-    static Town HomeTownWithMates(GameRun run)
+    static Town HomeTownWithMates()
     {
-        Player player = GameManager.Instance.Player;
-        Town town = (Town)player.HostNode;
+        Town town = (Town)GameManager.Instance.Player.HostNode;
         string key;
         Place<Node>(NodeType.District, Beside(out key).WorldAreaCoords);
         town.RefreshTownType();
-        run.Do(key, "wait 1");
-        run.Do(KeyTowards(town), "wait 1");
         return town;
     }
 
@@ -199,7 +198,7 @@ public class EventTests
         {
             GameManager game = GameManager.Instance;
             Player player = game.Player;
-            Town town = HomeTownWithMates(run);
+            Town town = HomeTownWithMates();
             player.Fame = 5000;
             Hero mate = town.Mates[0];
             int year = game.CurrentYear;
@@ -213,7 +212,8 @@ public class EventTests
             Assert.NotEqual(parent, player.Name);
             Assert.True(player.Fame >= 5000 - 300 * 6);
 
-            run.Do("key Return", "wait 30");
+            run.Do("key Return");
+            run.WaitForPlayer();
             Assert.False(game.EventView.Active);
             Assert.Equal(GameManager.GameState.WaitingForPlayer, game.State);
         }
@@ -226,7 +226,7 @@ public class EventTests
         {
             GameManager game = GameManager.Instance;
             Player player = game.Player;
-            Town town = HomeTownWithMates(run);
+            Town town = HomeTownWithMates();
             player.Fame = 0;
             Assert.False(player.HasLoot(town.Mates[0].GetMateRequirement(player)));
 
@@ -268,7 +268,8 @@ public class EventTests
             statue.ActionComplete += a => statueReports++;
             cave.ActionComplete += a => caveReports++;
 
-            run.Do(key, "wait 30");
+            run.Do(key);
+            run.WaitForPlayer();
             Assert.Equal(1, statueReports);
             Assert.Equal(1, caveReports);
             Assert.True(statue.Cleared);
@@ -284,8 +285,8 @@ public class EventTests
             Assert.Equal(new byte[] { 5, 1, 0, 2, 3, 4 }.OrderBy(b => b), shown.OrderBy(b => b));
 
             run.Restart();
-            run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 0/Play Button", "wait 5");
-            game = GameManager.Instance;
+            run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 1/Play Button");
+            game = run.WaitForPlayer();
             Assert.Equal(shown, SavedEvents(game));
             Assert.NotNull(game.Player.HostWorldArea.FindNodes<Airship>().Single().ConnectedAirship);
         }
