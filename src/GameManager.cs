@@ -918,6 +918,12 @@ public class GameManager : MonoBehaviour
         Debug.Log("in OnPlayerMovedDuringAction " + Player.Controller.TargetNode);
         Player.Controller.TargetNode.HostWorldArea.Open(Player.Controller.TargetNode.WorldAreaCoords);
         _actionList.Clear();
+
+        // Quest rewards are not tied to the node left behind.
+        if (QuestManager.HasAction())
+        {
+            AddAction(QuestManager);
+        }
     }
     
     /// <summary>
@@ -1057,12 +1063,6 @@ public class GameManager : MonoBehaviour
             {
                 AddAction(hostNode.LootHosts[i]);
             }
-        }
-
-        // Quest rewards whose action was dropped with the others when the player moved.
-        if (QuestManager.HasAction())
-        {
-            AddAction(QuestManager);
         }
 
         if (Player.HasAction())
