@@ -121,9 +121,11 @@ public class LootTests
         using (var run = StartNewGame())
         {
             Player player = GameManager.Instance.Player;
-            Node target = QuietNeighbour(player);
-            target.AddLoot(LootFactory.Create(EquipmentType.Golden));
-            run.Do(Tap(target), "wait 5");
+            Node neighbour = QuietNeighbour(player);
+            Node target = player.HostNode;
+            neighbour.AddLoot(LootFactory.Create(EquipmentType.Golden));
+            // Keys 1 and 2 build on a town improvement, so the item is dropped back in the town.
+            run.Do(Tap(neighbour), "wait 5", Tap(target), "wait 5");
             // Loot that is no item lies first on the node; the view lists items only.
             target.AddLoot(LootFactory.Create(StatBonusType.Money, 100));
 
