@@ -1,0 +1,114 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+public class PlatformTests
+{
+    const string Board = "Top Fame Score";
+    const string Money = "key LeftControl+LeftAlt+M";
+
+    static int Count(string text, string what)
+    {
+        return Regex.Matches(text, Regex.Escape(what)).Count;
+    }
+
+    [Fact]
+    public void TheMenuSwitchesOnSteamWhoseButtonsCallThePlatform()
+    {
+        SteamUserStats.Reset();
+        using (var run = new GameRun())
+        {
+            string shown = run.Do("wait 0.5", "show");
+            Assert.Contains("SteamPlatform", shown);
+            Assert.DoesNotContain("iOSPlatform", shown);
+            Assert.DoesNotContain("AndroidPlatform", shown);
+            Assert.IsType<SteamPlatform>(Platform.Instance);
+            Assert.Contains("Received stats and achievements from Steam", run.Output);
+            Assert.Contains("FindOrCreateLeaderboard " + Board, run.Output);
+            Assert.Contains("No entries found for this user!", run.Output);
+
+            string buttons = run.Do("wait 1", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Settings Button", "wait 1.5", "show Canvas/Main Buttons");
+            Assert.DoesNotContain("LeaderBoard", buttons);
+            string clicked = run.Do("click Canvas/Main Buttons/Achievements Button", "wait 0.5");
+            Assert.DoesNotContain("Error", clicked);
+            Assert.DoesNotContain("Exception", clicked);
+        }
+    }
+
+    // From the title to a new game in an empty slot.
+    static void NewGame(GameRun run, int slot)
+    {
+        run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot " + slot + "/Play Button", "click MessageBox/MessageBox/Buttons/Button 1", "wait 1");
+    }
+
+    [Fact]
+    public void EachThresholdUnlocksItsAchievementOnceAndTheStatsAreStored()
+    {
+        SteamUserStats.Reset();
+        using (var run = new GameRun())
+        {
+            NewGame(run, 0);
+            Player player = GameManager.Instance.Player;
+            while (player.Money < 19000)
+                run.Do(Money);
+            Platform platform = Platform.Instance;
+            platform.m_nGenerations = 4;
+            Assert.Equal(0, Count(run.Do("wait 0.5"), "StoreStats - success"));
+
+            run.Do(Money);
+            platform.m_nGenerations = 5;
+            platform.m_nAnyBossKilled = 1;
+            platform.m_nFinalBossKilled = 1;
+            platform.m_nMonumentBuilt = 1;
+            platform.m_nTotalWorldsVisited = 6;
+            string stored = run.Do("wait 1");
+            Assert.Equal(1, Count(stored, "StoreStats - success"));
+            Assert.Equal(6, Count(run.Output, "' unlocked!"));
+            Assert.Equal(new[] { "ACH_GENERATIONS_TIER_1", "ACH_GOLD_TIER_1", "ACH_QUEST_ALL_WORLDS", "ACH_QUEST_BOSS", "ACH_QUEST_END_BOSS", "ACH_QUEST_MONUMENT" }, SteamUserStats.Achievements.OrderBy(a => a));
+            Assert.Equal(player.Money, SteamUserStats.Stats["TOTAL_GOLD"]);
+            Assert.Equal(5, SteamUserStats.Stats["TOTAL_GENERATIONS"]);
+            Assert.Equal(6, SteamUserStats.Stats["TOTAL_WORLDS_VISITED"]);
+
+            run.Restart();
+            Assert.Equal(0, Count(run.Do("wait 1"), "StoreStats"));
+            Assert.Equal(SteamUserStats.Stats["TOTAL_GOLD"], Platform.Instance.m_nGold);
+        }
+    }
+
+    // Ages the hero to death with the debug key.
+    static void Die(GameRun run, Player player)
+    {
+        while (!player.Dead)
+            run.Do("key LeftControl+LeftAlt+LeftShift+L");
+        run.Do("wait 0.5");
+    }
+
+    [Fact]
+    public void TheHerosDeathUploadsItsFameAndTheOwnEntryDownloadsBack()
+    {
+        SteamUserStats.Reset();
+        using (var run = new GameRun())
+        {
+            NewGame(run, 0);
+            Player player = GameManager.Instance.Player;
+            while (player.Fame < 2000)
+                run.Do("key LeftControl+LeftAlt+V");
+            int fame = (int)player.Fame;
+            Die(run, player);
+            Assert.Equal(fame, SteamUserStats.LeaderboardScores[Board]);
+            Assert.Equal(fame, SteamUserStats.Stats["TOP_FAME"]);
+            Assert.Contains("ACH_FAME_TIER_1", SteamUserStats.Achievements);
+            Assert.DoesNotContain("ACH_FAME_TIER_2", SteamUserStats.Achievements);
+
+            run.Restart();
+            Assert.Contains("score: " + fame, run.Do("wait 0.5"));
+            Assert.Equal(fame, Platform.Instance.m_nFame);
+
+            NewGame(run, 1);
+            Die(run, GameManager.Instance.Player);
+            Assert.Equal(fame, SteamUserStats.LeaderboardScores[Board]);
+        }
+    }
+}
