@@ -15,15 +15,16 @@ public class HudTests
     static GameRun StartNewGame()
     {
         var run = new GameRun();
-        run.Do(Fade, OpenSlots, Fade, PlaySlot, "click MessageBox/MessageBox/Buttons/Button 1", "wait 6");
+        run.NewGame(0);
         return run;
     }
 
     // A click on the player's own node passes a turn there.
-    static string PassTurn(GameRun run)
+    static void PassTurn(GameRun run)
     {
         Vector3 at = GameManager.Instance.Player.transform.position;
-        return run.Do("tap " + at.x + " " + at.y, "wait 4");
+        run.Do("tap " + at.x + " " + at.y);
+        run.WaitForPlayer();
     }
 
     static string SlotPath
@@ -124,7 +125,7 @@ public class HudTests
             // A farm's upgrades wait for the second generation.
             PassTurn(run);
             Assert.Contains("Title \"Upgrade Options\"", run.Do("show HUDCanvas/BuildBar"));
-            string toast = run.Do("click HUDCanvas/BuildBar/BuildButtons/BuildButton(Clone)", "wait 0.5", "show HUDCanvas/Toaster");
+            string toast = run.Do("click HUDCanvas/BuildBar/BuildButtons/BuildButton(Clone)", "wait 3", "show HUDCanvas/Toaster");
             Assert.Contains("Title_Text \"Locked\"", toast);
             Assert.Equal(NodeType.Farm, area.GetNodeAt(player.WorldAreaCoords).type);
         }
@@ -207,8 +208,8 @@ public class HudTests
 
             run.Restart();
             Assert.Contains("Text \"Load\"", run.Do(Fade, OpenSlots, Fade, "show Canvas/Game Slots/Slot 0"));
-            run.Do(PlaySlot, "wait 4");
-            GameManager game = GameManager.Instance;
+            run.Do(PlaySlot);
+            GameManager game = run.WaitForPlayer();
             Assert.Equal(GameManager.GameState.WaitingForPlayer, game.State);
             Assert.Equal(1, game.CurrentYear);
             Assert.Equal(1321, game.Player.Money);
@@ -245,7 +246,8 @@ public class HudTests
 
             // The best fame is kept for the next game, which shows it.
             Assert.Equal(fame, SaveLoadManager.LoadData());
-            run.Do("click Canvas/Back Button", Fade, "click Canvas/Game Slots/Slot 1/Play Button", "click MessageBox/MessageBox/Buttons/Button 1", "wait 6");
+            run.Do("click Canvas/Back Button", Fade, "click Canvas/Game Slots/Slot 1/Play Button", "click MessageBox/MessageBox/Buttons/Button 1");
+            run.WaitForPlayer();
             Assert.Contains("TopFamePanel\n    Text \"" + fame + "\"", run.Do("show HUDCanvas/FamePanel"));
         }
     }
