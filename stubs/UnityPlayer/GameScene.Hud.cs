@@ -12,8 +12,7 @@ namespace UnityPlayer
     {
         static partial void BuildHud()
         {
-            GameObject guiCamera = GameObject.Find("GUI Camera");
-            _hudCanvas = Canvas("HUDCanvas", guiCamera != null ? guiCamera.GetComponent<Camera>() : null);
+            _hudCanvas = Canvas("HUDCanvas", GameObject.Find("GUI Camera").GetComponent<Camera>());
             Transform hud = _hudCanvas.transform;
 
             Ui("CalloutHost", hud, typeof(CalloutHost));
@@ -45,7 +44,7 @@ namespace UnityPlayer
             _worldCanvas = Canvas("WorldCanvas", Camera.main);
             Ui("CalloutHost", _worldCanvas.transform, typeof(CalloutHost));
 
-            // The tile marker lives in the world, under the node it marks.
+            // The tile marker is a world object that the Sidebar moves onto the inspected node.
             Obj("InspectionEffect", null, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = Art("InspectionEffect");
         }
 
