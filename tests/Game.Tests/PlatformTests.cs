@@ -50,30 +50,39 @@ public class PlatformTests
         using (var run = new GameRun())
         {
             NewGame(run, 0);
-            Player player = GameManager.Instance.Player;
-            while (player.Money < 19000)
+            run.Do("wait 5");
+            GameManager game = GameManager.Instance;
+            World world = (World)game.World;
+            WorldArea volcano = world.WorldAreas[5];
+            ((DoomTower)volcano.FindNodes(NodeType.DoomTower)[0]).GenerationsToDoom = 4;
+            while (game.Player.Money < 19000)
                 run.Do(Money);
-            Platform platform = Platform.Instance;
-            platform.m_nGenerations = 4;
+            for (int i = 0; i < 3; i++)
+                game.AdvanceGeneration();
+            world.VisitAllWorldsQuest.OnItemChecked(world.WorldAreas[1]);
             Assert.Equal(0, Count(run.Do("wait 0.5"), "StoreStats - success"));
 
             run.Do(Money);
-            platform.m_nGenerations = 5;
-            platform.m_nAnyBossKilled = 1;
-            platform.m_nFinalBossKilled = 1;
-            platform.m_nMonumentBuilt = 1;
-            platform.m_nTotalWorldsVisited = 6;
-            string stored = run.Do("wait 1");
-            Assert.Equal(1, Count(stored, "StoreStats - success"));
-            Assert.Equal(6, Count(run.Output, "' unlocked!"));
-            Assert.Equal(new[] { "ACH_GENERATIONS_TIER_1", "ACH_GOLD_TIER_1", "ACH_QUEST_ALL_WORLDS", "ACH_QUEST_BOSS", "ACH_QUEST_END_BOSS", "ACH_QUEST_MONUMENT" }, SteamUserStats.Achievements.OrderBy(a => a));
-            Assert.Equal(player.Money, SteamUserStats.Stats["TOTAL_GOLD"]);
+            game.AdvanceGeneration();
+            WorldArea forest = world.WorldAreas[1];
+            forest.PlaceNode(NodeType.Monument, forest.FindNodes(NodeType.BuildLocation)[0].WorldAreaCoords);
+            foreach (WorldArea area in new[] { world.WorldAreas[2], volcano })
+                area.Boss.OnLifespanReached(area.Boss.Life);
+            foreach (WorldArea area in world.WorldAreas)
+                world.VisitAllWorldsQuest.OnItemChecked(area);
+            run.Do("wait 1");
+            Assert.Equal(0, Count(run.Do("wait 1"), "StoreStats"));
+            foreach (string achievement in new[] { "ACH_GENERATIONS_TIER_1", "ACH_GOLD_TIER_1", "ACH_QUEST_ALL_WORLDS", "ACH_QUEST_BOSS", "ACH_QUEST_END_BOSS", "ACH_QUEST_MONUMENT" })
+                Assert.Equal(1, Count(run.Output, "Achievement '" + achievement + "' unlocked!"));
+            Assert.Equal(6, SteamUserStats.Achievements.Count);
+            Assert.Equal(game.Player.Money, SteamUserStats.Stats["TOTAL_GOLD"]);
             Assert.Equal(5, SteamUserStats.Stats["TOTAL_GENERATIONS"]);
             Assert.Equal(6, SteamUserStats.Stats["TOTAL_WORLDS_VISITED"]);
+            Assert.Equal(1, SteamUserStats.Stats["MONUMENT_BUILT"]);
 
             run.Restart();
             Assert.Equal(0, Count(run.Do("wait 1"), "StoreStats"));
-            Assert.Equal(SteamUserStats.Stats["TOTAL_GOLD"], Platform.Instance.m_nGold);
+            Assert.Equal(5, Platform.Instance.m_nGenerations);
         }
     }
 
