@@ -14,6 +14,7 @@ public class TutorialStartSequence : TutorialSequence
     public string[] PathMessageKeys;
 
     private int _step = -1;
+    private string _shownMessage;
     private TutorialQuestDiscovery _questDiscovery;
     private Quest _ruinQuest;
 
@@ -32,6 +33,8 @@ public class TutorialStartSequence : TutorialSequence
             GameManager.Instance.AddAction(_questDiscovery);
         else
             _ruinQuest.DicoveredChanged += OnRuinQuestDiscovered;
+
+        Lead();
     }
 
     protected override void OnDisable()
@@ -51,15 +54,23 @@ public class TutorialStartSequence : TutorialSequence
 
     void Update()
     {
-        if (_step < 0 || !GameManager.Instance.WaitingForPlayerMove())
-            return;
+        if (_step >= 0)
+            Lead();
+    }
 
-        // The border path has taken the player out of the tutorial area: the last step is reached.
+    // Points the player at the next node of the path, or ends the tutorial once it is walked.
+    void Lead()
+    {
+        // The border path has taken the player out of the tutorial area: the last step is reached,
+        // and the tutorial ends once the player is free to move again.
         if (_player.HostWorldArea != _worldArea)
         {
-            _step = -1;
-            GameManager.Instance.ForcedPlayerTarget = null;
-            EndTutorial();
+            if (GameManager.Instance.WaitingForPlayerMove())
+            {
+                _step = -1;
+                GameManager.Instance.ForcedPlayerTarget = null;
+                EndTutorial();
+            }
             return;
         }
 
@@ -68,18 +79,19 @@ public class TutorialStartSequence : TutorialSequence
             _step++;
 
         GameManager.Instance.ForcedPlayerTarget = Path[_step];
+        _disallowedMessage = ScriptLocalization.Get(PathMessageKeys[_step]);
 
         if (step != _step || !_targetArrow.gameObject.activeSelf)
         {
-            string message = ScriptLocalization.Get(PathMessageKeys[_step]);
-            if (message != _disallowedMessage)
-            {
-                _disallowedMessage = message;
-                ShowDisallowedAction();
-            }
-
             _targetArrow.gameObject.SetActive(true);
             _targetArrow.StartTracking(Path[_step].transform);
+        }
+
+        // Each new goal is told once, when the player may act on it.
+        if (_shownMessage != _disallowedMessage && GameManager.Instance.WaitingForPlayerMove())
+        {
+            _shownMessage = _disallowedMessage;
+            ShowDisallowedAction();
         }
     }
 }

@@ -49,9 +49,9 @@ public class QuestTests
     [Fact]
     public void QOpensTheBookOnThePlayersAreaAndAClickShowsTheQuest()
     {
-        using (var run = Start(1))
+        using (var run = new GameRun())
         {
-            run.Do("wait 6");
+            run.NewGame();
             Assert.Contains("Text \"Meadow Quests\"", run.Do("key Q", "wait 1", "show " + Book + "/Content/TopRow"));
             Assert.Contains("Text \"World Quests\"", run.Do("click " + Book + "/MiddleRow/LeftArrow", "show " + Book + "/Content/TopRow"));
             Assert.Contains("Error", run.Do("show " + Book + "/MiddleRow/LeftArrow"));
@@ -81,9 +81,9 @@ public class QuestTests
     [Fact]
     public void BuildingAMonumentCompletesTheForestsQuest()
     {
-        using (var run = Start(1))
+        using (var run = new GameRun())
         {
-            run.Do("wait 6");
+            run.NewGame();
             WorldArea forest = GameWorld.WorldAreas[1];
             forest.PlaceNode(NodeType.Monument, forest.FindNodes(NodeType.BuildLocation)[0].WorldAreaCoords);
             AssertPaid(run, AreaQuest(1, "Quests/Build A Monument"), 2);
@@ -93,9 +93,9 @@ public class QuestTests
     [Fact]
     public void ClearingEverySandCompletesTheDesertsQuest()
     {
-        using (var run = Start(1))
+        using (var run = new GameRun())
         {
-            run.Do("wait 6");
+            run.NewGame();
             Quest quest = AreaQuest(2, "Quests/Clear Sand");
             var sands = GameWorld.WorldAreas[2].FindNodes(NodeType.Sand);
             foreach (Node sand in sands.Skip(1))
@@ -110,9 +110,9 @@ public class QuestTests
     [Fact]
     public void KillingTheDesertBossChecksItOffTheWorldsBossList()
     {
-        using (var run = Start(1))
+        using (var run = new GameRun())
         {
-            run.Do("wait 6");
+            run.NewGame();
             Character boss = GameWorld.WorldAreas[2].Boss;
             boss.OnLifespanReached(boss.Life);
             AssertPaid(run, AreaQuest(2, "Quests/Kill Boss"), 2);
@@ -123,9 +123,9 @@ public class QuestTests
     [Fact]
     public void CrossingIntoTheLastUnvisitedAreaCompletesTheVisitQuest()
     {
-        using (var run = Start(1))
+        using (var run = new GameRun())
         {
-            run.Do("wait 6");
+            run.NewGame();
             ChecklistQuest quest = GameWorld.VisitAllWorldsQuest;
             foreach (WorldArea area in GameWorld.WorldAreas.Skip(2))
                 quest.OnItemChecked(area);
@@ -150,9 +150,9 @@ public class QuestTests
     [Fact]
     public void ANewGenerationResetsTheQuestsThatAreNotOneTime()
     {
-        using (var run = Start(1))
+        using (var run = new GameRun())
         {
-            run.Do("wait 6");
+            run.NewGame();
             Quest forests = AreaQuest(0, "Quests/Clear Forests");
             foreach (Node forest in GameWorld.WorldAreas[0].FindNodes(NodeType.Forest))
                 forest.GetComponent<NodeClearedHandler>().Cleared = true;
@@ -178,9 +178,9 @@ public class QuestTests
     [Fact]
     public void QuestsSurviveSaveAndLoad()
     {
-        using (var run = Start(1))
+        using (var run = new GameRun())
         {
-            run.Do("wait 6");
+            run.NewGame();
             GameWorld.WorldAreas[0].FindNodes(NodeType.Forest)[0].GetComponent<NodeClearedHandler>().Cleared = true;
             Character boss = GameWorld.WorldAreas[2].Boss;
             boss.OnLifespanReached(boss.Life);
@@ -208,7 +208,7 @@ public class QuestTests
     {
         using (var run = Start(2))
         {
-            run.Do("wait 6");
+            run.WaitForPlayer();
             Player player = GameManager.Instance.Player;
             player.OnLifespanReached(player.Life);
             run.Do("wait 6");
@@ -237,7 +237,7 @@ public class QuestTests
     {
         using (var run = Start(2))
         {
-            run.Do("wait 6");
+            run.WaitForPlayer();
             var world = (TutorialWorld)GameManager.Instance.World;
             Node start = GameManager.Instance.Player.HostNode;
             Assert.Contains("\"Follow the arrow to the ruin.\"", run.Do("key LeftArrow", "wait 1", "show " + Toaster));
@@ -263,7 +263,8 @@ public class QuestTests
     {
         using (var run = Start(2))
         {
-            run.Do("wait 6", "click HUDCanvas/SkipTutorialButton", "wait 1");
+            run.WaitForPlayer();
+            run.Do("click HUDCanvas/SkipTutorialButton", "wait 1");
             AssertGameWorldStarted(run);
         }
     }
