@@ -37,21 +37,13 @@ public class PlatformTests
         }
     }
 
-    // From the title to a new game in an empty slot.
-    static void NewGame(GameRun run, int slot)
-    {
-        run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot " + slot + "/Play Button", "click MessageBox/MessageBox/Buttons/Button 1", "wait 1");
-    }
-
     [Fact]
     public void EachThresholdUnlocksItsAchievementOnceAndTheStatsAreStored()
     {
         SteamUserStats.Reset();
         using (var run = new GameRun())
         {
-            NewGame(run, 0);
-            run.Do("wait 5");
-            GameManager game = GameManager.Instance;
+            GameManager game = run.NewGame();
             World world = (World)game.World;
             WorldArea volcano = world.WorldAreas[5];
             ((DoomTower)volcano.FindNodes(NodeType.DoomTower)[0]).GenerationsToDoom = 4;
@@ -100,8 +92,7 @@ public class PlatformTests
         SteamUserStats.Reset();
         using (var run = new GameRun())
         {
-            NewGame(run, 0);
-            Player player = GameManager.Instance.Player;
+            Player player = run.NewGame(0).Player;
             while (player.Fame < 2000)
                 run.Do("key LeftControl+LeftAlt+V");
             int fame = (int)player.Fame;
@@ -115,8 +106,7 @@ public class PlatformTests
             Assert.Contains("score: " + fame, run.Do("wait 0.5"));
             Assert.Equal(fame, Platform.Instance.m_nFame);
 
-            NewGame(run, 1);
-            Die(run, GameManager.Instance.Player);
+            Die(run, run.NewGame(1).Player);
             Assert.Equal(fame, SteamUserStats.LeaderboardScores[Board]);
         }
     }
