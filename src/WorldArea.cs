@@ -479,6 +479,7 @@ public class WorldArea : MonoBehaviour
         }
         foreach (Node node in _nodes)
         {
+            node.Characters.RemoveAll(c => c == null);
             writer.Write((byte)node.type);
             writer.Write(node.name);
             node.SaveObjects(writer);
