@@ -261,6 +261,7 @@ public class WorldArea : MonoBehaviour
         List<Node> ruins = PlaceNodesRandomly(NodeType.Ruin, count);
         for (int i = 0; i < ruins.Count; i++)
         {
+            ruins[i].Quest.Index = ruins.Count > 1 ? i + 1 : 0;
             Quests.Add(ruins[i].Quest);
         }
     }

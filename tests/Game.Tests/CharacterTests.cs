@@ -249,6 +249,10 @@ public class CharacterTests
         {
             GameManager game = NewGame(run);
             Calm(game);
+            // A monster that dies in the fog is gone from its node by the save.
+            Character troll = CharacterFactory.CreateFodder(CharacterType.Troll, 20);
+            game.World.WorldAreas[1].FindNodes(NodeType.Blank)[0].AddCharacter(troll, true, true);
+            troll.Life.Lifespan = 0;
             Player player = game.Player;
             player.Life.BirthYear -= 20;
             Turn(run, player);

@@ -53,6 +53,7 @@ public class QuestTests
         {
             run.NewGame();
             Assert.Contains("Text \"Meadow Quests\"", run.Do("key Q", "wait 1", "show " + Book + "/Content/TopRow"));
+            Assert.Contains("Title \"Ancient Treasure 2\"", run.Do("show " + Book + "/Content/QuestPages/Meadow Quests"));
             Assert.Contains("Text \"World Quests\"", run.Do("click " + Book + "/MiddleRow/LeftArrow", "show " + Book + "/Content/TopRow"));
             Assert.Contains("Error", run.Do("show " + Book + "/MiddleRow/LeftArrow"));
 
