@@ -617,7 +617,7 @@ public class Town : Node
                 }
 
                 // Create mates.
-                if (Mates[i] == null)
+                if (Mates[i] == null || Mates[i].Dead)
                 {
                     // Tavern slots and towns with a wonder get rare mates.
                     Mates[i] = CreateMate(i < _tavernCount || _hasWonder);

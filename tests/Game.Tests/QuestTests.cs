@@ -27,6 +27,13 @@ public class QuestTests
         return GameWorld.WorldAreas[area].Quests.First(q => q.NameKey == nameKey);
     }
 
+    static string KeyTowards(Node node)
+    {
+        Direction direction;
+        Coords.CoordsToDirection(node.WorldAreaCoords - GameManager.Instance.Player.WorldAreaCoords, out direction);
+        return "key " + new[] { "", "LeftArrow", "UpArrow", "RightArrow", "DownArrow" }[(int)direction];
+    }
+
     // The quest is paid for once the game waits for the player again.
     static void AssertPaid(GameRun run, Quest quest, int totalQuests)
     {
@@ -139,9 +146,7 @@ public class QuestTests
             meadow.OpenNeighbors(beside.WorldAreaCoords);
             beside.AddCharacter(player, true, true);
             player.Controller.RefreshPossibleMoves();
-            Direction direction;
-            Coords.CoordsToDirection(path.WorldAreaCoords - beside.WorldAreaCoords, out direction);
-            run.Do("key " + new[] { "", "LeftArrow", "UpArrow", "RightArrow", "DownArrow" }[(int)direction], "wait 1");
+            run.Do(KeyTowards(path), "wait 1");
             Assert.Same(GameWorld.WorldAreas[1], player.HostWorldArea);
             AssertPaid(run, quest, 2);
         }
@@ -200,6 +205,30 @@ public class QuestTests
             KillQuest quest = Enumerable.Range(0, 255).Select(quests.GetQuestAt).OfType<KillQuest>().Single(q => q.Target == forestBoss);
             forestBoss.OnLifespanReached(forestBoss.Life);
             Assert.True(quest.Complete);
+        }
+    }
+
+    // A town's hero and mate who died a year before the save are left out of it, so the game loads.
+    [Fact]
+    public void AGameWhereAHeroAndAMateDiedLoads()
+    {
+        using (var run = new GameRun())
+        {
+            run.NewGame();
+            var towns = GameWorld.WorldAreas.SelectMany(a => a.FindNodes<Town>()).ToList();
+            foreach (Character dying in new[] { towns.First(t => t.Owner is Hero).Owner, towns.First(t => t.Mates.Count > 0).Mates[0] })
+                dying.Life.Lifespan = 0;
+            Player player = GameManager.Instance.Player;
+            Node start = player.HostNode;
+            Node beside = player.HostWorldArea.GetNeighbors(start).First(n => n.CharacterCanMoveTo(player));
+            run.Do(KeyTowards(beside), "wait 1");
+            run.WaitForPlayer();
+            run.Do(KeyTowards(start), "wait 1");
+            run.WaitForPlayer();
+
+            run.Restart();
+            Assert.DoesNotContain("Load Game Failed", run.Do(Fade, "click Canvas/Start Button Group/Start Button", Fade, "click Canvas/Game Slots/Slot 1/Play Button", "wait 6"));
+            Assert.True(GameManager.Instance.WaitingForPlayerMove());
         }
     }
 
