@@ -398,6 +398,7 @@ public class Node : MonoBehaviour, IActionable
         }
         
         // Write out the character info
+        Characters.RemoveAll(c => c == null);
         writer.Write((byte)Characters.Count);
         for (int i = 0; i < Characters.Count; i++)
         {

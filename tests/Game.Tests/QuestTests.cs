@@ -208,26 +208,27 @@ public class QuestTests
         }
     }
 
-    // A town's hero and mate who died a year before the save are left out of it, so the game loads.
+    // A town's hero, a mate and a boss who died are saved while they stand and left out once gone, so the game loads.
     [Fact]
-    public void AGameWhereAHeroAndAMateDiedLoads()
+    public void AGameWhereCharactersDiedSavesAndLoads()
     {
         using (var run = new GameRun())
         {
             run.NewGame();
             var towns = GameWorld.WorldAreas.SelectMany(a => a.FindNodes<Town>()).ToList();
-            foreach (Character dying in new[] { towns.First(t => t.Owner is Hero).Owner, towns.First(t => t.Mates.Count > 0).Mates[0] })
+            foreach (Character dying in new[] { towns.First(t => t.Owner is Hero).Owner, towns.First(t => t.Mates.Count > 0).Mates[0], GameWorld.WorldAreas[2].Boss })
                 dying.Life.Lifespan = 0;
             Player player = GameManager.Instance.Player;
             Node start = player.HostNode;
             Node beside = player.HostWorldArea.GetNeighbors(start).First(n => n.CharacterCanMoveTo(player));
-            run.Do(KeyTowards(beside), "wait 1");
+            run.Do("wait 8", KeyTowards(beside), "wait 1");
             run.WaitForPlayer();
             run.Do(KeyTowards(start), "wait 1");
             run.WaitForPlayer();
 
             run.Restart();
-            Assert.DoesNotContain("Load Game Failed", run.Do(Fade, "click Canvas/Start Button Group/Start Button", Fade, "click Canvas/Game Slots/Slot 1/Play Button", "wait 6"));
+            run.Do(Fade, "click Canvas/Start Button Group/Start Button", Fade, "click Canvas/Game Slots/Slot 1/Play Button", "wait 6");
+            Assert.DoesNotContain("Game Failed", run.Output);
             Assert.True(GameManager.Instance.WaitingForPlayerMove());
         }
     }
