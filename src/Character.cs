@@ -533,7 +533,6 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 	private void DestroyGameObject(int currentYear)
 	{
 		GameManager.Instance.YearChanged -= DestroyGameObject;
-		HostNode = null;
 		// Equals(null) uses Unity's destroyed-object check, which guards against the object
 		// already being gone by the time the year changes.
 		if (!this.Equals(null) && gameObject != null) Destroy(gameObject);
