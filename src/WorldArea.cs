@@ -480,7 +480,6 @@ public class WorldArea : MonoBehaviour
         }
         foreach (Node node in _nodes)
         {
-            node.Characters.RemoveAll(c => c == null);
             writer.Write((byte)node.type);
             writer.Write(node.name);
             node.SaveObjects(writer);

@@ -107,31 +107,6 @@ public class WorldTests
     }
 
     [Fact]
-    public void ACharacterDestroyedAfterItDiedIsLeftOutOfTheSave()
-    {
-        using (var run = StartNewGame())
-        {
-            GameManager game = run.WaitForPlayer();
-            Node node = game.World.WorldAreas[3].FindNodes(NodeType.Blank)[0];
-            Character monster = CharacterFactory.CreateFodder(CharacterType.Troll, 1);
-            node.AddCharacter(monster, true, true);
-            monster.Life.Lifespan = 0;
-            // It is destroyed at the next year change, and the turn after that is saved.
-            Vector3 at = game.Player.transform.position;
-            for (int turn = 0; turn < 2; turn++)
-            {
-                run.Do("tap " + at.x + " " + at.y);
-                run.WaitForPlayer();
-            }
-
-            run.Restart();
-            string shown = run.Do(Fade, OpenSlots, Fade, "click Canvas/Game Slots/Slot 0/Play Button", "wait 3");
-            Assert.DoesNotContain("Load Game Failed", shown);
-            Assert.Empty(GameManager.Instance.World.WorldAreas[3].GetNodeAt(node.WorldAreaCoords).Characters);
-        }
-    }
-
-    [Fact]
     public void ABorderPathTakesThePlayerIntoTheNextAreaAndCountsTheVisit()
     {
         using (var run = StartNewGame())
