@@ -194,10 +194,10 @@ namespace UnityPlayer
                 return;
             var line = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
             Text text = go.GetComponent<Text>();
-            if (text != null)
+            if (text != null && text.enabled)
                 line.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
             Image image = go.GetComponent<Image>();
-            Sprite sprite = spriteRenderer != null ? spriteRenderer.sprite : image != null ? image.sprite : null;
+            Sprite sprite = spriteRenderer != null ? spriteRenderer.sprite : image != null && image.enabled ? image.sprite : null;
             if (sprite != null)
                 line.Append(" sprite:").Append(sprite.name);
             if (!(t is RectTransform))
@@ -218,7 +218,8 @@ namespace UnityPlayer
             }
         }
 
-        // The active object at PATH: names from a scene root joined by '/', the first active one among same-named siblings.
+        // The active object at PATH: names from a scene root joined by '/'; among same-named active siblings the first,
+        // or the one NAME[i] counts to from 0.
         private GameObject Find(string path)
         {
             string[] names = path.Split('/');
@@ -226,12 +227,17 @@ namespace UnityPlayer
             foreach (GameObject root in EngineHost.SceneRoots)
                 candidates.Add(root.transform);
             Transform found = null;
-            foreach (string name in names)
+            foreach (string part in names)
             {
+                string name = part;
+                int index = 0;
+                int open = part.LastIndexOf('[');
+                if (open > 0 && part.EndsWith("]") && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out index))
+                    name = part.Substring(0, open);
                 found = null;
                 foreach (Transform candidate in candidates)
                 {
-                    if (candidate.gameObject.activeSelf && candidate.name == name)
+                    if (candidate.gameObject.activeSelf && candidate.name == name && index-- == 0)
                     {
                         found = candidate;
                         break;

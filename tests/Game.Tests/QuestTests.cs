@@ -59,7 +59,8 @@ public class QuestTests
         using (var run = new GameRun())
         {
             run.NewGame();
-            Assert.Contains("Text \"Meadow Quests\"", run.Do("key Q", "wait 1", "show " + Book + "/Content/TopRow"));
+            // The map opened shows the ruins, so their quests are discovered, each under its own number.
+            Assert.Contains("Text \"Meadow Quests\"", run.Do("key LeftControl+LeftAlt+C", "key Q", "wait 1", "show " + Book + "/Content/TopRow"));
             Assert.Contains("Title \"Ancient Treasure 2\"", run.Do("show " + Book + "/Content/QuestPages/Meadow Quests"));
             Assert.Contains("Text \"World Quests\"", run.Do("click " + Book + "/MiddleRow/LeftArrow", "show " + Book + "/Content/TopRow"));
             Assert.Contains("Error", run.Do("show " + Book + "/MiddleRow/LeftArrow"));
