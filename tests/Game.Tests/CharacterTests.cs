@@ -1,4 +1,3 @@
-using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -12,12 +11,6 @@ public class CharacterTests
         run.NewGame();
         Assert.True(GameManager.Instance.WaitingForPlayerMove());
         return GameManager.Instance;
-    }
-
-    static string Tap(Node node)
-    {
-        Vector3 p = node.transform.position;
-        return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", p.x, p.y);
     }
 
     static Node Neighbor(Character character, Direction direction)
@@ -54,7 +47,7 @@ public class CharacterTests
                 if (far == null && player.HostWorldArea.InRange(coords))
                     far = player.HostWorldArea.GetNodeAt(coords);
             }
-            run.Do(Tap(far), "wait 2");
+            run.Do(GameRun.Tap(far), "wait 2");
             Assert.Same(start, player.HostNode);
             Assert.Equal(year, game.CurrentYear);
 
@@ -62,11 +55,11 @@ public class CharacterTests
             player.HostWorldArea.PlaceNode(NodeType.Water, next.WorldAreaCoords);
             Node water = player.HostWorldArea.GetNodeAt(next.WorldAreaCoords);
             player.Controller.RefreshPossibleMoves();
-            run.Do(Tap(water), "wait 2");
+            run.Do(GameRun.Tap(water), "wait 2");
             Assert.Same(start, player.HostNode);
 
             next = FreeNeighbor(player);
-            run.Do(Tap(next), "wait 3");
+            run.Do(GameRun.Tap(next), "wait 3");
             Assert.Same(next, player.HostNode);
             Assert.Equal(next.transform.position, player.transform.position);
             Assert.Equal(year + 1, game.CurrentYear);
@@ -100,7 +93,7 @@ public class CharacterTests
     // Waits a turn on the player's own node.
     static void Turn(GameRun run, Player player)
     {
-        run.Do(Tap(player.HostNode), "wait 3");
+        run.Do(GameRun.Tap(player.HostNode), "wait 3");
     }
 
     [Fact]
@@ -184,7 +177,7 @@ public class CharacterTests
                 int strength = player.Strength;
                 player.Life.BirthYear -= ages[stage - 1] - player.Life.Age;
                 Assert.Equal((LifeStage)(stage - 1), player.CurrentLifeStage);
-                run.Do(Tap(player.HostNode));
+                run.Do(GameRun.Tap(player.HostNode));
                 string shown = "";
                 for (int i = 0; i < 40 && !shown.Contains(" Milestone"); i++)
                     shown = run.Do("wait 0.25", "show HUDCanvas/Toaster");

@@ -4,30 +4,15 @@ using Xunit;
 
 public class EventTests
 {
-    static readonly string[] ArrowKeys = { "", "key LeftArrow", "key UpArrow", "key RightArrow", "key DownArrow" };
-
-    static GameRun StartNewGame()
-    {
-        var run = new GameRun();
-        run.NewGame();
-        return run;
-    }
-
     // The first node the player may step onto, and the key that steps there.
     static Node Beside(out string key)
     {
         Player player = GameManager.Instance.Player;
         var controller = (CharacterControllerHuman)player.Controller;
         Direction direction = DirectionHelper.SideDirections.First(d => controller.CanMoveInDiection(d));
-        key = ArrowKeys[(int)direction];
-        return player.HostWorldArea.GetNodeAt(player.WorldAreaCoords + Coords.DirectionToCoords(direction));
-    }
-
-    static string KeyTowards(Node node)
-    {
-        Direction direction;
-        Coords.CoordsToDirection(node.WorldAreaCoords - GameManager.Instance.Player.WorldAreaCoords, out direction);
-        return ArrowKeys[(int)direction];
+        Node node = player.HostWorldArea.GetNodeAt(player.WorldAreaCoords + Coords.DirectionToCoords(direction));
+        key = GameRun.KeyTowards(node);
+        return node;
     }
 
     static T Place<T>(NodeType type, Coords coords) where T : Node
@@ -47,7 +32,7 @@ public class EventTests
     [Fact]
     public void WinningAFightKillsTheMonsterForFame()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame())
         {
             GameManager game = GameManager.Instance;
             Player player = game.Player;
@@ -74,7 +59,7 @@ public class EventTests
     [Fact]
     public void RunningCostsHalfTheFameAndTheLoserOfAFightLosesLifeAndFlees()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame())
         {
             GameManager game = GameManager.Instance;
             Player player = game.Player;
@@ -90,7 +75,7 @@ public class EventTests
             Assert.Equal(86, player.Life.Lifespan);
 
             // Strength 1 against 50 loses: the monster's blow of 5 years, and the player is knocked off its node.
-            run.Do(KeyTowards(monsterNode), "wait 1", "key Return");
+            run.Do(GameRun.KeyTowards(monsterNode), "wait 1", "key Return");
             run.WaitForPlayer();
             Assert.Equal(81, player.Life.Lifespan);
             Assert.NotEqual(monsterNode, player.HostNode);
@@ -103,7 +88,7 @@ public class EventTests
     [Fact]
     public void ClosingAFightFromOutsideStillEndsTheTurn()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame())
         {
             GameManager game = GameManager.Instance;
             string key;
@@ -122,7 +107,7 @@ public class EventTests
     [Fact]
     public void ActionsWithNothingToPlayStillComplete()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame())
         {
             GameManager game = GameManager.Instance;
             Character monster = CharacterFactory.CreateFodder(CharacterType.Troll, 1);
@@ -146,7 +131,7 @@ public class EventTests
     [Fact]
     public void AShopSellsItsStockForMoney()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame())
         {
             Player player = GameManager.Instance.Player;
             string key;
@@ -166,7 +151,7 @@ public class EventTests
     [Fact]
     public void ATraderBuysTheHeldItemForHalfItsPrice()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame())
         {
             Player player = GameManager.Instance.Player;
             string key;
@@ -194,7 +179,7 @@ public class EventTests
     [Fact]
     public void ChoosingAMateMakesTheirChildTheHeroSixteenYearsOn()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame())
         {
             GameManager game = GameManager.Instance;
             Player player = game.Player;
@@ -222,7 +207,7 @@ public class EventTests
     [Fact]
     public void AMateAskingForMoreThanThePlayerHasIsRefusedUnlessTheTownHasAMonument()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame())
         {
             GameManager game = GameManager.Instance;
             Player player = game.Player;
@@ -248,7 +233,7 @@ public class EventTests
     [Fact]
     public void SpecialEventsPlayInTurnAndASaveTakenAfterThemLoads()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame())
         {
             GameManager game = GameManager.Instance;
             Player player = game.Player;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityPlayer;
@@ -48,6 +49,28 @@ public sealed class GameRun : IDisposable
         for (int i = 0; i < 600 && (GameManager.Instance == null || !GameManager.Instance.WaitingForPlayerMove()); i++)
             EngineHost.RunFor(0.1f);
         return GameManager.Instance;
+    }
+
+    // A run that has started a new game in that slot and waits for the player.
+    public static GameRun StartNewGame(int slot = 1)
+    {
+        var run = new GameRun();
+        run.NewGame(slot);
+        return run;
+    }
+
+    // The typed command that taps the node, and the arrow key that steps the player onto a side node.
+    public static string Tap(Node node)
+    {
+        Vector3 p = node.transform.position;
+        return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", p.x, p.y);
+    }
+
+    public static string KeyTowards(Node node)
+    {
+        Direction direction;
+        Coords.CoordsToDirection(node.WorldAreaCoords - GameManager.Instance.Player.WorldAreaCoords, out direction);
+        return "key " + new[] { "", "LeftArrow", "UpArrow", "RightArrow", "DownArrow" }[(int)direction];
     }
 
     // A new start of the program on the same data folder.

@@ -12,13 +12,6 @@ public class HudTests
     const string View = "show HUDCanvas/Sidebar/Info Panel/Character View";
     const string ExitToMenu = "click HUDCanvas/PauseMenu/PauseMenuBackground/ExitButton";
 
-    static GameRun StartNewGame()
-    {
-        var run = new GameRun();
-        run.NewGame(0);
-        return run;
-    }
-
     // A click on the player's own node passes a turn there.
     static void PassTurn(GameRun run)
     {
@@ -35,7 +28,7 @@ public class HudTests
     [Fact]
     public void TheHudShowsTheHerosStatsAndFollowsTheirChanges()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame(0))
         {
             Player player = GameManager.Instance.Player;
             string view = run.Do(View, "show HUDCanvas/FamePanel");
@@ -61,7 +54,7 @@ public class HudTests
     [Fact]
     public void SidebarTabsInspectTheHeroTheNodeAndEachCharacterOnIt()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame(0))
         {
             Player player = GameManager.Instance.Player;
             Node node = player.HostNode;
@@ -86,7 +79,7 @@ public class HudTests
     [Fact]
     public void EnterOrTheActionBarButtonEntersTheTown()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame(0))
         {
             Town town = Assert.IsAssignableFrom<Town>(GameManager.Instance.Player.HostNode);
             Assert.Contains("TownTitleText \"" + town.GetName() + "\"", run.Do("key Return", "wait 1", "show HUDCanvas/EventView"));
@@ -100,7 +93,7 @@ public class HudTests
     [Fact]
     public void TheBuildBarBuildsWhatThePlayerCanPayForAndRefusesTheRest()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame(0))
         {
             GameManager game = GameManager.Instance;
             Player player = game.Player;
@@ -134,7 +127,7 @@ public class HudTests
     [Fact]
     public void BOpensTheTechTreeWhoseTabsAndButtonsShowEachBlueprint()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame(0))
         {
             GameManager game = GameManager.Instance;
             TownImprovement[] improvements = Resources.LoadAll<TownImprovement>("Nodes").Where(i => i.GetComponent<Node>().type != NodeType.BuildLocation).ToArray();
@@ -160,7 +153,7 @@ public class HudTests
     [Fact]
     public void EscapePausesResumeGoesOnAndExitReturnsToTheMenu()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame(0))
         {
             Assert.Contains("ResumeButton", run.Do("key Escape", "wait 0.5", "show HUDCanvas/PauseMenu"));
             Assert.False(GameManager.Instance.WaitingForPlayerMove());
@@ -174,7 +167,7 @@ public class HudTests
     [Fact]
     public void XFixesTheCameraTheKeysPanItAndBackquoteHidesTheHud()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame(0))
         {
             GameManager game = GameManager.Instance;
             CameraController camera = game.CameraController;
@@ -198,7 +191,7 @@ public class HudTests
     [Fact]
     public void EachTurnSavesTheSlotAndContinueLoadsItOrGoesBackWhenTheFileIsBroken()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame(0))
         {
             Player player = GameManager.Instance.Player;
             player.Money += 321;
@@ -227,7 +220,7 @@ public class HudTests
     [Fact]
     public void WhenTheHeroDiesTheGameSavesFadesAndTheMenuOpensOnGameOver()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame(0))
         {
             GameManager game = GameManager.Instance;
             int fame = game.Player.Fame;

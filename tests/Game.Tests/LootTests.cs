@@ -8,8 +8,7 @@ public class LootTests
 
     static GameRun StartNewGame()
     {
-        var run = new GameRun();
-        run.NewGame(0);
+        var run = GameRun.StartNewGame(0);
         // No one else walks in to start a fight.
         WorldArea area = GameManager.Instance.Player.HostWorldArea;
         foreach (Character other in area.Characters.Where(c => !(c is Player)).ToList())
@@ -29,11 +28,6 @@ public class LootTests
             .First(n => n != null && !n.HasAction() && n.LootHosts.Count == 0 && controller.CanMoveToCoords(n.WorldAreaCoords));
     }
 
-    static string Tap(Node node)
-    {
-        return "tap " + node.transform.position.x + " " + node.transform.position.y;
-    }
-
     [Fact]
     public void LootOnTheNodeAtTheTurnStartFliesToTheHeroAndIsReceived()
     {
@@ -50,7 +44,7 @@ public class LootTests
             target.AddLoot(LootFactory.Create(StatBonusType.Armor, 1));
             target.AddLoot(LootFactory.Create(EquipmentType.Golden));
             target.AddLoot(LootFactory.Create(EquipmentType.BambooSword));
-            Assert.Contains("Callout", run.Do(Tap(target), "wait 1", "show HUDCanvas/CalloutHost"));
+            Assert.Contains("Callout", run.Do(GameRun.Tap(target), "wait 1", "show HUDCanvas/CalloutHost"));
             run.Do("wait 15");
 
             Assert.Same(target, player.HostNode);
@@ -77,7 +71,7 @@ public class LootTests
             Node target = QuietNeighbour(player);
             target.AddLoot(LootFactory.Create(EquipmentType.Mace));
 
-            string box = run.Do(Tap(target), "wait 5", "show HUDCanvas/MessageBox");
+            string box = run.Do(GameRun.Tap(target), "wait 5", "show HUDCanvas/MessageBox");
             Assert.Contains("Title \"Mace\"", box);
             Assert.Contains("\"Cowl\"", box);
             run.Do("click HUDCanvas/MessageBox/MessageBox/Buttons/Button 1", "wait 1");
@@ -96,7 +90,7 @@ public class LootTests
             Node target = QuietNeighbour(player);
             int money = player.Money, fame = player.Fame;
             target.AddLoot(LootFactory.Create(LootPackType.Chest2));
-            run.Do(Tap(target), "wait 8");
+            run.Do(GameRun.Tap(target), "wait 8");
 
             Assert.Equal(money + 1000, player.Money);
             Assert.Equal(fame + 200, player.Fame);
@@ -131,7 +125,7 @@ public class LootTests
             // The hero waits in the home town, where no build bar takes the number keys.
             Node target = player.HostNode;
             target.AddLoot(LootFactory.Create(EquipmentType.Golden));
-            run.Do(Tap(target));
+            run.Do(GameRun.Tap(target));
             run.WaitForPlayer();
             // Loot that is no item lies first on the node; the view lists items only.
             target.AddLoot(LootFactory.Create(StatBonusType.Money, 100));
@@ -157,13 +151,13 @@ public class LootTests
             Town town = player.HostWorldArea.Towns.First(t => t != home);
             LootProducer producer = town.GetComponent<LootProducer>();
             for (int year = 0; year < producer.SpawnDelay; year++)
-                run.Do(Tap(year % 2 == 0 ? away : home), "wait 3");
+                run.Do(GameRun.Tap(year % 2 == 0 ? away : home), "wait 3");
 
             LootHost tribute = Assert.Single(town.LootHosts);
             Assert.NotSame(producer.Loot, tribute.Loot);
             Assert.Equal(((StatBonus)producer.Loot).Value, ((StatBonus)tribute.Loot).Value);
             for (int year = 0; year < producer.SpawnDelay; year++)
-                run.Do(Tap(year % 2 == 0 ? away : home), "wait 3");
+                run.Do(GameRun.Tap(year % 2 == 0 ? away : home), "wait 3");
             Assert.Same(tribute, Assert.Single(town.LootHosts));
         }
     }

@@ -27,13 +27,6 @@ public class QuestTests
         return GameWorld.WorldAreas[area].Quests.First(q => q.NameKey == nameKey);
     }
 
-    static string KeyTowards(Node node)
-    {
-        Direction direction;
-        Coords.CoordsToDirection(node.WorldAreaCoords - GameManager.Instance.Player.WorldAreaCoords, out direction);
-        return "key " + new[] { "", "LeftArrow", "UpArrow", "RightArrow", "DownArrow" }[(int)direction];
-    }
-
     // The quest is paid for once the game waits for the player again.
     static void AssertPaid(GameRun run, Quest quest, int totalQuests)
     {
@@ -148,7 +141,7 @@ public class QuestTests
             meadow.OpenNeighbors(beside.WorldAreaCoords);
             beside.AddCharacter(player, true, true);
             player.Controller.RefreshPossibleMoves();
-            run.Do(KeyTowards(path), "wait 1");
+            run.Do(GameRun.KeyTowards(path), "wait 1");
             Assert.Same(GameWorld.WorldAreas[1], player.HostWorldArea);
             AssertPaid(run, quest, 2);
         }
@@ -223,9 +216,9 @@ public class QuestTests
             Player player = GameManager.Instance.Player;
             Node start = player.HostNode;
             Node beside = player.HostWorldArea.GetNeighbors(start).First(n => n.CharacterCanMoveTo(player));
-            run.Do("wait 8", KeyTowards(beside), "wait 1");
+            run.Do("wait 8", GameRun.KeyTowards(beside), "wait 1");
             run.WaitForPlayer();
-            run.Do(KeyTowards(start), "wait 1");
+            run.Do(GameRun.KeyTowards(start), "wait 1");
             run.WaitForPlayer();
 
             run.Restart();

@@ -8,14 +8,6 @@ public class WorldTests
 {
     const string Fade = "wait 1.5";
     const string OpenSlots = "click Canvas/Start Button Group/Start Button";
-    const string NewGame = "click MessageBox/MessageBox/Buttons/Button 1";
-
-    static GameRun StartNewGame()
-    {
-        var run = new GameRun();
-        run.Do(Fade, OpenSlots, Fade, "click Canvas/Game Slots/Slot 0/Play Button", NewGame, "wait 5");
-        return run;
-    }
 
     static IEnumerable<Coords> Cells(WorldArea area)
     {
@@ -46,7 +38,7 @@ public class WorldTests
     [Fact]
     public void NewGameGeneratesEveryAreaAndPutsThePlayerInAStartingTown()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame(0))
         {
             GameManager game = GameManager.Instance;
             World world = Assert.IsType<World>(game.World);
@@ -82,7 +74,7 @@ public class WorldTests
     [Fact]
     public void ASavedWorldLoadsWithTheSameNodesCharactersCloudsAndQuests()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame(0))
         {
             GameManager game = GameManager.Instance;
             SaveLoadManager.Save(game, 0);
@@ -109,7 +101,7 @@ public class WorldTests
     [Fact]
     public void ABorderPathTakesThePlayerIntoTheNextAreaAndCountsTheVisit()
     {
-        using (var run = StartNewGame())
+        using (var run = GameRun.StartNewGame(0))
         {
             GameManager game = GameManager.Instance;
             World world = (World)game.World;
