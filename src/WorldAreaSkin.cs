@@ -3,7 +3,6 @@ using UnityEngine;
 /// <summary>
 /// The art of one world area.
 /// </summary>
-[CreateAssetMenu(menuName = "Hero Generations/World Area Skin")]
 public class WorldAreaSkin : ScriptableObject
 {
     public Sprite[] EmptyDetails;
