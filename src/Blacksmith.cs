@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 public class Blacksmith : Node
@@ -16,6 +15,8 @@ public class Blacksmith : Node
 		base.Awake();
 
 		GameManager.Instance.YearChanged += OnYearChanged;
+		// Loading skips Initialize; it creates nodes once the year is read.
+		_prevRepairYear = GameManager.Instance.CurrentYear;
 	}
 
 	protected override string[] GetDescriptionArgs() { return new string[] { RepairPerYear.ToString() }; }
@@ -57,14 +58,6 @@ public class Blacksmith : Node
 				}
 			}
 		}
-	}
-
-	// Loading skips Initialize, so repairs count from the loaded year.
-	public override void LoadObjects( BinaryReader reader )
-	{
-		base.LoadObjects( reader );
-
-		_prevRepairYear = GameManager.Instance.CurrentYear;
 	}
 
 	/// <summary>
