@@ -10,7 +10,7 @@ public class EventView : MonoBehaviour
 {
     public event Action<bool> ActiveChanged;
 
-    public bool Active { get; private set; }
+    public bool Active { get { return _currentSequence != null; } }
 
     private Dictionary<EventType, EventSequence> _sequences;
     private EventSequence _currentSequence;
@@ -34,7 +34,6 @@ public class EventView : MonoBehaviour
         _letterbox.SetActive(true);
         _currentSequence.gameObject.SetActive(true);
 
-        Active = true;
         if (ActiveChanged != null)
         {
             ActiveChanged(true);
@@ -70,7 +69,6 @@ public class EventView : MonoBehaviour
             sequence.Close();
             _letterbox.SetActive(false);
 
-            Active = false;
             if (ActiveChanged != null)
             {
                 ActiveChanged(false);
