@@ -197,7 +197,7 @@ public class CombatEvent : EventSequence
         List<Node> nodes = new List<Node>();
         foreach (Node node in runner.HostWorldArea.GetNeighbors(runner.HostNode))
         {
-            if (node != null && node.CharacterCanMoveTo(runner))
+            if (node.CharacterCanMoveTo(runner))
             {
                 nodes.Add(node);
             }

@@ -40,10 +40,7 @@ public class WorldBase : MonoBehaviour
 
         for (int i = 0; i < nodes.Count; i++)
         {
-            if (nodes[i] != null)
-            {
-                nodes[i].OnNewGenerationStarted();
-            }
+            nodes[i].OnNewGenerationStarted();
         }
     }
 
@@ -63,10 +60,7 @@ public class WorldBase : MonoBehaviour
         List<Character> characters = GetLivingCharacters();
         for (int i = 0; i < characters.Count; i++)
         {
-            if (characters[i] != null)
-            {
-                characters[i].Controller.RefreshPossibleMoves();
-            }
+            characters[i].Controller.RefreshPossibleMoves();
         }
     }
 
