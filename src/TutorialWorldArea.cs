@@ -46,7 +46,7 @@ public class TutorialWorldArea : WorldArea {
 
             
         //add the quests to the list of active quests
-        Ruin[] ruins = GetComponentsInChildren<Ruin>(true);
+        Ruin[] ruins = GetComponentsInChildren<Ruin>();
         for (int i = 0; i < ruins.Length; i++)
             Quests.Add(ruins[i].Quest);
 

@@ -125,10 +125,12 @@ public class WorldArea : MonoBehaviour
 
     /// <summary>
     /// Puts the node at coords in place of the one there, which hands over its characters and loot
-    /// and is destroyed. A node that already stands in the scene keeps its place there.
+    /// and whether it is shown, and is destroyed. A node that already stands in the scene keeps its
+    /// place there.
     /// </summary>
     public void PlaceNode(Node node, Coords coords, bool existing = false)
     {
+        Node old = GetNodeAt(coords);
         if (SetNode(node, coords, !existing))
         {
             node.Initialize();
@@ -136,7 +138,7 @@ public class WorldArea : MonoBehaviour
             if (NodePlaced != null)
                 NodePlaced(node);
 
-            node.SetActive(Clouds.IsOpen(coords));
+            node.SetActive(old == null || old.gameObject.activeSelf);
         }
     }
 
