@@ -60,7 +60,7 @@ public class DragonController : CharacterControllerAI, IActionable
 			UseDestination = _chasingPlayer;
 			if(_chasingPlayer && triggerAction)
 			{
-				GameManager.Instance.AddAction(this, ActionPriority.First);
+				GameManager.Instance.AddAction(this, 1);
 			}
 		}
 		if(_chasingPlayer)
