@@ -4,15 +4,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
-    public abstract class UIBehaviour : MonoBehaviour
-    {
-    }
-
-    public abstract class AbstractEventData
-    {
-    }
-
-    public class BaseEventData : AbstractEventData
+    public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem)
         {
@@ -20,7 +12,7 @@ namespace UnityEngine.EventSystems
     }
 
     // current is the scene's EventSystem, made on first use when the scene has none.
-    public class EventSystem : UIBehaviour
+    public class EventSystem : MonoBehaviour
     {
         internal static EventSystem _current;
         private GameObject _selected;

@@ -9,42 +9,27 @@ namespace UnityEngine
         None = 0,
         Return = 13,
         Escape = 27,
-        Alpha0 = 48,
         Alpha1 = 49,
         Alpha2 = 50,
         Alpha3 = 51,
         Alpha4 = 52,
         Alpha5 = 53,
         Alpha6 = 54,
-        Alpha7 = 55,
-        Alpha8 = 56,
-        Alpha9 = 57,
         BackQuote = 96,
         A = 97,
         B = 98,
         C = 99,
         D = 100,
-        E = 101,
-        F = 102,
         G = 103,
         H = 104,
-        I = 105,
-        J = 106,
-        K = 107,
         L = 108,
         M = 109,
-        N = 110,
-        O = 111,
-        P = 112,
         Q = 113,
-        R = 114,
         S = 115,
         T = 116,
-        U = 117,
         V = 118,
         W = 119,
         X = 120,
-        Y = 121,
         Z = 122,
         KeypadEnter = 271,
         UpArrow = 273,
@@ -118,24 +103,11 @@ namespace UnityEngine
             _buttons.Clear();
         }
 
-        // Unity's key names: letters and digits, and the arrows as "up", "down", "left", "right".
+        // Unity's key names; the game asks for letters only.
         private static KeyCode ToKeyCode(string name)
         {
             if (name.Length == 1 && name[0] >= 'a' && name[0] <= 'z')
                 return (KeyCode)name[0];
-            if (name.Length == 1 && name[0] >= '0' && name[0] <= '9')
-                return KeyCode.Alpha0 + (name[0] - '0');
-            switch (name)
-            {
-                case "up":
-                    return KeyCode.UpArrow;
-                case "down":
-                    return KeyCode.DownArrow;
-                case "left":
-                    return KeyCode.LeftArrow;
-                case "right":
-                    return KeyCode.RightArrow;
-            }
             throw new ArgumentException("Input Key named: " + name + " is unknown");
         }
     }

@@ -26,15 +26,6 @@ namespace UnityEngine
                 Engine.StopCoroutine(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            if (_coroutines == null)
-                return;
-            Coroutine co = _coroutines.Find(c => c._stack[0] == routine);
-            if (co is not null)
-                Engine.StopCoroutine(co);
-        }
-
         // Coroutines here are only ever started from an IEnumerator, which this overload never stops (as in Unity).
         public void StopCoroutine(string methodName)
         {
@@ -53,10 +44,6 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
     internal enum CoroutineWait
     {
         Frame,
@@ -67,7 +54,7 @@ namespace UnityEngine
         Ready
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour _owner;
         internal readonly List<IEnumerator> _stack = new List<IEnumerator>();
@@ -85,7 +72,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float _seconds;
 
@@ -95,11 +82,11 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         internal int _sceneBuildIndex;
         internal int _frames;

@@ -305,11 +305,7 @@ namespace UnityEngine
         }
     }
 
-    public class Collider2D : Behaviour
-    {
-    }
-
-    public class BoxCollider2D : Collider2D
+    public class BoxCollider2D : Behaviour
     {
     }
 

@@ -28,16 +28,6 @@ namespace UnityEngine.Events
             AddCall(call, Engine.Loading > 0 || Engine.AssetDepth > 0);
         }
 
-        internal void RemoveCall(Delegate call)
-        {
-            int index = _calls.IndexOf(call);
-            if (index >= 0)
-            {
-                _calls.RemoveAt(index);
-                _persistent.RemoveAt(index);
-            }
-        }
-
         internal Delegate[] Calls
         {
             get { return _calls.ToArray(); }
@@ -67,11 +57,6 @@ namespace UnityEngine.Events
             AddCall(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveCall(call);
-        }
-
         public void Invoke()
         {
             foreach (Delegate call in Calls)
@@ -86,11 +71,6 @@ namespace UnityEngine.Events
             AddCall(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveCall(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (Delegate call in Calls)
@@ -101,7 +81,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : UIBehaviour
+    public abstract class Graphic : MonoBehaviour
     {
         [SerializeField]
         private Color _color = Color.white;
@@ -113,11 +93,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField]
         private string _text = string.Empty;
@@ -138,7 +114,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField]
         private Sprite _sprite;
@@ -150,21 +126,17 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class BaseMeshEffect : UIBehaviour
+    public class Shadow : MonoBehaviour
     {
     }
 
-    public class Shadow : BaseMeshEffect
-    {
-    }
-
-    public class CanvasScaler : UIBehaviour
+    public class CanvasScaler : MonoBehaviour
     {
         [field: SerializeField]
         public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
     }
 
-    public class Selectable : UIBehaviour
+    public class Selectable : MonoBehaviour
     {
         [SerializeField]
         private bool _interactable = true;

@@ -3,20 +3,16 @@ using UnityEngine;
 
 namespace Colorful
 {
-    public abstract class BaseEffect : MonoBehaviour
-    {
-    }
-
-    public class FastVignette : BaseEffect
+    public class FastVignette : MonoBehaviour
     {
         public Color Color;
     }
 
-    public class VintageFast : BaseEffect
+    public class VintageFast : MonoBehaviour
     {
     }
 
-    public class ContrastVignette : BaseEffect
+    public class ContrastVignette : MonoBehaviour
     {
     }
 }

@@ -3,15 +3,11 @@ using UnityEngine;
 
 namespace UnityStandardAssets.ImageEffects
 {
-    public abstract class PostEffectsBase : MonoBehaviour
+    public class BloomOptimized : MonoBehaviour
     {
     }
 
-    public class BloomOptimized : PostEffectsBase
-    {
-    }
-
-    public class TiltShift : PostEffectsBase
+    public class TiltShift : MonoBehaviour
     {
     }
 }

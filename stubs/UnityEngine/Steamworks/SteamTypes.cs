@@ -19,8 +19,7 @@ namespace Steamworks
 
     public enum ELeaderboardUploadScoreMethod
     {
-        k_ELeaderboardUploadScoreMethodKeepBest = 1,
-        k_ELeaderboardUploadScoreMethodForceUpdate
+        k_ELeaderboardUploadScoreMethodForceUpdate = 2
     }
 
     public enum ELeaderboardDataRequest

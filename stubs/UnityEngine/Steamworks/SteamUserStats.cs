@@ -11,7 +11,6 @@ namespace Steamworks
         private class Leaderboard
         {
             public string Name;
-            public ELeaderboardSortMethod SortMethod;
             public int? Score;
         }
 
@@ -134,7 +133,7 @@ namespace Steamworks
             int index = _leaderboards.FindIndex(b => b.Name == pchLeaderboardName);
             if (index < 0)
             {
-                _leaderboards.Add(new Leaderboard { Name = pchLeaderboardName, SortMethod = eLeaderboardSortMethod });
+                _leaderboards.Add(new Leaderboard { Name = pchLeaderboardName });
                 index = _leaderboards.Count - 1;
             }
             return SteamAPI.Call(new LeaderboardFindResult_t { m_hSteamLeaderboard = new SteamLeaderboard_t((ulong)index + 1), m_bLeaderboardFound = 1 });
@@ -144,11 +143,8 @@ namespace Steamworks
         {
             Leaderboard board = _leaderboards[(int)hSteamLeaderboard.m_SteamLeaderboard - 1];
             bool hadScore = board.Score.HasValue;
-            bool changed;
-            if (eLeaderboardUploadScoreMethod == ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodForceUpdate)
-                changed = !hadScore || nScore != board.Score.Value;
-            else
-                changed = !hadScore || (board.SortMethod == ELeaderboardSortMethod.k_ELeaderboardSortMethodDescending ? nScore > board.Score.Value : nScore < board.Score.Value);
+            // The game always forces the update.
+            bool changed = !hadScore || nScore != board.Score.Value;
             if (changed)
                 board.Score = nScore;
             return SteamAPI.Call(new LeaderboardScoreUploaded_t
