@@ -28,8 +28,8 @@ namespace UnityEngine
     // <path>.json is a ScriptableObject {"type": T, field: value, ...} or a prefab {"name", "active",
     // "components": [{"type": T, field: value, ...}], "children": [...]}; .xml, .txt and .csv are TextAssets.
     // The first "type" names the class; a second one sets a field called type (Node.type).
-    // A reference to an object is "@Path" (another asset), "#Child/Path" (inside the same prefab), or, for a
-    // Sprite, AudioClip, Texture or Material, a plain name (a blank placeholder of that name).
+    // A reference to an object is "@Path" (another asset) or, for a Sprite, AudioClip, Texture or Material,
+    // a plain name (a blank placeholder of that name).
     public static class Resources
     {
         private static readonly string[] Extensions = { ".json", ".xml", ".txt", ".csv" };
@@ -112,14 +112,14 @@ namespace UnityEngine
                         Object asset = (Object)Cloner.Create(ResolveType(typeName.GetString()));
                         asset.name = name;
                         _cache[path] = asset;
-                        SetMembers(asset, root, null);
+                        SetMembers(asset, root);
                         return asset;
                     }
                     var built = new List<KeyValuePair<Component, JsonElement>>();
                     GameObject prefab = Build(root, name, null, built);
                     _cache[path] = prefab;
                     foreach (KeyValuePair<Component, JsonElement> pair in built)
-                        SetMembers(pair.Key, pair.Value, prefab);
+                        SetMembers(pair.Key, pair.Value);
                     return prefab;
                 }
                 finally
@@ -162,7 +162,7 @@ namespace UnityEngine
             return go;
         }
 
-        private static void SetMembers(object target, JsonElement element, GameObject prefab)
+        private static void SetMembers(object target, JsonElement element)
         {
             bool named = false;
             foreach (JsonProperty property in element.EnumerateObject())
@@ -176,9 +176,9 @@ namespace UnityEngine
                 FieldInfo field = member as FieldInfo;
                 PropertyInfo setter = member as PropertyInfo;
                 if (field != null)
-                    field.SetValue(target, Convert(property.Value, field.FieldType, prefab));
+                    field.SetValue(target, Convert(property.Value, field.FieldType));
                 else if (setter != null)
-                    setter.SetValue(target, Convert(property.Value, setter.PropertyType, prefab));
+                    setter.SetValue(target, Convert(property.Value, setter.PropertyType));
                 else
                     Debug.LogWarning("Resources: " + target.GetType().Name + " has no field " + property.Name);
             }
@@ -203,27 +203,23 @@ namespace UnityEngine
             return member;
         }
 
-        private static object Convert(JsonElement value, Type type, GameObject prefab)
+        private static object Convert(JsonElement value, Type type)
         {
-            if (value.ValueKind == JsonValueKind.Null)
-                return type.IsValueType ? Activator.CreateInstance(type) : null;
             if (type == typeof(string))
                 return value.ValueKind == JsonValueKind.String ? value.GetString() : value.GetRawText();
             if (type == typeof(bool))
                 return value.GetBoolean();
             if (type.IsEnum)
-                return value.ValueKind == JsonValueKind.String ? Enum.Parse(type, value.GetString()) : Enum.ToObject(type, value.GetInt64());
+                return Enum.Parse(type, value.GetString());
             if (type.IsPrimitive)
                 return System.Convert.ChangeType(value.GetDouble(), type);
-            if (typeof(Object).IsAssignableFrom(type))
-                return Reference(value.GetString(), type, prefab);
             if (type.IsArray)
             {
                 Type elementType = type.GetElementType();
                 JsonElement[] items = value.EnumerateArray().ToArray();
                 Array array = Array.CreateInstance(elementType, items.Length);
                 for (int i = 0; i < items.Length; i++)
-                    array.SetValue(Convert(items[i], elementType, prefab), i);
+                    array.SetValue(Convert(items[i], elementType), i);
                 return array;
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
@@ -231,54 +227,15 @@ namespace UnityEngine
                 Type elementType = type.GetGenericArguments()[0];
                 IList list = (IList)Activator.CreateInstance(type);
                 foreach (JsonElement item in value.EnumerateArray())
-                    list.Add(Convert(item, elementType, prefab));
+                    list.Add(Convert(item, elementType));
                 return list;
             }
-            if (type.IsValueType && value.ValueKind == JsonValueKind.Array)
-                return Struct(value, type);
-            if (value.TryGetProperty("type", out JsonElement typeName))
-                type = ResolveType(typeName.GetString());
-            object result = type.IsValueType ? Activator.CreateInstance(type) : Cloner.Create(type);
-            SetMembers(result, value, prefab);
-            return result;
+            return Reference(value.GetString(), type);
         }
 
-        // [x, y, z] and the like: a constructor taking that many numbers, else the fields in order.
-        private static object Struct(JsonElement value, Type type)
+        // Any other value is an object: a placeholder or an asset.
+        private static object Reference(string text, Type type)
         {
-            double[] numbers = value.EnumerateArray().Select(e => e.GetDouble()).ToArray();
-            foreach (ConstructorInfo constructor in type.GetConstructors())
-            {
-                ParameterInfo[] parameters = constructor.GetParameters();
-                if (parameters.Length == numbers.Length && parameters.All(p => p.ParameterType.IsPrimitive))
-                    return constructor.Invoke(parameters.Select((p, i) => System.Convert.ChangeType(numbers[i], p.ParameterType)).ToArray());
-            }
-            object result = Activator.CreateInstance(type);
-            FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public);
-            for (int i = 0; i < numbers.Length && i < fields.Length; i++)
-                fields[i].SetValue(result, System.Convert.ChangeType(numbers[i], fields[i].FieldType));
-            return result;
-        }
-
-        private static object Reference(string text, Type type, GameObject prefab)
-        {
-            if (text == null)
-                return null;
-            if (text.StartsWith("#"))
-            {
-                Transform t = prefab._transform;
-                if (text.Length > 1)
-                {
-                    foreach (string part in text.Substring(1).Split('/'))
-                        t = t?.Find(part);
-                }
-                if (t is null)
-                {
-                    Debug.LogWarning("Resources: no object " + text + " in " + prefab.name);
-                    return null;
-                }
-                return Pick(t._gameObject, type);
-            }
             bool placeholder = type == typeof(Sprite) || type == typeof(AudioClip) || type == typeof(Material) || typeof(Texture).IsAssignableFrom(type);
             if (placeholder && !text.StartsWith("@"))
                 return Placeholder(text, type);
@@ -290,13 +247,8 @@ namespace UnityEngine
             }
             GameObject go = asset as GameObject;
             if (go is not null)
-                return Pick(go, type);
+                return type.IsAssignableFrom(typeof(GameObject)) ? go : go.GetComponent(type);
             return type.IsInstanceOfType(asset) ? asset : null;
-        }
-
-        private static object Pick(GameObject go, Type type)
-        {
-            return type.IsAssignableFrom(typeof(GameObject)) ? go : go.GetComponent(type);
         }
 
         private static Object Placeholder(string name, Type type)
@@ -320,39 +272,17 @@ namespace UnityEngine
             Type type;
             if (_types.TryGetValue(name, out type))
                 return type;
-            type = SearchType(name);
-            if (type == null)
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-                {
-                    foreach (AssemblyName reference in assembly.GetReferencedAssemblies())
-                    {
-                        try
-                        {
-                            Assembly.Load(reference);
-                        }
-                        catch (Exception)
-                        {
-                        }
-                    }
-                }
-                type = SearchType(name);
+                type = assembly.GetType(name);
+                if (type != null)
+                    break;
             }
+            type = type ?? typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsNested);
             if (type == null)
                 throw new InvalidOperationException("Resources: unknown type " + name);
             _types[name] = type;
             return type;
-        }
-
-        private static Type SearchType(string name)
-        {
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type type = assembly.GetType(name);
-                if (type != null)
-                    return type;
-            }
-            return typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && !t.IsNested);
         }
     }
 }
