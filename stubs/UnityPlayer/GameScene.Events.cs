@@ -1,7 +1,6 @@
 // Part of the start: builds the game scene's EventView, as the scene file would hold it: the letterbox the player is
 // brought into, and the combat, shop and town-visit sequences with the buttons that drive them.
 using Assets._Project.Scripts;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 using static UnityPlayer.SceneKit;
@@ -34,11 +33,11 @@ namespace UnityPlayer
             {
                 Transform stats = Ui(side, go.transform).transform;
                 foreach (string property in new[] { "Name", "Strength", "Damage", "Armor" })
-                    Binding(property, stats, property);
+                    Binding(Label(property, stats), property);
             }
 
-            Label("Text", Button("Fight", go.transform, combat.OnFightClicked).transform, ScriptLocalization.Get("Fight"));
-            Label("Text", Button("Run", go.transform, combat.OnRunClicked).transform, ScriptLocalization.Get("Run"));
+            TextButton("Fight", go.transform, "Fight", combat.OnFightClicked);
+            TextButton("Run", go.transform, "Run", combat.OnRunClicked);
         }
 
         static void BuildShopEvent(Transform view)
@@ -48,7 +47,7 @@ namespace UnityPlayer
             shop.Type = EventType.Shop;
 
             Transform bottomRow = Ui("BottomRow", Ui("HUD", go.transform).transform).transform;
-            Binding("Money", Ui("Left", bottomRow).transform, "Money");
+            Binding(Label("Money", Ui("Left", bottomRow).transform), "Money");
             Transform right = Ui("Right", bottomRow).transform;
             Ui("Selected Item Icon", right, typeof(Image));
             Label("Selected Item Name", right);
@@ -67,7 +66,7 @@ namespace UnityPlayer
                 Label("Action", Ui("SelectorArrow", slot.transform).transform);
             }
 
-            Label("Text", Button("Exit", go.transform, shop.OnExitSignClicked).transform, ScriptLocalization.Get("Leave"));
+            TextButton("Exit", go.transform, "Leave", shop.OnExitSignClicked);
         }
 
         static void BuildTownEvent(Transform view)
@@ -87,7 +86,7 @@ namespace UnityPlayer
                 Label("MatingBonusAmountText", Ui("BonusIcon", Ui("BonusBack", slot.transform, typeof(Image)).transform, typeof(Image)).transform);
                 Ui("Preview", slot.transform, typeof(CharacterPreview));
                 foreach (string property in new[] { "Strength", "Damage" })
-                    Binding(property, slot.transform, property);
+                    Binding(Label(property, slot.transform), property);
                 foreach (string trait in new[] { "Trait1", "Trait2" })
                     Ui(trait, slot.transform, typeof(Image), typeof(LootView)).GetComponent<LootView>().PropertyName = trait;
                 Transform requirement = Ui("Requirement", slot.transform, typeof(Image)).transform;
@@ -103,13 +102,7 @@ namespace UnityPlayer
                 Add<Button>(card).onClick.AddListener(card.GetComponent<FlipCard>().OnClicked);
             }
 
-            Label("Text", Button("Leave", go.transform, town.OnLeaveClicked).transform, ScriptLocalization.Get("Leave"));
-        }
-
-        // A Text bound to the property of the source its sequence sets.
-        static void Binding(string name, Transform parent, string property)
-        {
-            Label(name, parent).gameObject.AddComponent<TextBinding>().PropertyName = property;
+            TextButton("Leave", go.transform, "Leave", town.OnLeaveClicked);
         }
 
         static void Spot(GameObject go, float x, float y, float width = 0f, float height = 0f)

@@ -27,7 +27,7 @@ namespace UnityPlayer
             BuildBuildBar(hud);
             BuildBlueprintsWindow(hud);
             BuildPauseMenu(hud);
-            BuildMessageBox(hud);
+            MessageBox(hud);
 
             GameObject tooltip = Ui("TooltipWindow", hud, typeof(Image), typeof(TooltipWindow));
             Label("Text", tooltip.transform);
@@ -201,42 +201,6 @@ namespace UnityPlayer
             TextButton("ResumeButton", background, "Resume", pauseMenu.OnResumeClicked);
         }
 
-        static void BuildMessageBox(Transform hud)
-        {
-            GameObject box = Ui("MessageBox", hud, typeof(MessageBox), typeof(IconSkin), typeof(Fader));
-            MessageBox messageBox = box.GetComponent<MessageBox>();
-            IconSkin icons = box.GetComponent<IconSkin>();
-            icons.None = Art("None");
-            icons.MessageBasic = Art("MessageBasic");
-            icons.Heart = Art("Heart");
-            icons.FlipCard = Art("FlipCard");
-            icons.CheckMark = Art("CheckMark");
-            icons.Male = Art("Male");
-            icons.Female = Art("Female");
-
-            Ui("ClickBlocker", box.transform, typeof(Image));
-            GameObject content = Ui("MessageBox", box.transform, typeof(Image), typeof(Scaler));
-            RectTransform contentRect = (RectTransform)content.transform;
-            contentRect.anchorMin = new Vector2(0.25f, 0.3f);
-            contentRect.anchorMax = new Vector2(0.75f, 0.7f);
-            Label("Title", content.transform);
-            Label("Message", content.transform);
-            Ui("Icon", content.transform, typeof(Image));
-            Ui("NameInputField", content.transform, typeof(Image), typeof(InputField)).GetComponent<InputField>().onEndEdit.AddListener(messageBox.OnEndEdit);
-            Transform buttons = Ui("Buttons", content.transform).transform;
-            TextButton("Button 0", buttons, null, () => messageBox.OnButtonClicked(0));
-            TextButton("Button 1", buttons, null, () => messageBox.OnButtonClicked(1));
-            TextButton("Button 2", buttons, null, () => messageBox.OnButtonClicked(2));
-        }
-
-        // A button with a label; a term is shown in the current language, as the scene's localize components would.
-        static Button TextButton(string name, Transform parent, string term, UnityEngine.Events.UnityAction onClick)
-        {
-            Button button = Button(name, parent, onClick);
-            Label("Text", button.transform, term != null ? ScriptLocalization.Get(term) : string.Empty);
-            return button;
-        }
-
         // Where a sliding panel sits on screen (GUI camera units); it slides away from there and back.
         static SlidingPanel Place(GameObject panel, float x, float y)
         {
@@ -247,13 +211,6 @@ namespace UnityPlayer
         static void Binding(Text text, string propertyName)
         {
             Add<TextBinding>(text.gameObject).PropertyName = propertyName;
-        }
-
-        static Sprite Art(string name)
-        {
-            Sprite sprite = new Sprite();
-            sprite.name = name;
-            return sprite;
         }
     }
 }

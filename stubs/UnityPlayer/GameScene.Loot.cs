@@ -12,16 +12,11 @@ namespace UnityPlayer
     {
         static partial void BuildLootTargets()
         {
-            GameObject callout = Prefab(() =>
-            {
-                GameObject go = Ui("Callout", null, typeof(Image), typeof(Scaler), typeof(Callout));
-                Ui("Text", go.transform, typeof(Text), typeof(Shadow));
-                return go;
-            });
+            GameObject callout = CalloutPrefab("Callout").gameObject;
             _hudCanvas.GetComponentInChildren<CalloutHost>().Callout = callout;
             _worldCanvas.GetComponentInChildren<CalloutHost>().Callout = callout;
 
-            Transform view = FindByPath(_hudCanvas.transform, "Sidebar/Info Panel/Character View");
+            Transform view = _hudCanvas.transform.Find("Sidebar").Find("Info Panel").Find("Character View");
             LootTarget(view.Find("HeroStat_Money"), TargetType.Money);
             LootTarget(view.Find("HeroStat_Life"), TargetType.Lifespan);
             LootTarget(view.Find("HeroStat_Strength"), TargetType.Strength);
@@ -50,11 +45,15 @@ namespace UnityPlayer
             Ui("CalloutTarget", parent, typeof(LootCalloutTarget)).GetComponent<LootCalloutTarget>().type = type;
         }
 
-        static Transform FindByPath(Transform root, string path)
+        // A callout prefab: an image that flies to its target, with a shadowed text.
+        static Callout CalloutPrefab(string name)
         {
-            foreach (string name in path.Split('/'))
-                root = root.Find(name);
-            return root;
+            return Prefab(() =>
+            {
+                GameObject go = Ui(name, null, typeof(Image), typeof(Scaler), typeof(Callout));
+                Ui("Text", go.transform, typeof(Text), typeof(Shadow));
+                return go;
+            }).GetComponent<Callout>();
         }
     }
 }

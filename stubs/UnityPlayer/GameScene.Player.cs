@@ -20,11 +20,11 @@ namespace UnityPlayer
             foreach (Direction direction in Enum.GetValues(typeof(Direction)))
             {
                 GameObject cell = SceneKit.Obj(direction == Direction.None ? "Center" : direction.ToString(), grid.transform, typeof(SpriteRenderer));
-                cell.GetComponent<SpriteRenderer>().sprite = new Sprite { name = "move" };
+                cell.GetComponent<SpriteRenderer>().sprite = SceneKit.Art("move");
                 Coords offset = Coords.DirectionToCoords(direction);
                 cell.transform.localPosition = new Vector3(offset.x, offset.y, 0f);
             }
-            SceneKit.Obj("Cursor", grid.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = new Sprite { name = "cursor" };
+            SceneKit.Obj("Cursor", grid.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = SceneKit.Art("cursor");
         }
 
         // A hero's rig: one SpriteRenderer a part, with the hero prefab's skins.

@@ -1,6 +1,5 @@
 // Part of the start: the tutorial world's hand-placed parts, as the game scene holds them: the tutorial town, the ruin,
 // the path the opening sequence leads along, two trolls, the player's start position and the skip button.
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 using static UnityPlayer.SceneKit;
@@ -37,17 +36,11 @@ namespace UnityPlayer
                 "Tutorial/Take Idol Home", "Tutorial/Take Idol Home", "Tutorial/Take Idol Home",
                 "Tutorial/Leave", "Tutorial/Leave", "Tutorial/Leave"
             };
-            sequence._targetArrowPrefab = Prefab(() =>
-            {
-                GameObject arrow = Ui("TargetArrow", null, typeof(Image), typeof(Scaler), typeof(Callout));
-                arrow.GetComponent<Image>().sprite = Art("TargetArrow");
-                arrow.GetComponent<Callout>().StartSizeZero = false;
-                Ui("Text", arrow.transform, typeof(Text), typeof(Shadow));
-                return arrow;
-            }).GetComponent<Callout>();
+            sequence._targetArrowPrefab = CalloutPrefab("TargetArrow");
+            sequence._targetArrowPrefab.GetComponent<Image>().sprite = Art("TargetArrow");
+            sequence._targetArrowPrefab.StartSizeZero = false;
 
-            Button skip = Button("SkipTutorialButton", _hudCanvas.transform, _tutorialWorld.GetComponent<TutorialWorld>().OnSkipClicked);
-            Label("Text", skip.transform, ScriptLocalization.Get("Skip Tutorial"));
+            Button skip = TextButton("SkipTutorialButton", _hudCanvas.transform, "Skip Tutorial", _tutorialWorld.GetComponent<TutorialWorld>().OnSkipClicked);
             _tutorialWorld.GetComponent<TutorialWorld>().SkipTutorialButton = skip.gameObject;
         }
 

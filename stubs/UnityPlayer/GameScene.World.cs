@@ -1,6 +1,5 @@
 // Part of the start (stands in for the game scene's data): GameManager's object, "World" and "Tutorial World" with
 // their areas, and the cameras.
-using System;
 using Colorful;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
@@ -16,10 +15,7 @@ namespace UnityPlayer
                 typeof(SpecialEventManager), typeof(AudioSource));
             GameManager gameManager = _gameManager.GetComponent<GameManager>();
             gameManager.SpecialEventManager = _gameManager.GetComponent<SpecialEventManager>();
-            string[] music = Enum.GetNames(typeof(GameManager.MusicChangeType));
-            gameManager.MusicClips = new AudioClip[music.Length];
-            for (int i = 0; i < music.Length; i++)
-                gameManager.MusicClips[i] = new AudioClip { name = music[i] };
+            gameManager.MusicClips = Clips(typeof(GameManager.MusicChangeType));
         }
 
         // The areas of the game world lie side by side, two columns wide, with a border path where

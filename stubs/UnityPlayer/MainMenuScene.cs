@@ -23,11 +23,7 @@ namespace UnityPlayer
             camera.transform.position = new Vector3(0f, 0f, -10f);
 
             GameObject sounds = Obj("SoundEffects", null, typeof(AudioSource), typeof(SoundEffectsController));
-            SoundEffectsController soundEffects = sounds.GetComponent<SoundEffectsController>();
-            string[] soundNames = Enum.GetNames(typeof(SoundType));
-            soundEffects.SfxClips = new AudioClip[soundNames.Length];
-            for (int i = 0; i < soundNames.Length; i++)
-                soundEffects.SfxClips[i] = new AudioClip { name = soundNames[i] };
+            sounds.GetComponent<SoundEffectsController>().SfxClips = Clips(typeof(SoundType));
 
             GameObject music = Obj("Music", null, typeof(AudioSource), typeof(MusicManager));
 
@@ -99,7 +95,7 @@ namespace UnityPlayer
             menu.menuLoadingTipPanel = Panel("Loading Tip", root, false);
             menu.loadingText = Label("Loading Text", menu.menuLoadingTipPanel.transform);
 
-            BuildMessageBox();
+            MessageBox(null, typeof(Canvas));
         }
 
         // A save slot: its name, life and fame, generation, character preview and buttons.
@@ -147,27 +143,6 @@ namespace UnityPlayer
             slider.maxValue = max;
             slider.onValueChanged.AddListener(onChanged);
             Label("Handle", Ui("Handle Slide Area", slider.transform).transform);
-        }
-
-        static void BuildMessageBox()
-        {
-            GameObject go = Ui("MessageBox", null, typeof(Canvas), typeof(IconSkin), typeof(MessageBox));
-            MessageBox box = go.GetComponent<MessageBox>();
-            go.GetComponent<IconSkin>().MessageBasic = new Sprite { name = "MessageBasic" };
-            Ui("ClickBlocker", go.transform, typeof(Image));
-            RectTransform content = (RectTransform)Ui("MessageBox", go.transform, typeof(Image), typeof(Fader), typeof(Scaler)).transform;
-            content.anchorMin = new Vector2(0.2f, 0.3f);
-            content.anchorMax = new Vector2(0.8f, 0.7f);
-            Label("Title", content);
-            Label("Message", content);
-            Ui("Icon", content, typeof(Image));
-            Transform buttons = Ui("Buttons", content).transform;
-            for (int i = 0; i < 3; i++)
-            {
-                int index = i;
-                Label("Text", Button("Button " + i, buttons, () => box.OnButtonClicked(index)).transform);
-            }
-            Ui("Name Input", content, typeof(InputField));
         }
 
         // A panel the menu switches and fades.
