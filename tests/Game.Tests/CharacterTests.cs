@@ -13,23 +13,6 @@ public class CharacterTests
         return GameManager.Instance;
     }
 
-    static Node Neighbor(Character character, Direction direction)
-    {
-        return character.HostWorldArea.GetNodeAt(character.WorldAreaCoords + direction);
-    }
-
-    // The first side the player may step to.
-    static Node FreeNeighbor(Player player)
-    {
-        CharacterControllerHuman controller = (CharacterControllerHuman)player.Controller;
-        foreach (Direction side in DirectionHelper.SideDirections)
-        {
-            if (controller.CanMoveInDiection(side))
-                return Neighbor(player, side);
-        }
-        return null;
-    }
-
     [Fact]
     public void TappingANeighbourMovesTheHeroAndAdvancesTheYearWhileFarNodesAndWaterAreRefused()
     {
@@ -47,53 +30,34 @@ public class CharacterTests
                 if (far == null && player.HostWorldArea.InRange(coords))
                     far = player.HostWorldArea.GetNodeAt(coords);
             }
-            run.Do(GameRun.Tap(far), "wait 2");
+            run.Do(GameRun.Tap(far));
+            run.WaitForPlayer();
             Assert.Same(start, player.HostNode);
             Assert.Equal(year, game.CurrentYear);
 
-            Node next = FreeNeighbor(player);
+            Node next = GameRun.FreeNeighbor();
             player.HostWorldArea.PlaceNode(NodeType.Water, next.WorldAreaCoords);
             Node water = player.HostWorldArea.GetNodeAt(next.WorldAreaCoords);
             player.Controller.RefreshPossibleMoves();
-            run.Do(GameRun.Tap(water), "wait 2");
+            run.Do(GameRun.Tap(water));
+            run.WaitForPlayer();
             Assert.Same(start, player.HostNode);
 
-            next = FreeNeighbor(player);
-            run.Do(GameRun.Tap(next), "wait 3");
+            next = GameRun.FreeNeighbor();
+            run.Do(GameRun.Tap(next));
+            run.WaitForPlayer();
             Assert.Same(next, player.HostNode);
             Assert.Equal(next.transform.position, player.transform.position);
             Assert.Equal(year + 1, game.CurrentYear);
             Assert.True(game.WaitingForPlayerMove());
 
             // The arrow keys step the same way.
-            string[] arrows = { "", "LeftArrow", "UpArrow", "RightArrow", "DownArrow" };
-            next = FreeNeighbor(player);
-            Direction direction;
-            Coords.CoordsToDirection(next.WorldAreaCoords - player.WorldAreaCoords, out direction);
-            run.Do("key " + arrows[(int)direction], "wait 3");
+            next = GameRun.FreeNeighbor();
+            run.Do(GameRun.KeyTowards(next));
+            run.WaitForPlayer();
             Assert.Same(next, player.HostNode);
             Assert.Equal(year + 2, game.CurrentYear);
         }
-    }
-
-    // Takes the wandering monsters off the map, so that no fight breaks into a test's turns.
-    static void Calm(GameManager game)
-    {
-        foreach (WorldArea area in game.World.WorldAreas)
-        {
-            foreach (Character monster in area.Characters.FindAll(c => c.Controller is CharacterControllerAI))
-            {
-                monster.HostNode.RemoveCharacter(monster);
-                area.RemoveCharacter(monster);
-                Object.Destroy(monster.gameObject);
-            }
-        }
-    }
-
-    // Waits a turn on the player's own node.
-    static void Turn(GameRun run, Player player)
-    {
-        run.Do(GameRun.Tap(player.HostNode), "wait 3");
     }
 
     [Fact]
@@ -102,7 +66,7 @@ public class CharacterTests
         using (var run = new GameRun())
         {
             GameManager game = NewGame(run);
-            Calm(game);
+            GameRun.Calm();
             Player player = game.Player;
             WorldArea area = player.HostWorldArea;
 
@@ -131,16 +95,16 @@ public class CharacterTests
             controller.Destination = home.WorldAreaCoords;
             // Moves are chosen as each turn starts; this one was chosen before the orders.
             controller.RefreshPossibleMoves();
-            Turn(run, player);
+            run.PassTurn();
             Assert.Same(home, troll.HostNode);
 
             controller.Destination = target.WorldAreaCoords;
             controller.RefreshPossibleMoves();
-            Turn(run, player);
+            run.PassTurn();
             Assert.Equal(1f, troll.WorldAreaCoords.SqrDistance(target.WorldAreaCoords));
-            Turn(run, player);
+            run.PassTurn();
             Assert.Same(target, troll.HostNode);
-            Turn(run, player);
+            run.PassTurn();
             Assert.Same(target, troll.HostNode);
 
             controller.UseDestination = false;
@@ -150,7 +114,7 @@ public class CharacterTests
                 controller.RefreshPossibleMoves(true);
                 Assert.NotSame(troll.HostNode, controller.TargetNode);
                 Assert.Equal(1f, before.SqrDistance(controller.TargetNode.WorldAreaCoords));
-                Turn(run, player);
+                run.PassTurn();
                 Assert.True(before.SqrDistance(troll.WorldAreaCoords) <= 1f);
             }
         }
@@ -162,11 +126,11 @@ public class CharacterTests
         using (var run = new GameRun())
         {
             GameManager game = NewGame(run);
-            Calm(game);
+            GameRun.Calm();
             Player player = game.Player;
             player.Life.Lifespan = 120;
             int age = player.Life.Age;
-            Turn(run, player);
+            run.PassTurn();
             Assert.Equal(age + 1, player.Life.Age);
             Assert.Equal(LifeStage.Child, player.CurrentLifeStage);
 
@@ -227,9 +191,10 @@ public class CharacterTests
             Assert.Equal(damage + 1, player.Damage);
             Assert.Equal(money, player.Money);
 
-            Node next = FreeNeighbor(player);
+            Node next = GameRun.FreeNeighbor();
             game.Sidebar.TargetNode = next;
-            run.Do(Ctrl + "T", "wait 1");
+            run.Do(Ctrl + "T");
+            run.WaitForPlayer();
             Assert.Same(next, player.HostNode);
             Assert.Equal(next.transform.position, player.transform.position);
         }
@@ -241,23 +206,21 @@ public class CharacterTests
         using (var run = new GameRun())
         {
             GameManager game = NewGame(run);
-            Calm(game);
+            GameRun.Calm();
             // A monster that dies in the fog is gone from its node by the save.
             Character troll = CharacterFactory.CreateFodder(CharacterType.Troll, 20);
             game.World.WorldAreas[1].FindNodes(NodeType.Blank)[0].AddCharacter(troll, true, true);
             troll.Life.Lifespan = 0;
             Player player = game.Player;
             player.Life.BirthYear -= 20;
-            Turn(run, player);
-            run.Do("wait 8");
+            run.PassTurn();
             Assert.Equal(LifeStage.Youth, player.CurrentLifeStage);
             sbyte[] look = player.Rig.GetIndices();
             Vector3 home = player.HomeTown.transform.position;
             int strength = player.Strength;
 
             run.Restart();
-            run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 1/Play Button", "wait 4");
-            game = GameManager.Instance;
+            game = run.Continue();
             player = game.Player;
             Assert.True(player.gameObject.activeSelf);
             Assert.Equal(look, player.Rig.GetIndices());
@@ -266,7 +229,7 @@ public class CharacterTests
             Assert.Equal(home, player.HomeTown.transform.position);
 
             int year = game.CurrentYear;
-            Turn(run, player);
+            run.PassTurn();
             Assert.Equal(year + 1, game.CurrentYear);
             Assert.Equal(LifeStage.Youth, player.CurrentLifeStage);
             Assert.True(SaveLoadManager.SaveFileExists(1));

@@ -7,10 +7,7 @@ public class EventTests
     // The first node the player may step onto, and the key that steps there.
     static Node Beside(out string key)
     {
-        Player player = GameManager.Instance.Player;
-        var controller = (CharacterControllerHuman)player.Controller;
-        Direction direction = DirectionHelper.SideDirections.First(d => controller.CanMoveInDiection(d));
-        Node node = player.HostWorldArea.GetNodeAt(player.WorldAreaCoords + Coords.DirectionToCoords(direction));
+        Node node = GameRun.FreeNeighbor();
         key = GameRun.KeyTowards(node);
         return node;
     }
@@ -114,7 +111,7 @@ public class EventTests
             game.Player.HostNode.AddCharacter(monster, true, true);
             monster.Life.Lifespan = 0;
             game.AddAction(monster);
-            run.Do("wait 1");
+            run.WaitForPlayer();
             Assert.False(game.ExecutingActions);
             Assert.False(game.EventView.Active);
 
@@ -140,7 +137,8 @@ public class EventTests
             int price = ((StatBonus)shop.Prices[0]).Value;
 
             Assert.Contains("Action \"Buy\"", run.Do(key, "wait 1", "key Return", "wait 1", "show HUDCanvas/EventView/Shop/Item1"));
-            run.Do("key Return", "wait 3", "click HUDCanvas/EventView/Shop/Exit", "wait 2");
+            run.Do("key Return", "wait 3", "click HUDCanvas/EventView/Shop/Exit");
+            run.WaitForPlayer();
             Assert.Equal(1000 - price, player.Money);
             Assert.True(player.HasEquipment(first.Type));
             Assert.Null(shop.Items[0]);
@@ -160,7 +158,8 @@ public class EventTests
             player.ReceiveLoot(item);
 
             Assert.Contains("Action \"Sell\"", run.Do(key, "wait 1", "key Return", "wait 1", "show HUDCanvas/EventView/Shop/Item1"));
-            run.Do("key Return", "wait 3", "click HUDCanvas/EventView/Shop/Exit", "wait 2");
+            run.Do("key Return", "wait 3", "click HUDCanvas/EventView/Shop/Exit");
+            run.WaitForPlayer();
             Assert.Equal(1000 + item.Price / 2, player.Money);
             Assert.Null(player.Item1);
         }
@@ -170,8 +169,7 @@ public class EventTests
     static Town HomeTownWithMates()
     {
         Town town = (Town)GameManager.Instance.Player.HostNode;
-        string key;
-        Place<Node>(NodeType.District, Beside(out key).WorldAreaCoords);
+        Place<Node>(NodeType.District, GameRun.FreeNeighbor().WorldAreaCoords);
         town.RefreshTownType();
         return town;
     }
@@ -218,7 +216,8 @@ public class EventTests
             run.Do("key Return", "wait 1", "key Return", "wait 3");
             Assert.Equal(1, game.CurrentGeneration);
             Assert.True(game.EventView.Active);
-            run.Do("click HUDCanvas/EventView/Town/Leave", "wait 2");
+            run.Do("click HUDCanvas/EventView/Town/Leave");
+            run.WaitForPlayer();
             Assert.False(game.EventView.Active);
 
             Coords free = Coords.SideCoords.Select(c => town.WorldAreaCoords + c).First(c => town.HostWorldArea.GetNodeAt(c).type == NodeType.BuildLocation);
@@ -270,8 +269,7 @@ public class EventTests
             Assert.Equal(new byte[] { 5, 1, 0, 2, 3, 4 }.OrderBy(b => b), shown.OrderBy(b => b));
 
             run.Restart();
-            run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot 1/Play Button");
-            game = run.WaitForPlayer();
+            game = run.Continue();
             Assert.Equal(shown, SavedEvents(game));
             Assert.NotNull(game.Player.HostWorldArea.FindNodes<Airship>().Single().ConnectedAirship);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityPlayer;
 
@@ -35,11 +36,33 @@ public sealed class GameRun : IDisposable
         return _output.ToString().Substring(start);
     }
 
-    // New Game from the menu in that slot, then frames until the player may move.
-    public GameManager NewGame(int slot = 1)
+    // Play on that slot from the menu: a saved game continues; on an empty slot the box's answer 1 is New Game,
+    // 2 the tutorial.
+    public void Play(int slot, int answer = 0)
     {
-        Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5",
-            "click Canvas/Game Slots/Slot " + slot + "/Play Button", "click MessageBox/MessageBox/Buttons/Button 1");
+        Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot " + slot + "/Play Button");
+        if (answer > 0)
+            Do("click MessageBox/MessageBox/Buttons/Button " + answer);
+    }
+
+    // New Game (or the tutorial) in that empty slot, then frames until the player may move.
+    public GameManager NewGame(int slot = 1, bool tutorial = false)
+    {
+        Play(slot, tutorial ? 2 : 1);
+        return WaitForPlayer();
+    }
+
+    // Continue the game saved in that slot, then frames until the player may move.
+    public GameManager Continue(int slot = 1)
+    {
+        Play(slot);
+        return WaitForPlayer();
+    }
+
+    // A click on the player's own node passes a turn there.
+    public GameManager PassTurn()
+    {
+        Do(Tap(GameManager.Instance.Player.HostNode));
         return WaitForPlayer();
     }
 
@@ -51,12 +74,35 @@ public sealed class GameRun : IDisposable
         return GameManager.Instance;
     }
 
-    // A run that has started a new game in that slot and waits for the player.
-    public static GameRun StartNewGame(int slot = 1)
+    // A run that has started a new game (or the tutorial) in that slot and waits for the player.
+    public static GameRun StartNewGame(int slot = 1, bool tutorial = false)
     {
         var run = new GameRun();
-        run.NewGame(slot);
+        run.NewGame(slot, tutorial);
         return run;
+    }
+
+    // The first side node the player may step onto.
+    public static Node FreeNeighbor()
+    {
+        Player player = GameManager.Instance.Player;
+        var controller = (CharacterControllerHuman)player.Controller;
+        Direction side = DirectionHelper.SideDirections.First(d => controller.CanMoveInDiection(d));
+        return player.HostWorldArea.GetNodeAt(player.WorldAreaCoords + side);
+    }
+
+    // Takes the wandering monsters off the map, so that no fight breaks into a test's turns.
+    public static void Calm()
+    {
+        foreach (WorldArea area in GameManager.Instance.World.WorldAreas)
+        {
+            foreach (Character monster in area.Characters.FindAll(c => c.Controller is CharacterControllerAI))
+            {
+                monster.HostNode.RemoveCharacter(monster);
+                area.RemoveCharacter(monster);
+                UnityEngine.Object.Destroy(monster.gameObject);
+            }
+        }
     }
 
     // The typed command that taps the node, and the arrow key that steps the player onto a side node.

@@ -12,14 +12,6 @@ public class HudTests
     const string View = "show HUDCanvas/Sidebar/Info Panel/Character View";
     const string ExitToMenu = "click HUDCanvas/PauseMenu/PauseMenuBackground/ExitButton";
 
-    // A click on the player's own node passes a turn there.
-    static void PassTurn(GameRun run)
-    {
-        Vector3 at = GameManager.Instance.Player.transform.position;
-        run.Do("tap " + at.x + " " + at.y);
-        run.WaitForPlayer();
-    }
-
     static string SlotPath
     {
         get { return Path.Combine(Application.persistentDataPath, "SavedGame0.hgsave"); }
@@ -42,7 +34,7 @@ public class HudTests
             player.Money += 250;
             player.Fame += 7;
             player.Damage += 2;
-            PassTurn(run);
+            run.PassTurn();
             view = run.Do(View, "show HUDCanvas/FamePanel");
             Assert.Contains("HeroStat_Money\n    Value \"1250\"", view);
             Assert.Contains("HeroStat_Damage\n    Value \"" + player.Damage + "\"", view);
@@ -83,7 +75,8 @@ public class HudTests
         {
             Town town = Assert.IsAssignableFrom<Town>(GameManager.Instance.Player.HostNode);
             Assert.Contains("TownTitleText \"" + town.GetName() + "\"", run.Do("key Return", "wait 1", "show HUDCanvas/EventView"));
-            run.Do("click HUDCanvas/EventView/Town/Leave", "wait 2");
+            run.Do("click HUDCanvas/EventView/Town/Leave");
+            run.WaitForPlayer();
             Assert.False(GameManager.Instance.EventView.Active);
             run.Do("click HUDCanvas/ActionBar/EnterButton", "wait 1");
             Assert.True(GameManager.Instance.EventView.Active);
@@ -101,7 +94,7 @@ public class HudTests
             Node location = area.FindNodes<BuildLocation>()[0];
             player.HostNode.RemoveCharacter(player);
             location.AddCharacter(player, true, true);
-            PassTurn(run);
+            run.PassTurn();
             string bar = run.Do("show HUDCanvas/BuildBar");
             Assert.Contains("Title \"Build Options\"", bar);
             Assert.Equal(6, bar.Split("BuildButton(Clone)").Length - 1);
@@ -116,7 +109,7 @@ public class HudTests
             Assert.Equal(1, game.TotalBuilt);
 
             // A farm's upgrades wait for the second generation.
-            PassTurn(run);
+            run.PassTurn();
             Assert.Contains("Title \"Upgrade Options\"", run.Do("show HUDCanvas/BuildBar"));
             string toast = run.Do("click HUDCanvas/BuildBar/BuildButtons/BuildButton(Clone)", "wait 3", "show HUDCanvas/Toaster");
             Assert.Contains("Title_Text \"Locked\"", toast);
@@ -142,7 +135,8 @@ public class HudTests
             Assert.DoesNotContain("LeftPage", run.Do("show HUDCanvas/BlueprintsWindow"));
 
             // The close button slides the window away, so the player may move and B opens it again.
-            run.Do("click HUDCanvas/BlueprintsWindow/CloseButton", "wait 0.5");
+            run.Do("click HUDCanvas/BlueprintsWindow/CloseButton");
+            run.WaitForPlayer();
             Assert.False(game.GetTechTreeWindow().SlidingPanel.Open);
             Assert.True(game.WaitingForPlayerMove());
             run.Do("key B", "wait 0.5");
@@ -157,7 +151,8 @@ public class HudTests
         {
             Assert.Contains("ResumeButton", run.Do("key Escape", "wait 0.5", "show HUDCanvas/PauseMenu"));
             Assert.False(GameManager.Instance.WaitingForPlayerMove());
-            run.Do("click HUDCanvas/PauseMenu/PauseMenuBackground/ResumeButton", "wait 0.5");
+            run.Do("click HUDCanvas/PauseMenu/PauseMenuBackground/ResumeButton");
+            run.WaitForPlayer();
             Assert.True(GameManager.Instance.WaitingForPlayerMove());
             run.Do("key Escape", "wait 0.5", ExitToMenu, Fade);
             Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
@@ -195,7 +190,7 @@ public class HudTests
         {
             Player player = GameManager.Instance.Player;
             player.Money += 321;
-            PassTurn(run);
+            run.PassTurn();
             Assert.Equal(1, GameManager.Instance.CurrentYear);
             Assert.Equal(1, SaveLoadManager.LoadGameSaveInfo(0).TotalYears);
 

@@ -10,13 +10,7 @@ public class LootTests
     {
         var run = GameRun.StartNewGame(0);
         // No one else walks in to start a fight.
-        WorldArea area = GameManager.Instance.Player.HostWorldArea;
-        foreach (Character other in area.Characters.Where(c => !(c is Player)).ToList())
-        {
-            other.HostNode.RemoveCharacter(other);
-            area.RemoveCharacter(other);
-            UnityEngine.Object.Destroy(other.gameObject);
-        }
+        GameRun.Calm();
         return run;
     }
 
@@ -45,7 +39,7 @@ public class LootTests
             target.AddLoot(LootFactory.Create(EquipmentType.Golden));
             target.AddLoot(LootFactory.Create(EquipmentType.BambooSword));
             Assert.Contains("Callout", run.Do(GameRun.Tap(target), "wait 1", "show HUDCanvas/CalloutHost"));
-            run.Do("wait 15");
+            run.WaitForPlayer();
 
             Assert.Same(target, player.HostNode);
             Assert.Equal(money + 100, player.Money);
@@ -74,7 +68,8 @@ public class LootTests
             string box = run.Do(GameRun.Tap(target), "wait 5", "show HUDCanvas/MessageBox");
             Assert.Contains("Title \"Mace\"", box);
             Assert.Contains("\"Cowl\"", box);
-            run.Do("click HUDCanvas/MessageBox/MessageBox/Buttons/Button 1", "wait 1");
+            run.Do("click HUDCanvas/MessageBox/MessageBox/Buttons/Button 1");
+            run.WaitForPlayer();
 
             Assert.Equal(EquipmentType.Knife, player.Trait1.Type);
             Assert.Equal(EquipmentType.Mace, player.Trait2.Type);
@@ -90,7 +85,8 @@ public class LootTests
             Node target = QuietNeighbour(player);
             int money = player.Money, fame = player.Fame;
             target.AddLoot(LootFactory.Create(LootPackType.Chest2));
-            run.Do(GameRun.Tap(target), "wait 8");
+            run.Do(GameRun.Tap(target));
+            run.WaitForPlayer();
 
             Assert.Equal(money + 1000, player.Money);
             Assert.Equal(fame + 200, player.Fame);
@@ -133,7 +129,8 @@ public class LootTests
             string view = run.Do("key Alpha1", "show " + ItemsOnGround);
             Assert.Null(player.Item1);
             Assert.Contains("Item0 sprite:Golden", view);
-            run.Do("click " + ItemsOnGround + "/Item0", "wait 3");
+            run.Do("click " + ItemsOnGround + "/Item0");
+            run.WaitForPlayer();
 
             Assert.Equal(EquipmentType.Golden, player.Item1.Type);
             Assert.IsType<StatBonus>(Assert.Single(target.LootHosts).Loot);
@@ -150,14 +147,21 @@ public class LootTests
             Node away = QuietNeighbour(player);
             Town town = player.HostWorldArea.Towns.First(t => t != home);
             LootProducer producer = town.GetComponent<LootProducer>();
-            for (int year = 0; year < producer.SpawnDelay; year++)
-                run.Do(GameRun.Tap(year % 2 == 0 ? away : home), "wait 3");
+            // The hero walks out and back for as many years as the town waits between tributes.
+            void WaitForTribute()
+            {
+                for (int year = 0; year < producer.SpawnDelay; year++)
+                {
+                    run.Do(GameRun.Tap(year % 2 == 0 ? away : home));
+                    run.WaitForPlayer();
+                }
+            }
 
+            WaitForTribute();
             LootHost tribute = Assert.Single(town.LootHosts);
             Assert.NotSame(producer.Loot, tribute.Loot);
             Assert.Equal(((StatBonus)producer.Loot).Value, ((StatBonus)tribute.Loot).Value);
-            for (int year = 0; year < producer.SpawnDelay; year++)
-                run.Do(GameRun.Tap(year % 2 == 0 ? away : home), "wait 3");
+            WaitForTribute();
             Assert.Same(tribute, Assert.Single(town.LootHosts));
         }
     }

@@ -4,18 +4,8 @@ using Xunit;
 
 public class QuestTests
 {
-    const string Fade = "wait 1.5";
     const string Book = "HUDCanvas/QuestsWindow";
     const string Toaster = "HUDCanvas/Toaster";
-
-    // Option 1 of the empty slot's box is a new game, 2 the tutorial.
-    static GameRun Start(int option)
-    {
-        var run = new GameRun();
-        run.Do(Fade, "click Canvas/Start Button Group/Start Button", Fade, "click Canvas/Game Slots/Slot 1/Play Button",
-            "click MessageBox/MessageBox/Buttons/Button " + option, "wait 0.2");
-        return run;
-    }
 
     static World GameWorld
     {
@@ -35,8 +25,7 @@ public class QuestTests
         string toast = run.Do("wait 0.5", "show " + Toaster);
         Assert.Contains("Title_Text \"Quest Complete!\"", toast);
         Assert.Contains("\"" + quest.GetName() + "\"", toast);
-        run.Do("wait 6");
-        Assert.True(GameManager.Instance.WaitingForPlayerMove());
+        Assert.True(run.WaitForPlayer().WaitingForPlayerMove());
     }
 
     // The fame panel's quest pip counts the quests with news the player has not clicked yet.
@@ -49,9 +38,8 @@ public class QuestTests
     [Fact]
     public void QOpensTheBookOnThePlayersAreaAndAClickShowsTheQuest()
     {
-        using (var run = new GameRun())
+        using (var run = GameRun.StartNewGame())
         {
-            run.NewGame();
             // The map opened shows the ruins, so their quests are discovered, each under its own number.
             Assert.Contains("Text \"Meadow Quests\"", run.Do("key LeftControl+LeftAlt+C", "key Q", "wait 1", "show " + Book + "/Content/TopRow"));
             Assert.Contains("Title \"Ancient Treasure 2\"", run.Do("show " + Book + "/Content/QuestPages/Meadow Quests"));
@@ -71,10 +59,12 @@ public class QuestTests
     [Fact]
     public void DiscoveringTheStartAreaPaysItsQuestWithAToast()
     {
-        using (var run = Start(1))
+        using (var run = new GameRun())
         {
+            // The toast shows before the player may move.
+            run.Play(1, 1);
+            run.Do("wait 1.7");
             Quest quest = AreaQuest(0, "Quests/Discover World");
-            run.Do("wait 1.5");
             AssertPaid(run, quest, 1);
             Assert.Equal(quest.FameReward, GameManager.Instance.Player.Fame);
         }
@@ -83,9 +73,8 @@ public class QuestTests
     [Fact]
     public void BuildingAMonumentCompletesTheForestsQuest()
     {
-        using (var run = new GameRun())
+        using (var run = GameRun.StartNewGame())
         {
-            run.NewGame();
             WorldArea forest = GameWorld.WorldAreas[1];
             forest.PlaceNode(NodeType.Monument, forest.FindNodes(NodeType.BuildLocation)[0].WorldAreaCoords);
             AssertPaid(run, AreaQuest(1, "Quests/Build A Monument"), 2);
@@ -95,9 +84,8 @@ public class QuestTests
     [Fact]
     public void ClearingEverySandCompletesTheDesertsQuest()
     {
-        using (var run = new GameRun())
+        using (var run = GameRun.StartNewGame())
         {
-            run.NewGame();
             Quest quest = AreaQuest(2, "Quests/Clear Sand");
             var sands = GameWorld.WorldAreas[2].FindNodes(NodeType.Sand);
             foreach (Node sand in sands.Skip(1))
@@ -112,9 +100,8 @@ public class QuestTests
     [Fact]
     public void KillingTheDesertBossChecksItOffTheWorldsBossList()
     {
-        using (var run = new GameRun())
+        using (var run = GameRun.StartNewGame())
         {
-            run.NewGame();
             Character boss = GameWorld.WorldAreas[2].Boss;
             boss.OnLifespanReached(boss.Life);
             AssertPaid(run, AreaQuest(2, "Quests/Kill Boss"), 2);
@@ -125,9 +112,8 @@ public class QuestTests
     [Fact]
     public void CrossingIntoTheLastUnvisitedAreaCompletesTheVisitQuest()
     {
-        using (var run = new GameRun())
+        using (var run = GameRun.StartNewGame())
         {
-            run.NewGame();
             ChecklistQuest quest = GameWorld.VisitAllWorldsQuest;
             foreach (WorldArea area in GameWorld.WorldAreas.Skip(2))
                 quest.OnItemChecked(area);
@@ -150,9 +136,8 @@ public class QuestTests
     [Fact]
     public void ANewGenerationResetsTheQuestsThatAreNotOneTime()
     {
-        using (var run = new GameRun())
+        using (var run = GameRun.StartNewGame())
         {
-            run.NewGame();
             Quest forests = AreaQuest(0, "Quests/Clear Forests");
             foreach (Node forest in GameWorld.WorldAreas[0].FindNodes(NodeType.Forest))
                 forest.GetComponent<NodeClearedHandler>().Cleared = true;
@@ -178,17 +163,16 @@ public class QuestTests
     [Fact]
     public void QuestsSurviveSaveAndLoad()
     {
-        using (var run = new GameRun())
+        using (var run = GameRun.StartNewGame())
         {
-            run.NewGame();
             GameWorld.WorldAreas[0].FindNodes(NodeType.Forest)[0].GetComponent<NodeClearedHandler>().Cleared = true;
             Character boss = GameWorld.WorldAreas[2].Boss;
             boss.OnLifespanReached(boss.Life);
-            run.Do("wait 8");
+            run.WaitForPlayer();
             string before = DescribeQuests();
 
             run.Restart();
-            run.Do(Fade, "click Canvas/Start Button Group/Start Button", Fade, "click Canvas/Game Slots/Slot 1/Play Button", "wait 6");
+            run.Continue();
             Assert.Equal(before, DescribeQuests());
             QuestManager quests = GameManager.Instance.QuestManager;
             Assert.Same(GameWorld.VisitAllWorldsQuest, quests.GetQuestAt(quests.GetQuestIndex(GameWorld.VisitAllWorldsQuest)));
@@ -207,22 +191,22 @@ public class QuestTests
     [Fact]
     public void AGameWhereCharactersDiedSavesAndLoads()
     {
-        using (var run = new GameRun())
+        using (var run = GameRun.StartNewGame())
         {
-            run.NewGame();
             var towns = GameWorld.WorldAreas.SelectMany(a => a.FindNodes<Town>()).ToList();
             foreach (Character dying in new[] { towns.First(t => t.Owner is Hero).Owner, towns.First(t => t.Mates.Count > 0).Mates[0], GameWorld.WorldAreas[2].Boss })
                 dying.Life.Lifespan = 0;
             Player player = GameManager.Instance.Player;
             Node start = player.HostNode;
             Node beside = player.HostWorldArea.GetNeighbors(start).First(n => n.CharacterCanMoveTo(player));
-            run.Do("wait 8", GameRun.KeyTowards(beside), "wait 1");
             run.WaitForPlayer();
-            run.Do(GameRun.KeyTowards(start), "wait 1");
+            run.Do(GameRun.KeyTowards(beside));
+            run.WaitForPlayer();
+            run.Do(GameRun.KeyTowards(start));
             run.WaitForPlayer();
 
             run.Restart();
-            run.Do(Fade, "click Canvas/Start Button Group/Start Button", Fade, "click Canvas/Game Slots/Slot 1/Play Button", "wait 6");
+            run.Continue();
             Assert.DoesNotContain("Game Failed", run.Output);
             Assert.True(GameManager.Instance.WaitingForPlayerMove());
         }
@@ -231,9 +215,8 @@ public class QuestTests
     [Fact]
     public void DyingInTheTutorialNeitherSavesNorKeepsTheTutorialFlag()
     {
-        using (var run = Start(2))
+        using (var run = GameRun.StartNewGame(1, true))
         {
-            run.WaitForPlayer();
             Player player = GameManager.Instance.Player;
             player.OnLifespanReached(player.Life);
             run.Do("wait 6");
@@ -247,7 +230,8 @@ public class QuestTests
     static void AssertGameWorldStarted(GameRun run)
     {
         Assert.Contains("Title \"TUTORIAL COMPLETE!\"", run.Do("show HUDCanvas/MessageBox"));
-        run.Do("click HUDCanvas/MessageBox/MessageBox/Buttons/Button 0", "wait 6");
+        run.Do("click HUDCanvas/MessageBox/MessageBox/Buttons/Button 0");
+        run.WaitForPlayer();
         Assert.False(GameControl.Instance.Tutorial);
         Assert.Same(GameWorld.WorldAreas[0], GameManager.Instance.PlayerHostWorldArea);
         Transform pages = GameManager.Instance.QuestManager.QuestsWindow.transform.Find("Content").Find("QuestPages");
@@ -260,9 +244,8 @@ public class QuestTests
     [Fact]
     public void TheTutorialLeadsToTheRuinAndHomeAndOutIntoTheGameWorld()
     {
-        using (var run = Start(2))
+        using (var run = GameRun.StartNewGame(1, true))
         {
-            run.WaitForPlayer();
             var world = (TutorialWorld)GameManager.Instance.World;
             Node start = GameManager.Instance.Player.HostNode;
             Assert.Contains("\"Follow the arrow to the ruin.\"", run.Do("key LeftArrow", "wait 1", "show " + Toaster));
@@ -286,9 +269,8 @@ public class QuestTests
     [Fact]
     public void SkippingTheTutorialStartsTheGameWorld()
     {
-        using (var run = Start(2))
+        using (var run = GameRun.StartNewGame(1, true))
         {
-            run.WaitForPlayer();
             run.Do("click HUDCanvas/SkipTutorialButton", "wait 1");
             AssertGameWorldStarted(run);
         }

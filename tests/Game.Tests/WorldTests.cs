@@ -6,9 +6,6 @@ using Xunit;
 
 public class WorldTests
 {
-    const string Fade = "wait 1.5";
-    const string OpenSlots = "click Canvas/Start Button Group/Start Button";
-
     static IEnumerable<Coords> Cells(WorldArea area)
     {
         for (int x = 0; x < area.WorldWidth; x++)
@@ -83,9 +80,8 @@ public class WorldTests
             Vector3 player = game.Player.transform.position;
 
             run.Restart();
-            Assert.Contains("Load complete", run.Do(Fade, OpenSlots, Fade, "click Canvas/Game Slots/Slot 0/Play Button", "wait 3"));
-
-            game = GameManager.Instance;
+            game = run.Continue(0);
+            Assert.Contains("Load complete", run.Output);
             World world = Assert.IsType<World>(game.World);
             Assert.Equal(saved, Describe(world));
             Assert.Equal(quests, Enumerable.Range(0, 255).Count(i => game.QuestManager.GetQuestAt(i) != null));
@@ -112,7 +108,8 @@ public class WorldTests
             beside.AddCharacter(game.Player, true, true);
             meadow.OpenNeighbors(beside.WorldAreaCoords);
 
-            run.Do("tap " + path.transform.position.x + " " + path.transform.position.y, "wait 3");
+            run.Do(GameRun.Tap(path));
+            run.WaitForPlayer();
 
             Assert.Same(world.WorldAreas[1], game.Player.HostWorldArea);
             Assert.Same(path.Destination, game.Player.HostNode);
