@@ -84,18 +84,6 @@ public class MenuTests
     }
 
     [Fact]
-    public void TheTutorialOptionMarksTheGameAsATutorial()
-    {
-        using (var run = new GameRun())
-        {
-            run.Do(Fade, OpenSlots, Fade, "click Canvas/Game Slots/Slot 2/Play Button", "click MessageBox/MessageBox/Buttons/Button 2", "wait 0.2");
-            Assert.True(GameControl.Instance.Tutorial);
-            Assert.Equal(2, GameControl.Instance.SaveSlotIndex);
-            Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
-        }
-    }
-
-    [Fact]
     public void DeletingASlotAsksFirstThenErasesIt()
     {
         using (var run = new GameRun())

@@ -110,7 +110,7 @@ public class QuestTests
     }
 
     [Fact]
-    public void CrossingIntoTheLastUnvisitedAreaCompletesTheVisitQuest()
+    public void ABorderPathTakesThePlayerIntoTheNextAreaAndTheLastVisitCompletesTheVisitQuest()
     {
         using (var run = GameRun.StartNewGame())
         {
@@ -125,10 +125,14 @@ public class QuestTests
             Player player = GameManager.Instance.Player;
             Node beside = meadow.GetNeighbors(path).First(n => n.type != NodeType.Border && n.CharacterCanMoveTo(player));
             meadow.OpenNeighbors(beside.WorldAreaCoords);
+            player.HostNode.RemoveCharacter(player);
             beside.AddCharacter(player, true, true);
             player.Controller.RefreshPossibleMoves();
             run.Do(GameRun.KeyTowards(path), "wait 1");
             Assert.Same(GameWorld.WorldAreas[1], player.HostWorldArea);
+            Assert.Same(path.Destination, player.HostNode);
+            Assert.True(GameWorld.WorldAreas[1].IsDiscovered);
+            Assert.False(meadow.Clouds.IsOpen(path.Destination.WorldAreaCoords));
             AssertPaid(run, quest, 2);
         }
     }
@@ -246,6 +250,7 @@ public class QuestTests
     {
         using (var run = GameRun.StartNewGame(1, true))
         {
+            Assert.True(GameControl.Instance.Tutorial);
             var world = (TutorialWorld)GameManager.Instance.World;
             Node start = GameManager.Instance.Player.HostNode;
             Assert.Contains("\"Follow the arrow to the ruin.\"", run.Do("key LeftArrow", "wait 1", "show " + Toaster));

@@ -93,29 +93,4 @@ public class WorldTests
             Assert.All(world.WorldAreas.SelectMany(a => a.FindNodes<Town>()), town => Assert.Equal(town.Mates.Count, town.GetComponentsInChildren<Hero>(true).Length));
         }
     }
-
-    [Fact]
-    public void ABorderPathTakesThePlayerIntoTheNextAreaAndCountsTheVisit()
-    {
-        using (var run = GameRun.StartNewGame(0))
-        {
-            GameManager game = GameManager.Instance;
-            World world = (World)game.World;
-            WorldArea meadow = world.WorldAreas[0];
-            BorderPath path = meadow.FindNodes<BorderPath>()[0];
-            Node beside = meadow.GetNodeAt(path.WorldAreaCoords + Coords.West);
-            game.Player.HostNode.RemoveCharacter(game.Player);
-            beside.AddCharacter(game.Player, true, true);
-            meadow.OpenNeighbors(beside.WorldAreaCoords);
-
-            run.Do(GameRun.Tap(path));
-            run.WaitForPlayer();
-
-            Assert.Same(world.WorldAreas[1], game.Player.HostWorldArea);
-            Assert.Same(path.Destination, game.Player.HostNode);
-            Assert.True(world.WorldAreas[1].IsDiscovered);
-            Assert.EndsWith("(2/6)", world.VisitAllWorldsQuest.GetDescription());
-            Assert.False(meadow.Clouds.IsOpen(path.Destination.WorldAreaCoords));
-        }
-    }
 }
