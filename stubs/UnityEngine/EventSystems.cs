@@ -25,7 +25,6 @@ namespace UnityEngine.EventSystems
                     _current = Object.FindObjectOfType<EventSystem>() ?? new GameObject("EventSystem").AddComponent<EventSystem>();
                 return _current;
             }
-            set { _current = value; }
         }
 
         public void SetSelectedGameObject(GameObject selected)
@@ -60,7 +59,6 @@ namespace UnityEngine.EventSystems
         public List<Entry> triggers
         {
             get { return _triggers; }
-            set { _triggers = value; }
         }
     }
 }

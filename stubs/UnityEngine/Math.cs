@@ -338,7 +338,6 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get { return _euler; }
-            set { _euler = value; }
         }
 
         public static Quaternion Euler(Vector3 euler)

@@ -68,10 +68,9 @@ namespace UnityEngine
     {
         [field: SerializeField]
         public Camera worldCamera { get; set; }
-        [field: SerializeField]
-        public int sortingLayerID { get; set; }
-        [field: SerializeField]
-        public int sortingOrder { get; set; }
+        // Nothing sets these: the scene's canvases stay on the default layer and order.
+        public int sortingLayerID { get; }
+        public int sortingOrder { get; }
     }
 
     public class Renderer : Component
@@ -128,11 +127,10 @@ namespace UnityEngine
         public struct Particle
         {
             public Color32 startColor { get; set; }
-            public Vector3 position { get; set; }
+            public Vector3 position { get; }
         }
 
-        [field: SerializeField]
-        public int maxParticles { get; set; } = 1000;
+        public int maxParticles { get; } = 1000;
 
         public int GetParticles(Particle[] particles)
         {
@@ -314,7 +312,6 @@ namespace UnityEngine
         public Vector2 position
         {
             get { return transform.position; }
-            set { transform.position = value; }
         }
 
         public void MovePosition(Vector2 position)
