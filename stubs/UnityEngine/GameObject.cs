@@ -11,7 +11,6 @@ namespace UnityEngine
         internal bool _activeSelf = true;
         internal bool _isAsset;
         internal bool _keep;
-        private int _layer;
 
         public GameObject(string name)
             : this(name, Type.EmptyTypes)
@@ -66,11 +65,7 @@ namespace UnityEngine
             }
         }
 
-        public int layer
-        {
-            get { return _layer; }
-            set { _layer = value; }
-        }
+        public int layer { get; set; }
 
         public void SetActive(bool value)
         {

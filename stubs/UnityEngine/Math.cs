@@ -333,95 +333,66 @@ namespace UnityEngine
     // Only held: the Euler angles it was made from.
     public struct Quaternion
     {
-        private Vector3 _euler;
-
-        public Vector3 eulerAngles
-        {
-            get { return _euler; }
-        }
+        public Vector3 eulerAngles { get; private set; }
 
         public static Quaternion Euler(Vector3 euler)
         {
-            return new Quaternion { _euler = euler };
+            return new Quaternion { eulerAngles = euler };
         }
     }
 
     public struct Rect
     {
-        private float _x;
-        private float _y;
-        private float _width;
-        private float _height;
-
         public Rect(float x, float y, float width, float height)
         {
-            _x = x;
-            _y = y;
-            _width = width;
-            _height = height;
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
         }
 
-        public float x
-        {
-            get { return _x; }
-            set { _x = value; }
-        }
-
-        public float y
-        {
-            get { return _y; }
-            set { _y = value; }
-        }
-
-        public float width
-        {
-            get { return _width; }
-            set { _width = value; }
-        }
-
-        public float height
-        {
-            get { return _height; }
-            set { _height = value; }
-        }
+        public float x { get; set; }
+        public float y { get; set; }
+        public float width { get; set; }
+        public float height { get; set; }
 
         public float xMin
         {
-            get { return _x; }
+            get { return x; }
         }
 
         public float yMin
         {
-            get { return _y; }
+            get { return y; }
         }
 
         public float xMax
         {
-            get { return _x + _width; }
+            get { return x + width; }
         }
 
         public float yMax
         {
-            get { return _y + _height; }
+            get { return y + height; }
         }
 
         public Vector2 center
         {
-            get { return new Vector2(_x + _width / 2f, _y + _height / 2f); }
+            get { return new Vector2(x + width / 2f, y + height / 2f); }
             set
             {
-                _x = value.x - _width / 2f;
-                _y = value.y - _height / 2f;
+                x = value.x - width / 2f;
+                y = value.y - height / 2f;
             }
         }
 
         public Vector2 size
         {
-            get { return new Vector2(_width, _height); }
+            get { return new Vector2(width, height); }
             set
             {
-                _width = value.x;
-                _height = value.y;
+                width = value.x;
+                height = value.y;
             }
         }
     }

@@ -7,10 +7,6 @@ namespace UnityEngine
     // Orthographic, looking along +z; main is the first active, enabled camera in the scene.
     public class Camera : Behaviour
     {
-        [SerializeField]
-        private float _orthographicSize = 5f;
-        [SerializeField]
-        private Rect _rect = new Rect(0f, 0f, 1f, 1f);
 
         public static Camera main
         {
@@ -25,42 +21,35 @@ namespace UnityEngine
             }
         }
 
-        public float orthographicSize
-        {
-            get { return _orthographicSize; }
-            set { _orthographicSize = value; }
-        }
-
-        public Rect rect
-        {
-            get { return _rect; }
-            set { _rect = value; }
-        }
+        [field: SerializeField]
+        public float orthographicSize { get; set; } = 5f;
+        [field: SerializeField]
+        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         public float aspect
         {
-            get { return Screen.width * _rect.width / (Screen.height * _rect.height); }
+            get { return Screen.width * rect.width / (Screen.height * rect.height); }
         }
 
         public Vector3 ViewportToWorldPoint(Vector3 position)
         {
             Vector3 c = transform.position;
-            return new Vector3(c.x + (position.x - 0.5f) * 2f * _orthographicSize * aspect, c.y + (position.y - 0.5f) * 2f * _orthographicSize, c.z + position.z);
+            return new Vector3(c.x + (position.x - 0.5f) * 2f * orthographicSize * aspect, c.y + (position.y - 0.5f) * 2f * orthographicSize, c.z + position.z);
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
-            float vx = (position.x - _rect.x * Screen.width) / (_rect.width * Screen.width);
-            float vy = (position.y - _rect.y * Screen.height) / (_rect.height * Screen.height);
+            float vx = (position.x - rect.x * Screen.width) / (rect.width * Screen.width);
+            float vy = (position.y - rect.y * Screen.height) / (rect.height * Screen.height);
             return ViewportToWorldPoint(new Vector3(vx, vy, position.z));
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 c = transform.position;
-            float vx = (position.x - c.x) / (2f * _orthographicSize * aspect) + 0.5f;
-            float vy = (position.y - c.y) / (2f * _orthographicSize) + 0.5f;
-            return new Vector3((_rect.x + vx * _rect.width) * Screen.width, (_rect.y + vy * _rect.height) * Screen.height, position.z - c.z);
+            float vx = (position.x - c.x) / (2f * orthographicSize * aspect) + 0.5f;
+            float vy = (position.y - c.y) / (2f * orthographicSize) + 0.5f;
+            return new Vector3((rect.x + vx * rect.width) * Screen.width, (rect.y + vy * rect.height) * Screen.height, position.z - c.z);
         }
     }
 

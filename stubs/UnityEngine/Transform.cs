@@ -6,38 +6,21 @@ namespace UnityEngine
 {
     public class Transform : Component, IEnumerable
     {
-        [SerializeField]
-        private Vector3 _localPosition;
-        [SerializeField]
-        private Quaternion _localRotation;
-        [SerializeField]
-        private Vector3 _localScale = new Vector3(1f, 1f, 1f);
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
 
-        public Vector3 localPosition
-        {
-            get { return _localPosition; }
-            set { _localPosition = value; }
-        }
-
-        public Quaternion localRotation
-        {
-            get { return _localRotation; }
-            set { _localRotation = value; }
-        }
-
-        public Vector3 localScale
-        {
-            get { return _localScale; }
-            set { _localScale = value; }
-        }
+        [field: SerializeField]
+        public Vector3 localPosition { get; set; }
+        [field: SerializeField]
+        public Quaternion localRotation { get; set; }
+        [field: SerializeField]
+        public Vector3 localScale { get; set; } = new Vector3(1f, 1f, 1f);
 
         // World position: the parent's position plus the local position scaled by the parent's world scale.
         public Vector3 position
         {
-            get { return _parent is null ? _localPosition : _parent.TransformPoint(_localPosition); }
-            set { _localPosition = _parent is null ? value : _parent.InverseTransformPoint(value); }
+            get { return _parent is null ? localPosition : _parent.TransformPoint(localPosition); }
+            set { localPosition = _parent is null ? value : _parent.InverseTransformPoint(value); }
         }
 
         public Transform parent
@@ -97,7 +80,7 @@ namespace UnityEngine
             if (worldPositionStays)
             {
                 position = worldPosition;
-                _localScale = p is null ? worldScale : Divide(worldScale, p.LossyScale);
+                localScale = p is null ? worldScale : Divide(worldScale, p.LossyScale);
             }
             Engine.HierarchyChanged(_gameObject, wasActive);
         }
@@ -117,9 +100,9 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 s = _localScale;
+                Vector3 s = localScale;
                 for (Transform t = _parent; t is not null; t = t._parent)
-                    s = new Vector3(s.x * t._localScale.x, s.y * t._localScale.y, s.z * t._localScale.z);
+                    s = new Vector3(s.x * t.localScale.x, s.y * t.localScale.y, s.z * t.localScale.z);
                 return s;
             }
         }
@@ -138,42 +121,24 @@ namespace UnityEngine
     // The rect is centred on the pivot; its size is sizeDelta plus the anchored share of a parent RectTransform.
     public class RectTransform : Transform
     {
-        [SerializeField]
-        private Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
-        [SerializeField]
-        private Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
-        [SerializeField]
-        private Vector2 _sizeDelta = new Vector2(100f, 100f);
-
-        public Vector2 anchorMin
-        {
-            get { return _anchorMin; }
-            set { _anchorMin = value; }
-        }
-
-        public Vector2 anchorMax
-        {
-            get { return _anchorMax; }
-            set { _anchorMax = value; }
-        }
-
-        public Vector2 sizeDelta
-        {
-            get { return _sizeDelta; }
-            set { _sizeDelta = value; }
-        }
+        [field: SerializeField]
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        [field: SerializeField]
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        [field: SerializeField]
+        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 
         public Rect rect
         {
             get
             {
-                Vector2 size = _sizeDelta;
+                Vector2 size = sizeDelta;
                 RectTransform p = _parent as RectTransform;
                 if (p is not null)
                 {
                     Rect pr = p.rect;
-                    size.x += pr.width * (_anchorMax.x - _anchorMin.x);
-                    size.y += pr.height * (_anchorMax.y - _anchorMin.y);
+                    size.x += pr.width * (anchorMax.x - anchorMin.x);
+                    size.y += pr.height * (anchorMax.y - anchorMin.y);
                 }
                 return new Rect(-size.x / 2f, -size.y / 2f, size.x, size.y);
             }

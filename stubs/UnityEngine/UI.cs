@@ -83,22 +83,14 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : MonoBehaviour
     {
-        [SerializeField]
-        private Color _color = Color.white;
-
-        public virtual Color color
-        {
-            get { return _color; }
-            set { _color = value; }
-        }
+        [field: SerializeField]
+        public virtual Color color { get; set; } = Color.white;
     }
 
     public class Text : Graphic
     {
         [SerializeField]
         private string _text = string.Empty;
-        [SerializeField]
-        private int _fontSize = 14;
 
         // As in Unity, null is kept as an empty text.
         public virtual string text
@@ -107,23 +99,14 @@ namespace UnityEngine.UI
             set { _text = value ?? string.Empty; }
         }
 
-        public int fontSize
-        {
-            get { return _fontSize; }
-            set { _fontSize = value; }
-        }
+        [field: SerializeField]
+        public int fontSize { get; set; } = 14;
     }
 
     public class Image : Graphic
     {
-        [SerializeField]
-        private Sprite _sprite;
-
-        public Sprite sprite
-        {
-            get { return _sprite; }
-            set { _sprite = value; }
-        }
+        [field: SerializeField]
+        public Sprite sprite { get; set; }
     }
 
     public class Shadow : MonoBehaviour
@@ -138,14 +121,8 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        [SerializeField]
-        private bool _interactable = true;
-
-        public bool interactable
-        {
-            get { return _interactable; }
-            set { _interactable = value; }
-        }
+        [field: SerializeField]
+        public bool interactable { get; set; } = true;
 
         public virtual void Select()
         {
