@@ -28,16 +28,6 @@ namespace UnityEngine.Events
             AddCall(call, Engine.Loading > 0 || Engine.AssetDepth > 0);
         }
 
-        internal void RemoveCall(Delegate call)
-        {
-            int index = _calls.IndexOf(call);
-            if (index >= 0)
-            {
-                _calls.RemoveAt(index);
-                _persistent.RemoveAt(index);
-            }
-        }
-
         internal Delegate[] Calls
         {
             get { return _calls.ToArray(); }
@@ -67,11 +57,6 @@ namespace UnityEngine.Events
             AddCall(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveCall(call);
-        }
-
         public void Invoke()
         {
             foreach (Delegate call in Calls)
@@ -86,11 +71,6 @@ namespace UnityEngine.Events
             AddCall(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveCall(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (Delegate call in Calls)
@@ -101,28 +81,16 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : UIBehaviour
+    public abstract class Graphic : MonoBehaviour
     {
-        [SerializeField]
-        private Color _color = Color.white;
-
-        public virtual Color color
-        {
-            get { return _color; }
-            set { _color = value; }
-        }
+        [field: SerializeField]
+        public virtual Color color { get; set; } = Color.white;
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField]
         private string _text = string.Empty;
-        [SerializeField]
-        private int _fontSize = 14;
 
         // As in Unity, null is kept as an empty text.
         public virtual string text
@@ -131,49 +99,30 @@ namespace UnityEngine.UI
             set { _text = value ?? string.Empty; }
         }
 
-        public int fontSize
-        {
-            get { return _fontSize; }
-            set { _fontSize = value; }
-        }
+        [field: SerializeField]
+        public int fontSize { get; set; } = 14;
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
-        [SerializeField]
-        private Sprite _sprite;
-
-        public Sprite sprite
-        {
-            get { return _sprite; }
-            set { _sprite = value; }
-        }
+        [field: SerializeField]
+        public Sprite sprite { get; set; }
     }
 
-    public abstract class BaseMeshEffect : UIBehaviour
+    public class Shadow : MonoBehaviour
     {
     }
 
-    public class Shadow : BaseMeshEffect
-    {
-    }
-
-    public class CanvasScaler : UIBehaviour
+    public class CanvasScaler : MonoBehaviour
     {
         [field: SerializeField]
         public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
     }
 
-    public class Selectable : UIBehaviour
+    public class Selectable : MonoBehaviour
     {
-        [SerializeField]
-        private bool _interactable = true;
-
-        public bool interactable
-        {
-            get { return _interactable; }
-            set { _interactable = value; }
-        }
+        [field: SerializeField]
+        public bool interactable { get; set; } = true;
 
         public virtual void Select()
         {
@@ -193,7 +142,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return _onClick; }
-            set { _onClick = value; }
         }
     }
 
