@@ -15,7 +15,8 @@ namespace Steamworks
         // Starts clean: answers and callbacks that an earlier run left behind are dropped.
         public static bool Init()
         {
-            Shutdown();
+            _queue.Clear();
+            Handlers.Clear();
             return true;
         }
 
@@ -25,13 +26,6 @@ namespace Steamworks
             _queue.Clear();
             foreach (Action answer in ready)
                 answer();
-        }
-
-        // Drops the queued answers and the registered callbacks; the stored user data stays.
-        public static void Shutdown()
-        {
-            _queue.Clear();
-            Handlers.Clear();
         }
 
         internal static void Queue(Action answer)

@@ -1,5 +1,5 @@
 // Plain stand-in for the Steamworks.NET sample script SteamManager: created on first use, starts the
-// Steam stand-in in Awake, runs its callbacks each frame and shuts it down when destroyed.
+// Steam stand-in in Awake and runs its callbacks each frame.
 using Steamworks;
 using UnityEngine;
 
@@ -25,11 +25,6 @@ public class SteamManager : MonoBehaviour
 
     private void Awake()
     {
-        if (s_instance != null)
-        {
-            Destroy(gameObject);
-            return;
-        }
         s_instance = this;
         DontDestroyOnLoad(gameObject);
         m_bInitialized = SteamAPI.Init();
@@ -39,14 +34,5 @@ public class SteamManager : MonoBehaviour
     {
         if (m_bInitialized)
             SteamAPI.RunCallbacks();
-    }
-
-    private void OnDestroy()
-    {
-        if (s_instance != this)
-            return;
-        s_instance = null;
-        if (m_bInitialized)
-            SteamAPI.Shutdown();
     }
 }
