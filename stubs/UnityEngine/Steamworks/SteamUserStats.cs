@@ -1,6 +1,6 @@
 // Plain stand-in for Steamworks.NET's SteamUserStats: keeps stats, achievements and leaderboards in
-// memory for the run. Stats and achievements are read and set in a local copy that RequestCurrentStats
-// loads from the stored values and StoreStats writes back to them; tests read the stored values.
+// memory for the run. Stats and achievements are read and set in the stored values themselves; StoreStats
+// reports the achievements unlocked since the last store.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -19,13 +19,12 @@ namespace Steamworks
 
         private static readonly Dictionary<string, int> _storedStats = new Dictionary<string, int>();
         private static readonly HashSet<string> _storedAchievements = new HashSet<string>();
-        private static readonly Dictionary<string, int> _stats = new Dictionary<string, int>();
-        private static readonly HashSet<string> _achievements = new HashSet<string>();
+        // Achievements set since the last StoreStats, in the order they were set.
+        private static readonly List<string> _unlocked = new List<string>();
         private static readonly List<Leaderboard> _leaderboards = new List<Leaderboard>();
         private static readonly List<LeaderboardEntry_t[]> _downloads = new List<LeaderboardEntry_t[]>();
-        private static bool _statsReceived;
 
-        // What StoreStats has stored, for tests.
+        // The stored stats and achievements, for tests.
         public static IReadOnlyDictionary<string, int> Stats
         {
             get { return _storedStats; }
@@ -47,11 +46,9 @@ namespace Steamworks
         {
             _storedStats.Clear();
             _storedAchievements.Clear();
-            _stats.Clear();
-            _achievements.Clear();
+            _unlocked.Clear();
             _leaderboards.Clear();
             _downloads.Clear();
-            _statsReceived = false;
         }
 
         private static ulong GameID
@@ -61,47 +58,33 @@ namespace Steamworks
 
         public static bool RequestCurrentStats()
         {
-            SteamAPI.Queue(() =>
-            {
-                _stats.Clear();
-                foreach (KeyValuePair<string, int> stat in _storedStats)
-                    _stats[stat.Key] = stat.Value;
-                _achievements.Clear();
-                _achievements.UnionWith(_storedAchievements);
-                _statsReceived = true;
-                Callback<UserStatsReceived_t>.Dispatch(new UserStatsReceived_t { m_nGameID = GameID, m_eResult = EResult.k_EResultOK });
-            });
+            SteamAPI.Queue(() => Callback<UserStatsReceived_t>.Dispatch(new UserStatsReceived_t { m_nGameID = GameID, m_eResult = EResult.k_EResultOK }));
             return true;
         }
 
-        // Until the current stats are received, reads and writes fail as they do on Steam.
         public static bool GetStat(string pchName, out int pData)
         {
-            pData = 0;
-            if (!_statsReceived)
-                return false;
-            _stats.TryGetValue(pchName, out pData);
+            _storedStats.TryGetValue(pchName, out pData);
             return true;
         }
 
         public static bool SetStat(string pchName, int nData)
         {
-            if (_statsReceived)
-                _stats[pchName] = nData;
-            return _statsReceived;
+            _storedStats[pchName] = nData;
+            return true;
         }
 
         public static bool GetAchievement(string pchName, out bool pbAchieved)
         {
-            pbAchieved = _statsReceived && _achievements.Contains(pchName);
-            return _statsReceived;
+            pbAchieved = _storedAchievements.Contains(pchName);
+            return true;
         }
 
         public static bool SetAchievement(string pchName)
         {
-            if (_statsReceived)
-                _achievements.Add(pchName);
-            return _statsReceived;
+            if (_storedAchievements.Add(pchName))
+                _unlocked.Add(pchName);
+            return true;
         }
 
         // No display data is configured here: the name is the API name and other keys are empty.
@@ -112,12 +95,8 @@ namespace Steamworks
 
         public static bool StoreStats()
         {
-            if (!_statsReceived)
-                return false;
-            foreach (KeyValuePair<string, int> stat in _stats)
-                _storedStats[stat.Key] = stat.Value;
-            List<string> unlocked = _achievements.Where(a => !_storedAchievements.Contains(a)).ToList();
-            _storedAchievements.UnionWith(unlocked);
+            List<string> unlocked = _unlocked.ToList();
+            _unlocked.Clear();
             ulong gameID = GameID;
             SteamAPI.Queue(() =>
             {
