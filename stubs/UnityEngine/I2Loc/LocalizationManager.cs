@@ -26,15 +26,17 @@ namespace I2.Loc
             }
             set
             {
-                string language = FindLanguage(value, true);
-                if (language != null)
-                    PlayerPrefs.SetString(LanguagePref, language);
+                Load();
+                if (_languages.Contains(value))
+                    PlayerPrefs.SetString(LanguagePref, value);
             }
         }
 
+        // Only the file's language names match: the game passes no region to discard.
         public static bool HasLanguage(string Language, bool AllowDiscartingRegion = true, bool Initialize = true)
         {
-            return FindLanguage(Language, AllowDiscartingRegion) != null;
+            Load();
+            return _languages.Contains(Language);
         }
 
         // A term the file does not hold comes back as itself, so the screen shows the key rather than
@@ -48,26 +50,6 @@ namespace I2.Loc
                 return Term;
             string translation = Cell(translations, _languages.IndexOf(CurrentLanguage));
             return translation.Length > 0 ? translation : Cell(translations, 0);
-        }
-
-        // "English (Canada)" matches "English" when the region may be discarded.
-        private static string FindLanguage(string language, bool allowDiscartingRegion)
-        {
-            Load();
-            if (language == null)
-                return null;
-            if (_languages.Contains(language))
-                return language;
-            if (!allowDiscartingRegion)
-                return null;
-            string withoutRegion = WithoutRegion(language);
-            return _languages.Find(l => WithoutRegion(l) == withoutRegion);
-        }
-
-        private static string WithoutRegion(string language)
-        {
-            int region = language.IndexOf('(');
-            return (region < 0 ? language : language.Substring(0, region)).Trim();
         }
 
         private static string Cell(List<string> cells, int index)
