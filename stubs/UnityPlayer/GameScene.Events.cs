@@ -11,7 +11,7 @@ namespace UnityPlayer
     {
         static partial void BuildEventView()
         {
-            GameObject view = Ui("EventView", _hudCanvas != null ? _hudCanvas.transform : null, typeof(EventView));
+            GameObject view = Ui("EventView", _hudCanvas.transform, typeof(EventView));
 
             GameObject letterbox = Inactive(Ui("Letterbox", view.transform, typeof(Image)));
             Spot(Ui("PlayerStart", letterbox.transform), -8f, -2f);

@@ -28,7 +28,7 @@ namespace UnityPlayer
         }
 
         // A hero's rig: one SpriteRenderer a part, with the hero prefab's skins.
-        public static CharacterRig BuildRig(Transform parent, params Type[] components)
+        public static void BuildRig(Transform parent, params Type[] components)
         {
             GameObject entity = SceneKit.Obj("Entity", parent, components);
             CharacterRig rig = SceneKit.Add<CharacterRig>(entity);
@@ -36,7 +36,6 @@ namespace UnityPlayer
 
             foreach (CharacterRigPart part in Enum.GetValues(typeof(CharacterRigPart)))
                 SceneKit.Obj(part.ToString(), entity.transform, typeof(SpriteRenderer));
-            return rig;
         }
     }
 }
