@@ -99,7 +99,7 @@ namespace UnityPlayer
             {
                 GameObject card = Ui("Card" + (i + 1), cards, typeof(Image), typeof(Fader), typeof(FlipCard));
                 Spot(card, -5f + 2f * i, -3f, 1.5f, 2f);
-                Add<Button>(card).onClick.AddListener(card.GetComponent<FlipCard>().OnClicked);
+                card.AddComponent<Button>().onClick.AddListener(card.GetComponent<FlipCard>().OnClicked);
             }
 
             TextButton("Leave", go.transform, "Leave", town.OnLeaveClicked);

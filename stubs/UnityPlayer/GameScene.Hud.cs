@@ -210,7 +210,7 @@ namespace UnityPlayer
 
         static void Binding(Text text, string propertyName)
         {
-            Add<TextBinding>(text.gameObject).PropertyName = propertyName;
+            text.gameObject.AddComponent<TextBinding>().PropertyName = propertyName;
         }
     }
 }

@@ -24,7 +24,7 @@ namespace UnityPlayer
             foreach (string slot in new[] { "Item1", "Item2", "Trait1", "Trait2" })
             {
                 Transform stat = view.Find("HeroStat_" + slot);
-                Add<LootView>(stat.gameObject).PropertyName = slot;
+                stat.gameObject.AddComponent<LootView>().PropertyName = slot;
                 LootTarget(stat, slot.StartsWith("Item") ? TargetType.Item : TargetType.Trait);
             }
             Ui("CalloutTarget", _hudCanvas.transform.Find("FamePanel"), typeof(LootCalloutTarget));

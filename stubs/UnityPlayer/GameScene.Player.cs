@@ -31,7 +31,7 @@ namespace UnityPlayer
         public static void BuildRig(Transform parent, params Type[] components)
         {
             GameObject entity = SceneKit.Obj("Entity", parent, components);
-            CharacterRig rig = SceneKit.Add<CharacterRig>(entity);
+            CharacterRig rig = entity.AddComponent<CharacterRig>();
             rig.Skins = Resources.Load<GameObject>("Characters/Hero").GetComponentInChildren<CharacterRig>(true).Skins;
 
             foreach (CharacterRigPart part in Enum.GetValues(typeof(CharacterRigPart)))

@@ -42,7 +42,7 @@ namespace UnityPlayer
         static GameObject BuildQuestView()
         {
             GameObject view = Ui("QuestView", null, typeof(QuestView));
-            Add<Button>(view).onClick.AddListener(view.GetComponent<QuestView>().OnClicked);
+            view.AddComponent<Button>().onClick.AddListener(view.GetComponent<QuestView>().OnClicked);
             GameObject icon = Ui("Icon", view.transform, typeof(Image));
             Ui("QuestionMark", icon.transform, typeof(Image));
             Label("UndiscoveredTitle", Label("Title", view.transform).transform, "???");

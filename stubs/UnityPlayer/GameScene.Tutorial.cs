@@ -27,8 +27,8 @@ namespace UnityPlayer
             Troll(area, 5, 3);
             Troll(area, 4, 7);
 
-            TutorialStartSequence sequence = Add<TutorialStartSequence>(area.gameObject);
-            Add<TutorialQuestDiscovery>(area.gameObject);
+            TutorialStartSequence sequence = area.gameObject.AddComponent<TutorialStartSequence>();
+            area.gameObject.AddComponent<TutorialQuestDiscovery>();
             sequence.Path = new Node[] { north, south, ruin, south, north, town, east, farEast, borderPath };
             sequence.PathMessageKeys = new string[]
             {
@@ -61,9 +61,9 @@ namespace UnityPlayer
         static Node TutorialTown(Transform area, int x, int y)
         {
             TutorialTown town = HandPlaced<TutorialTown>(area, NodeType.Town, "town", x, y);
-            Add<LootProducer>(town.gameObject);
-            Add<Fader>(town.gameObject);
-            Add<Scaler>(town.gameObject);
+            town.gameObject.AddComponent<LootProducer>();
+            town.gameObject.AddComponent<Fader>();
+            town.gameObject.AddComponent<Scaler>();
             town.Enterable = true;
             town.MateCountCalloutPrefab = Resources.Load<GameObject>("Nodes/Mate Count Callout");
             return town;

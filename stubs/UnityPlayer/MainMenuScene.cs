@@ -124,7 +124,7 @@ namespace UnityPlayer
 
         static SettingsMenu BuildSettings(GameObject group, AudioSource music)
         {
-            SettingsMenu settings = Add<SettingsMenu>(group);
+            SettingsMenu settings = group.AddComponent<SettingsMenu>();
             settings.MusicAudioSource = music;
             Transform list = Ui("SettingsList", group.transform).transform;
             Ui("Cloud Particles Toggle", list, typeof(Toggle)).GetComponent<Toggle>().onValueChanged.AddListener(settings.OnCloudToggleChanged);

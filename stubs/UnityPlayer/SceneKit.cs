@@ -27,12 +27,6 @@ namespace UnityPlayer
             return Obj(name, parent, all);
         }
 
-        public static T Add<T>(GameObject go) where T : Component
-        {
-            T found = go.GetComponent<T>();
-            return found != null ? found : go.AddComponent<T>();
-        }
-
         public static Text Label(string name, Transform parent, string text = "")
         {
             Text label = Ui(name, parent, typeof(Text)).GetComponent<Text>();
@@ -44,8 +38,8 @@ namespace UnityPlayer
         public static Button Button(string name, Transform parent, UnityAction onClick, params Type[] components)
         {
             GameObject go = Ui(name, parent, components);
-            Button button = Add<Button>(go);
-            Add<Image>(go);
+            Button button = go.AddComponent<Button>();
+            go.AddComponent<Image>();
             if (onClick != null)
                 button.onClick.AddListener(onClick);
             return button;
@@ -76,9 +70,9 @@ namespace UnityPlayer
         public static MessageBox MessageBox(Transform parent, params Type[] components)
         {
             GameObject go = Ui("MessageBox", parent, components);
-            MessageBox box = Add<MessageBox>(go);
-            IconSkin icons = Add<IconSkin>(go);
-            Add<Fader>(go);
+            MessageBox box = go.AddComponent<MessageBox>();
+            IconSkin icons = go.AddComponent<IconSkin>();
+            go.AddComponent<Fader>();
             icons.None = Art("None");
             icons.MessageBasic = Art("MessageBasic");
             icons.Heart = Art("Heart");
