@@ -200,7 +200,16 @@ public class WorldArea : MonoBehaviour
             Coords coords = free[UnityEngine.Random.Range(0, free.Count)];
             if (blocks)
             {
-                List<Coords> open = free.FindAll(c => KeepsPathsOpen(c));
+                bool[,] blocking = new bool[WorldWidth, WorldHeight];
+                for (int x = 0; x < WorldWidth; x++)
+                {
+                    for (int y = 0; y < WorldHeight; y++)
+                    {
+                        blocking[x, y] = BlocksPath(_nodes[x, y]);
+                    }
+                }
+
+                List<Coords> open = free.FindAll(c => KeepsPathsOpen(c, blocking));
                 if (open.Count > 0)
                     coords = open[UnityEngine.Random.Range(0, open.Count)];
             }
@@ -213,8 +222,9 @@ public class WorldArea : MonoBehaviour
         return placed;
     }
 
-    // Whether every passable cell can still reach every other once coords is blocked.
-    private bool KeepsPathsOpen(Coords blocked)
+    // Whether every passable cell can still reach every other once coords is blocked; blocking
+    // holds the cells that block already.
+    private bool KeepsPathsOpen(Coords blocked, bool[,] blocking)
     {
         bool[,] seen = new bool[WorldWidth, WorldHeight];
         Queue<Coords> queue = new Queue<Coords>();
@@ -223,7 +233,7 @@ public class WorldArea : MonoBehaviour
         foreach (Node node in _nodes)
         {
             Coords coords = node.WorldAreaCoords;
-            if (coords != blocked && !BlocksPath(node))
+            if (coords != blocked && !blocking[coords.x, coords.y])
             {
                 passable++;
                 if (queue.Count == 0)
@@ -242,7 +252,7 @@ public class WorldArea : MonoBehaviour
             for (int i = 0; i < Coords.SideCoords.Length; i++)
             {
                 Coords next = coords + Coords.SideCoords[i];
-                if (InRange(next) && next != blocked && !seen[next.x, next.y] && !BlocksPath(_nodes[next.x, next.y]))
+                if (InRange(next) && next != blocked && !seen[next.x, next.y] && !blocking[next.x, next.y])
                 {
                     seen[next.x, next.y] = true;
                     queue.Enqueue(next);
