@@ -47,16 +47,11 @@ public class CharacterController : MonoBehaviour
 
         if (area != null)
         {
-            Coords coords = _character.WorldAreaCoords + direction;
+            Node node = area.GetNodeAt(_character.WorldAreaCoords + direction);
 
-            if (area.InRange(coords))
+            if (node != null && node.CharacterCanMoveTo(_character) && (includeBorderPaths || node.type != NodeType.BorderPath))
             {
-                Node node = area.GetNodeAt(coords);
-
-                if (node != null && node.CharacterCanMoveTo(_character) && (includeBorderPaths || node.type != NodeType.BorderPath))
-                {
-                    result = node;
-                }
+                result = node;
             }
         }
 

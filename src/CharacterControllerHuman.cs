@@ -73,7 +73,7 @@ public class CharacterControllerHuman : CharacterController
         for (int i = 0; i < DirectionHelper.SideDirections.Length; i++)
         {
             Direction direction = DirectionHelper.SideDirections[i];
-            _possibleMoves[(int)direction] = _character.HostNode != null && GetMove(direction, includeBorderPaths) != null;
+            _possibleMoves[(int)direction] = GetMove(direction, includeBorderPaths) != null;
         }
 
         _actionGrid.Refresh();
