@@ -11,12 +11,7 @@ public class WorldInput : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             WorldArea area = GameManager.Instance.PlayerHostWorldArea;
-            Coords coords = area.PositionToCoords(Camera.main.ScreenToWorldPoint(Input.mousePosition));
-
-            if (area.InRange(coords))
-            {
-                GameManager.Instance.OnNodeClicked(area.GetNodeAt(coords));
-            }
+            GameManager.Instance.OnNodeClicked(area.GetNodeAt(Camera.main.ScreenToWorldPoint(Input.mousePosition)));
         }
     }
 }
