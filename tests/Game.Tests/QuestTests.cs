@@ -226,7 +226,7 @@ public class QuestTests
             run.Do("wait 6");
             Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
             Assert.False(GameControl.Instance.Tutorial);
-            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SavedGame1.hgsave")));
+            Assert.False(SaveLoadManager.SaveFileExists(1));
         }
     }
 
@@ -242,7 +242,7 @@ public class QuestTests
         Assert.Equal(new[] { "World", "Meadow", "Forest", "Desert", "Swamp", "Island", "Volcano" },
             Enumerable.Range(0, pages.childCount).Select(i => pages.GetChild(i).name.Replace(" Quests", "")));
         AssertNewInfoCounted();
-        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SavedGame1.hgsave")));
+        Assert.True(SaveLoadManager.SaveFileExists(1));
     }
 
     [Fact]
@@ -264,7 +264,7 @@ public class QuestTests
 
             run.Do("key UpArrow", "wait 2", "key UpArrow", "wait 2", "key UpArrow", "wait 0.5");
             AssertPaid(run, world.WorldAreas[0].Quests[0], 1);
-            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "SavedGame1.hgsave")));
+            Assert.False(SaveLoadManager.SaveFileExists(1));
 
             run.Do("key RightArrow", "wait 2", "key RightArrow", "wait 2", "key RightArrow", "wait 3");
             AssertGameWorldStarted(run);
