@@ -168,7 +168,8 @@ public class CharacterTests
             string torso = player.Rig.GetPart(CharacterRigPart.Torso).sprite.name;
 
             run.Restart();
-            string slot = run.Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "show Canvas/Game Slots/Slot 1/Character");
+            run.OpenSlots();
+            string slot = run.Do("show Canvas/Game Slots/Slot 1/Character");
             Assert.Contains("Head sprite:" + head, slot);
             Assert.Contains("Torso sprite:" + torso, slot);
             Assert.DoesNotContain("Item_Front", slot);

@@ -36,11 +36,18 @@ public sealed class GameRun : IDisposable
         return _output.ToString().Substring(start);
     }
 
+    // From the title, as it fades in, to the slots.
+    public void OpenSlots()
+    {
+        Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5");
+    }
+
     // Play on that slot from the menu: a saved game continues; on an empty slot the box's answer 1 is New Game,
     // 2 the tutorial.
     public void Play(int slot, int answer = 0)
     {
-        Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot " + slot + "/Play Button");
+        OpenSlots();
+        Do("click Canvas/Game Slots/Slot " + slot + "/Play Button");
         if (answer > 0)
             Do("click MessageBox/MessageBox/Buttons/Button " + answer);
     }

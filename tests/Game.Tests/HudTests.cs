@@ -7,7 +7,6 @@ using Xunit;
 public class HudTests
 {
     const string Fade = "wait 1.5";
-    const string OpenSlots = "click Canvas/Start Button Group/Start Button";
     const string PlaySlot = "click Canvas/Game Slots/Slot 0/Play Button";
     const string View = "show HUDCanvas/Sidebar/Info Panel/Character View";
     const string ExitToMenu = "click HUDCanvas/PauseMenu/PauseMenuBackground/ExitButton";
@@ -195,7 +194,8 @@ public class HudTests
             Assert.Equal(1, SaveLoadManager.LoadGameSaveInfo(0).TotalYears);
 
             run.Restart();
-            Assert.Contains("Text \"Load\"", run.Do(Fade, OpenSlots, Fade, "show Canvas/Game Slots/Slot 0"));
+            run.OpenSlots();
+            Assert.Contains("Text \"Load\"", run.Do("show Canvas/Game Slots/Slot 0"));
             run.Do(PlaySlot);
             GameManager game = run.WaitForPlayer();
             Assert.Equal(GameManager.GameState.WaitingForPlayer, game.State);
@@ -206,7 +206,9 @@ public class HudTests
             // A slot file cut short fails to load: the game goes back to the menu instead of hanging.
             byte[] bytes = File.ReadAllBytes(SlotPath);
             File.WriteAllBytes(SlotPath, bytes.Take(bytes.Length / 2).ToArray());
-            run.Do("key Escape", "wait 0.5", ExitToMenu, Fade, OpenSlots, Fade, PlaySlot, "wait 2");
+            run.Do("key Escape", "wait 0.5", ExitToMenu);
+            run.Play(0);
+            run.Do("wait 2");
             Assert.Contains("Load Game Failed", run.Output);
             Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
         }

@@ -48,7 +48,7 @@ public class MenuTests
         {
             SaveSlot(0, "Ada", 30, 120, 2);
             SaveSlot(1, "Bo", 0, 80, 5);
-            run.Do(Fade, OpenSlots, Fade);
+            run.OpenSlots();
             string saved = run.Do("show Canvas/Game Slots/Slot 0");
             foreach (string shown in new[] { "Name \"Ada\"", "Text \"30\"", "Text \"120\"", "Generation \"Generation 2\"", "Torso sprite:Hero Torso 1", "Text \"Load\"", "Delete Button" })
                 Assert.Contains(shown, saved);
@@ -67,7 +67,7 @@ public class MenuTests
     {
         using (var run = new GameRun())
         {
-            run.Do(Fade, OpenSlots, Fade, "click Canvas/Game Slots/Slot 1/Play Button");
+            run.Play(1);
             string box = run.Do("show MessageBox");
             Assert.Contains("Title \"Play Tutorial?\"", box);
             Assert.Contains("\"New Game\"", box);
@@ -89,7 +89,8 @@ public class MenuTests
         using (var run = new GameRun())
         {
             SaveSlot(0, "Ada", 30, 120, 2);
-            run.Do(Fade, OpenSlots, Fade, "click Canvas/Game Slots/Slot 0/Delete Button");
+            run.OpenSlots();
+            run.Do("click Canvas/Game Slots/Slot 0/Delete Button");
             Assert.Contains("Title \"Delete Save Game\"", run.Do("show MessageBox"));
             run.Do("click MessageBox/MessageBox/Buttons/Button 0");
             Assert.True(SaveLoadManager.SaveFileExists(0));
@@ -104,7 +105,8 @@ public class MenuTests
     {
         using (var run = new GameRun())
         {
-            run.Do(Fade, OpenSlots, Fade, Options, Fade,
+            run.OpenSlots();
+            run.Do(Options, Fade,
                 "click Canvas/Settings/SettingsList/Cloud Particles Toggle",
                 "click Canvas/Settings/SettingsList/Camera Effects Toggle",
                 "set Canvas/Settings/SettingsSlidersList/Camera Zoom Panel/Slider 7",
@@ -132,7 +134,8 @@ public class MenuTests
     {
         using (var run = new GameRun())
         {
-            run.Do(Fade, OpenSlots, Fade, Options, Fade, "click Canvas/Main Buttons/Languages Button", Fade);
+            run.OpenSlots();
+            run.Do(Options, Fade, "click Canvas/Main Buttons/Languages Button", Fade);
             Assert.Contains("\"Cambiar idioma\"", run.Do("click Canvas/Languages/Spanish", "show Canvas/Header"));
             Assert.Contains("\"Opciones\"", run.Do(Back, Fade, "show Canvas/Header"));
             run.Restart();
@@ -146,7 +149,8 @@ public class MenuTests
     {
         using (var run = new GameRun())
         {
-            run.Do(Fade, OpenSlots, Fade, Options, Fade, "click Canvas/Main Buttons/Languages Button", Fade, "click Canvas/Languages/Spanish");
+            run.OpenSlots();
+            run.Do(Options, Fade, "click Canvas/Main Buttons/Languages Button", Fade, "click Canvas/Languages/Spanish");
             GameObject.Find("English").GetComponent<SetLanguage>()._Language = "Klingon";
             Assert.Contains("\"Cambiar idioma\"", run.Do("click Canvas/Languages/English", "show Canvas/Header"));
             Assert.Equal("Spanish", LocalizationManager.CurrentLanguage);
@@ -160,7 +164,8 @@ public class MenuTests
     {
         using (var run = new GameRun())
         {
-            run.Do(Fade, OpenSlots, Fade, Options, Fade, quit);
+            run.OpenSlots();
+            run.Do(Options, Fade, quit);
             Assert.True(EngineHost.QuitRequested);
         }
     }
