@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -96,6 +97,13 @@ public sealed class GameRun : IDisposable
         var controller = (CharacterControllerHuman)player.Controller;
         Direction side = DirectionHelper.SideDirections.First(d => controller.CanMoveInDiection(d));
         return player.HostWorldArea.GetNodeAt(player.WorldAreaCoords + side);
+    }
+
+    // The quests the quest manager holds, in the order of their numbers.
+    public static IEnumerable<Quest> Quests()
+    {
+        QuestManager quests = GameManager.Instance.QuestManager;
+        return Enumerable.Range(0, 255).Select(quests.GetQuestAt).Where(q => q != null);
     }
 
     // Takes the wandering monsters off the map, so that no fight breaks into a test's turns.

@@ -32,7 +32,7 @@ public class QuestTests
     static void AssertNewInfoCounted()
     {
         QuestManager quests = GameManager.Instance.QuestManager;
-        Assert.Equal(Enumerable.Range(0, 255).Select(quests.GetQuestAt).Count(q => q != null && q.NewInfo), quests.NewInfoCount);
+        Assert.Equal(GameRun.Quests().Count(q => q.NewInfo), quests.NewInfoCount);
     }
 
     [Fact]
@@ -160,8 +160,7 @@ public class QuestTests
     static string DescribeQuests()
     {
         QuestManager quests = GameManager.Instance.QuestManager;
-        return string.Join("\n", Enumerable.Range(0, 255).Select(quests.GetQuestAt).Where(q => q != null)
-            .Select(q => q.GetName() + " " + q.Discovered + q.Complete + q.NewInfo + " " + q.GetDescription())) + "\n" + quests.NewInfoCount;
+        return string.Join("\n", GameRun.Quests().Select(q => q.GetName() + " " + q.Discovered + q.Complete + q.NewInfo + " " + q.GetDescription())) + "\n" + quests.NewInfoCount;
     }
 
     [Fact]
@@ -185,7 +184,7 @@ public class QuestTests
 
             // The living forest boss is still the target of its quest.
             Character forestBoss = GameWorld.WorldAreas[1].Boss;
-            KillQuest quest = Enumerable.Range(0, 255).Select(quests.GetQuestAt).OfType<KillQuest>().Single(q => q.Target == forestBoss);
+            KillQuest quest = GameRun.Quests().OfType<KillQuest>().Single(q => q.Target == forestBoss);
             forestBoss.OnLifespanReached(forestBoss.Life);
             Assert.True(quest.Complete);
         }

@@ -76,7 +76,7 @@ public class WorldTests
             GameManager game = GameManager.Instance;
             SaveLoadManager.Save(game, 0);
             string saved = Describe(game.World);
-            int quests = Enumerable.Range(0, 255).Count(i => game.QuestManager.GetQuestAt(i) != null);
+            int quests = GameRun.Quests().Count();
             Vector3 player = game.Player.transform.position;
 
             run.Restart();
@@ -84,7 +84,7 @@ public class WorldTests
             Assert.Contains("Load complete", run.Output);
             World world = Assert.IsType<World>(game.World);
             Assert.Equal(saved, Describe(world));
-            Assert.Equal(quests, Enumerable.Range(0, 255).Count(i => game.QuestManager.GetQuestAt(i) != null));
+            Assert.Equal(quests, GameRun.Quests().Count());
             Assert.Equal(player, game.Player.transform.position);
             Assert.Equal(game.QuestManager.GetQuestAt(0), world.VisitAllWorldsQuest);
             Assert.All(world.WorldAreas.SelectMany(a => a.FindNodes<BorderPath>()), path => Assert.NotNull(path.Destination));
