@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Xunit;
 
 public class FoundationTests
@@ -18,20 +16,11 @@ public class FoundationTests
     [Fact]
     public void TopScoreSurvivesARoundTripAndIsZeroWithoutAFile()
     {
-        string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        string old = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
-        try
+        using (new GameRun())
         {
             Assert.Equal(0, SaveLoadManager.LoadData());
             Assert.True(SaveLoadManager.SaveData(4321));
             Assert.Equal(4321, SaveLoadManager.LoadData());
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", old);
-            Directory.Delete(folder, true);
         }
     }
 
