@@ -214,6 +214,7 @@ public class CharacterTests
             troll.Life.Lifespan = 0;
             Player player = game.Player;
             player.Life.BirthYear -= 20;
+            player.ReceiveLoot(LootFactory.Create(EquipmentType.Ticket));
             run.PassTurn();
             Assert.Equal(LifeStage.Youth, player.CurrentLifeStage);
             sbyte[] look = player.Rig.GetIndices();
@@ -228,6 +229,8 @@ public class CharacterTests
             Assert.Equal(LifeStage.Youth, player.CurrentLifeStage);
             Assert.Equal(strength, player.Strength);
             Assert.Equal(home, player.HomeTown.transform.position);
+            // A saved ticket is made again from its type value, which GreenShell's also was.
+            Assert.Contains(player.Equipment, e => e != null && e.Type == EquipmentType.Ticket && e.DisplayName == "Ticket");
 
             int year = game.CurrentYear;
             run.PassTurn();

@@ -95,13 +95,6 @@ public class LootTests
     }
 
     [Fact]
-    public void ATicketLoadsAsATicket()
-    {
-        // A saved ticket is made again from its type value, which GreenShell's also was.
-        Assert.Equal("Ticket", LootFactory.Create(EquipmentType.Ticket).DisplayName);
-    }
-
-    [Fact]
     public void APackHandsOutCopiesSoBonusesDoNotGrowAcrossPacks()
     {
         LootPack first = LootFactory.Create(LootPackType.Chest2);
