@@ -57,7 +57,6 @@ public class HudTests
             node.AddCharacter(first, true, true);
             node.AddCharacter(second, true, true);
             GameManager.Instance.Sidebar.TargetNode = node;
-            GameManager.Instance.Sidebar.TargetNode = node;
             CharacterInspectionTab[] tabs = GameManager.Instance.Sidebar.GetComponentsInChildren<CharacterInspectionTab>();
             Assert.Equal(new Character[] { player, first, second }, tabs.Select(t => t.TargetCharacter));
             run.Do("wait 0.2");
@@ -176,8 +175,9 @@ public class HudTests
             Assert.True(camera.TargetPosition.y > before.y && camera.TargetPosition.x > before.x);
             Assert.Equal(camera.TargetPosition, (Vector2)camera.transform.position);
 
-            Assert.Contains("no active object at HUDCanvas", run.Do("key BackQuote", "show HUDCanvas", "show WorldCanvas"));
-            Assert.Contains("no active object at WorldCanvas", run.Do("show WorldCanvas"));
+            string hidden = run.Do("key BackQuote", "show HUDCanvas", "show WorldCanvas");
+            Assert.Contains("no active object at HUDCanvas", hidden);
+            Assert.Contains("no active object at WorldCanvas", hidden);
             Assert.Contains("Sidebar", run.Do("key BackQuote", "show HUDCanvas"));
         }
     }
