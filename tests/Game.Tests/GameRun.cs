@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -36,11 +37,18 @@ public sealed class GameRun : IDisposable
         return _output.ToString().Substring(start);
     }
 
+    // From the title, as it fades in, to the slots.
+    public void OpenSlots()
+    {
+        Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5");
+    }
+
     // Play on that slot from the menu: a saved game continues; on an empty slot the box's answer 1 is New Game,
     // 2 the tutorial.
     public void Play(int slot, int answer = 0)
     {
-        Do("wait 1.5", "click Canvas/Start Button Group/Start Button", "wait 1.5", "click Canvas/Game Slots/Slot " + slot + "/Play Button");
+        OpenSlots();
+        Do("click Canvas/Game Slots/Slot " + slot + "/Play Button");
         if (answer > 0)
             Do("click MessageBox/MessageBox/Buttons/Button " + answer);
     }
@@ -89,6 +97,13 @@ public sealed class GameRun : IDisposable
         var controller = (CharacterControllerHuman)player.Controller;
         Direction side = DirectionHelper.SideDirections.First(d => controller.CanMoveInDiection(d));
         return player.HostWorldArea.GetNodeAt(player.WorldAreaCoords + side);
+    }
+
+    // The quests the quest manager holds, in the order of their numbers.
+    public static IEnumerable<Quest> Quests()
+    {
+        QuestManager quests = GameManager.Instance.QuestManager;
+        return Enumerable.Range(0, 255).Select(quests.GetQuestAt).Where(q => q != null);
     }
 
     // Takes the wandering monsters off the map, so that no fight breaks into a test's turns.

@@ -7,7 +7,6 @@ using Xunit;
 public class HudTests
 {
     const string Fade = "wait 1.5";
-    const string OpenSlots = "click Canvas/Start Button Group/Start Button";
     const string PlaySlot = "click Canvas/Game Slots/Slot 0/Play Button";
     const string View = "show HUDCanvas/Sidebar/Info Panel/Character View";
     const string ExitToMenu = "click HUDCanvas/PauseMenu/PauseMenuBackground/ExitButton";
@@ -57,7 +56,6 @@ public class HudTests
             Character second = CharacterFactory.CreateFodder(CharacterType.Troll, 7);
             node.AddCharacter(first, true, true);
             node.AddCharacter(second, true, true);
-            GameManager.Instance.Sidebar.TargetNode = node;
             GameManager.Instance.Sidebar.TargetNode = node;
             CharacterInspectionTab[] tabs = GameManager.Instance.Sidebar.GetComponentsInChildren<CharacterInspectionTab>();
             Assert.Equal(new Character[] { player, first, second }, tabs.Select(t => t.TargetCharacter));
@@ -177,8 +175,9 @@ public class HudTests
             Assert.True(camera.TargetPosition.y > before.y && camera.TargetPosition.x > before.x);
             Assert.Equal(camera.TargetPosition, (Vector2)camera.transform.position);
 
-            Assert.Contains("no active object at HUDCanvas", run.Do("key BackQuote", "show HUDCanvas", "show WorldCanvas"));
-            Assert.Contains("no active object at WorldCanvas", run.Do("show WorldCanvas"));
+            string hidden = run.Do("key BackQuote", "show HUDCanvas", "show WorldCanvas");
+            Assert.Contains("no active object at HUDCanvas", hidden);
+            Assert.Contains("no active object at WorldCanvas", hidden);
             Assert.Contains("Sidebar", run.Do("key BackQuote", "show HUDCanvas"));
         }
     }
@@ -195,7 +194,8 @@ public class HudTests
             Assert.Equal(1, SaveLoadManager.LoadGameSaveInfo(0).TotalYears);
 
             run.Restart();
-            Assert.Contains("Text \"Load\"", run.Do(Fade, OpenSlots, Fade, "show Canvas/Game Slots/Slot 0"));
+            run.OpenSlots();
+            Assert.Contains("Text \"Load\"", run.Do("show Canvas/Game Slots/Slot 0"));
             run.Do(PlaySlot);
             GameManager game = run.WaitForPlayer();
             Assert.Equal(GameManager.GameState.WaitingForPlayer, game.State);
@@ -206,7 +206,9 @@ public class HudTests
             // A slot file cut short fails to load: the game goes back to the menu instead of hanging.
             byte[] bytes = File.ReadAllBytes(SlotPath);
             File.WriteAllBytes(SlotPath, bytes.Take(bytes.Length / 2).ToArray());
-            run.Do("key Escape", "wait 0.5", ExitToMenu, Fade, OpenSlots, Fade, PlaySlot, "wait 2");
+            run.Do("key Escape", "wait 0.5", ExitToMenu);
+            run.Play(0);
+            run.Do("wait 2");
             Assert.Contains("Load Game Failed", run.Output);
             Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
         }
