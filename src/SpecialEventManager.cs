@@ -117,9 +117,10 @@ public class SpecialEventManager : MonoBehaviour, IActionable
     {
         WorldArea area = summoner.HostWorldArea;
         Airship airship = null;
-        for (int i = 0; i < DirectionHelper.SideDirections.Length && airship == null; i++)
+        List<Node> sides = area.GetNeighbors(summoner.HostNode);
+        for (int i = 0; i < sides.Count && airship == null; i++)
         {
-            airship = PlaceAirship(area, summoner.WorldAreaCoords + DirectionHelper.SideDirections[i]);
+            airship = PlaceAirship(sides[i]);
         }
 
         if (airship == null)
@@ -133,9 +134,8 @@ public class SpecialEventManager : MonoBehaviour, IActionable
         WorldArea[] areas = GameManager.Instance.World.WorldAreas;
         for (int i = 0; i < areas.Length && partner == null; i++)
         {
-            foreach (Node node in areas[i].FindNodes(NodeType.Airship))
+            foreach (Airship waiting in areas[i].FindNodes<Airship>())
             {
-                Airship waiting = node as Airship;
                 if (waiting != airship && waiting.ConnectedAirship == null)
                 {
                     partner = waiting;
@@ -149,7 +149,7 @@ public class SpecialEventManager : MonoBehaviour, IActionable
             List<Node> ground = areas[i].FindNodes(NodeType.Blank);
             if (areas[i] != area && ground.Count > 0)
             {
-                partner = PlaceAirship(areas[i], ground[UnityEngine.Random.Range(0, ground.Count)].WorldAreaCoords);
+                partner = PlaceAirship(ground[UnityEngine.Random.Range(0, ground.Count)]);
             }
         }
 
@@ -157,18 +157,16 @@ public class SpecialEventManager : MonoBehaviour, IActionable
         return airship.gameObject;
     }
 
-    // An airship takes a place of free ground.
-    private Airship PlaceAirship(WorldArea area, Coords coords)
+    // An airship takes the place of a node of free ground.
+    private Airship PlaceAirship(Node node)
     {
         Airship airship = null;
-        if (area.InRange(coords))
+        if (node.type == NodeType.Blank && node.Characters.Count == 0)
         {
-            Node node = area.GetNodeAt(coords);
-            if (node.type == NodeType.Blank && node.Characters.Count == 0)
-            {
-                area.PlaceNode(NodeType.Airship, coords);
-                airship = area.GetNodeAt(coords) as Airship;
-            }
+            WorldArea area = node.HostWorldArea;
+            Coords coords = node.WorldAreaCoords;
+            area.PlaceNode(NodeType.Airship, coords);
+            airship = area.GetNodeAt(coords) as Airship;
         }
 
         return airship;
