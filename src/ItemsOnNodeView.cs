@@ -115,7 +115,7 @@ public class ItemsOnNodeView : MonoBehaviour
         // Slot i shows the i-th Equipment host, as Refresh lists them.
         LootHost host = _targetNode.LootHosts.FindAll(h => h.Loot is Equipment)[index];
         // With both item slots full, DropItem(1) is called before the pickup of an item.
-        if (player.Item1 != null && player.Item2 != null && !((Equipment)host.Loot).IsTrait)
+        if (player.GetAvailableLootIndex(host.Loot) < 0)
         {
             player.DropItem(1);
         }
