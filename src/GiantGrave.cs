@@ -8,7 +8,10 @@ public class GiantGrave : ClearableNode
 		if( _player.Strength >= RequiredStrength )
 		{
 			_clearedHandler.Cleared = true;
-			AddLoot( Loot );
+			if( Loot != null )
+			{
+				AddLoot( LootFactory.Copy( Loot ) );
+			}
 		}
 
 		ReportActionComplete();
