@@ -165,14 +165,13 @@ public class TownEvent : EventSequence
     {
         Loot requirement = mate.GetMateRequirement(_player);
 
-        if (_player.HasLoot(requirement))
+        bool hasRequirement = _player.HasLoot(requirement);
+        if (hasRequirement || _town.HasMonument)
         {
-            _player.RemoveLoot(requirement);
-            _interactable = false;
-            StartCoroutine(DoMate(mate));
-        }
-        else if (_town.HasMonument)
-        {
+            if (hasRequirement)
+            {
+                _player.RemoveLoot(requirement);
+            }
             _interactable = false;
             StartCoroutine(DoMate(mate));
         }
