@@ -77,20 +77,18 @@ public class TechTreeWindow : MonoBehaviour
 		TechTreeButton[] techButtons = _leftPageContent.GetComponentsInChildren<TechTreeButton>();
 		int townImprovementsDiscovered = 0;
 		int totalTownImprovements = 0;
-		for (int i = 0; i < techButtons.Length; i++) {
-			if (techButtons [i].NodePrefab != null) {
-				totalTownImprovements++;
-				if (techButtons [i].NodePrefab.GetComponent<TownImprovement>().RequiredGeneration <= GameManager.Instance.CurrentGeneration)
-					townImprovementsDiscovered++;
-			}
-		}
-		_blueprintsTitleText.text = string.Format(I2.Loc.ScriptLocalization.Get("Town Blueprints  0  of  1  Discovered"), townImprovementsDiscovered, totalTownImprovements);
 
 		if (techButtons.Length > 0) {
 			for (int i = 0; i < techButtons.Length; i ++) {
 				techButtons [i].RefreshButtonAppearance ();
+				if (techButtons [i].NodePrefab != null) {
+					totalTownImprovements++;
+					if (techButtons [i].NodePrefab.GetComponent<TownImprovement>().RequiredGeneration <= GameManager.Instance.CurrentGeneration)
+						townImprovementsDiscovered++;
+				}
 			}
 		}
+		_blueprintsTitleText.text = string.Format(I2.Loc.ScriptLocalization.Get("Town Blueprints  0  of  1  Discovered"), townImprovementsDiscovered, totalTownImprovements);
 
 
 	  if (LeftTabDefault != null) {
