@@ -34,6 +34,7 @@ public class TutorialStartSequence : TutorialSequence
         else
             _ruinQuest.DicoveredChanged += OnRuinQuestDiscovered;
 
+        _disallowedMessage = ScriptLocalization.Get(PathMessageKeys[_step]);
         Lead();
     }
 
@@ -79,7 +80,8 @@ public class TutorialStartSequence : TutorialSequence
             _step++;
 
         GameManager.Instance.ForcedPlayerTarget = Path[_step];
-        _disallowedMessage = ScriptLocalization.Get(PathMessageKeys[_step]);
+        if (step != _step)
+            _disallowedMessage = ScriptLocalization.Get(PathMessageKeys[_step]);
 
         if (step != _step || !_targetArrow.gameObject.activeSelf)
         {
