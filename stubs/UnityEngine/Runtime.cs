@@ -884,7 +884,7 @@ namespace UnityEngine
         }
     }
 
-    // Kept in PlayerPrefs.txt in the data folder, one "kind<TAB>key<TAB>value" line each, written on every Set.
+    // Kept in PlayerPrefs.txt in the data folder (as it is at the first use after a reset), one "kind<TAB>key<TAB>value" line each, written on every Set.
     public static class PlayerPrefs
     {
         private const string FileName = "PlayerPrefs.txt";
@@ -933,14 +933,13 @@ namespace UnityEngine
         {
             get
             {
-                string file = Path.Combine(Application.persistentDataPath, FileName);
-                if (_values == null || file != _file)
+                if (_values == null)
                 {
-                    _file = file;
+                    _file = Path.Combine(Application.persistentDataPath, FileName);
                     _values = new Dictionary<string, object>();
-                    if (File.Exists(file))
+                    if (File.Exists(_file))
                     {
-                        foreach (string line in File.ReadAllLines(file))
+                        foreach (string line in File.ReadAllLines(_file))
                         {
                             string[] parts = line.Split('\t');
                             if (parts.Length != 3)
