@@ -50,7 +50,6 @@ namespace UnityEngine
         Seconds,
         EndOfFrame,
         Coroutine,
-        Operation,
         Ready
     }
 
@@ -61,7 +60,6 @@ namespace UnityEngine
         internal CoroutineWait _wait;
         internal int _yieldFrame;
         internal double _resumeTime;
-        internal AsyncOperation _operation;
         internal List<Coroutine> _waiters;
         internal bool _done;
 

@@ -495,10 +495,8 @@ namespace UnityEngine
                     continue;
                 }
                 co._yieldFrame = FrameCount;
-                co._operation = null;
                 WaitForSeconds seconds = yielded as WaitForSeconds;
                 Coroutine other = yielded as Coroutine;
-                AsyncOperation operation = yielded as AsyncOperation;
                 if (seconds != null)
                 {
                     co._wait = CoroutineWait.Seconds;
@@ -514,11 +512,6 @@ namespace UnityEngine
                     if (other._waiters == null)
                         other._waiters = new List<Coroutine>();
                     other._waiters.Add(co);
-                }
-                else if (operation != null && !operation._isDone)
-                {
-                    co._wait = CoroutineWait.Operation;
-                    co._operation = operation;
                 }
                 else
                 {
@@ -567,9 +560,6 @@ namespace UnityEngine
                         break;
                     case CoroutineWait.Seconds:
                         ready = !endOfFrame && FrameCount > co._yieldFrame && Time >= co._resumeTime - TimeEpsilon;
-                        break;
-                    case CoroutineWait.Operation:
-                        ready = !endOfFrame && co._operation._isDone;
                         break;
                     case CoroutineWait.Ready:
                         ready = !endOfFrame;
