@@ -88,17 +88,15 @@ namespace UnityEngine
     {
         internal int _sceneBuildIndex;
         internal int _frames;
-        internal float _progress;
-        internal bool _isDone;
 
         public bool isDone
         {
-            get { return _isDone; }
+            get { return _frames > 3; }
         }
 
         public float progress
         {
-            get { return _progress; }
+            get { return _frames <= 3 ? 0.3f * _frames : 1f; }
         }
     }
 }

@@ -591,15 +591,9 @@ namespace UnityEngine
             {
                 AsyncOperation operation = _pendingOperation;
                 operation._frames++;
-                if (operation._frames <= 3)
-                {
-                    operation._progress = 0.3f * operation._frames;
-                }
-                else
+                if (operation.isDone)
                 {
                     _pendingOperation = null;
-                    operation._progress = 1f;
-                    operation._isDone = true;
                     LoadScene(operation._sceneBuildIndex);
                 }
             }
