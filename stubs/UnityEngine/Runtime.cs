@@ -94,7 +94,6 @@ namespace UnityEngine
         internal static int ActiveScene = -1;
         internal static int FrameCount;
         internal static double Time;
-        internal static double Realtime;
         internal static float DeltaTime;
         internal static float TimeScale = 1f;
         internal static bool QuitRequested;
@@ -645,7 +644,6 @@ namespace UnityEngine
             FrameCount++;
             DeltaTime = FrameStep * TimeScale;
             Time += DeltaTime;
-            Realtime += FrameStep;
             RunStarts();
             RunUpdates(false);
             ResumeCoroutines(false);
@@ -741,7 +739,6 @@ namespace UnityEngine
             Loading = 0;
             FrameCount = 0;
             Time = 0;
-            Realtime = 0;
             DeltaTime = 0f;
             TimeScale = 1f;
             QuitRequested = false;
@@ -772,7 +769,7 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup
         {
-            get { return (float)Engine.Realtime; }
+            get { return Engine.FrameCount * Engine.FrameStep; }
         }
     }
 
