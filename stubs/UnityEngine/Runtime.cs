@@ -713,12 +713,6 @@ namespace UnityEngine
         // Between games: every object goes (without messages), time, input and pending work are cleared.
         internal static void Reset()
         {
-            foreach (Coroutine co in _coroutines)
-            {
-                co._done = true;
-                co._waiters = null;
-                co._owner._coroutines = null;
-            }
             _coroutines.Clear();
             foreach (GameObject go in SceneObjects)
             {
