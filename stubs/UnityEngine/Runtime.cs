@@ -231,6 +231,11 @@ namespace UnityEngine
         private static void DeactivateComponent(MonoBehaviour mb)
         {
             StopCoroutines(mb);
+            Disable(mb);
+        }
+
+        private static void Disable(MonoBehaviour mb)
+        {
             if (!mb._live)
                 return;
             mb._live = false;
@@ -242,16 +247,10 @@ namespace UnityEngine
         {
             if (mb._destroyed || !mb._awoken || mb._gameObject._isAsset || !mb._gameObject.activeInHierarchy)
                 return;
-            if (mb.enabled && !mb._live)
-            {
-                mb._live = true;
-                Enabled(mb);
-            }
-            else if (!mb.enabled && mb._live)
-            {
-                mb._live = false;
-                Send(mb, MessagesOf(mb.GetType()).OnDisable);
-            }
+            if (mb.enabled)
+                ActivateComponent(mb);
+            else
+                Disable(mb);
         }
 
         internal static void SetActive(GameObject go, bool value)
