@@ -1,6 +1,5 @@
 // Part of the plain stand-in for the Unity engine: camera maths for a fixed screen, and plain holders for rendering, sound, animation, particles and physics (nothing is drawn or played).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -64,9 +63,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        [SerializeField]
         private Material _material;
-        private bool _ownMaterial;
 
         [field: SerializeField]
         public bool enabled { get; set; } = true;
@@ -77,22 +74,14 @@ namespace UnityEngine
         [field: SerializeField]
         public int sortingLayerID { get; set; }
 
-        // As in Unity, the first read makes this renderer its own copy of the material.
+        // As in Unity, the first read gives this renderer its own material; no asset sets one, so it is the default.
         public Material material
         {
             get
             {
-                if (!_ownMaterial)
-                {
-                    _material = _material is null ? new Material { name = "Default-Material" } : Object.Instantiate(_material);
-                    _ownMaterial = true;
-                }
+                if (_material is null)
+                    _material = new Material { name = "Default-Material" };
                 return _material;
-            }
-            set
-            {
-                _material = value;
-                _ownMaterial = true;
             }
         }
     }
@@ -213,12 +202,10 @@ namespace UnityEngine
         }
     }
 
-    // Holds the state last played and the bool parameters; there is no state machine.
+    // There is no state machine, and nothing reads a state or a parameter back (Character.IsIdle, the Moving getter
+    // and StateMachineBehaviour.OnStateExit are never called), so none is kept.
     public class Animator : Behaviour
     {
-        private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
-        private string _state = string.Empty;
-
         public bool isInitialized
         {
             get { return isActiveAndEnabled; }
@@ -226,17 +213,16 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo(_state);
+            return new AnimatorStateInfo();
         }
 
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo(_state);
+            return new AnimatorStateInfo();
         }
 
         public void Play(string stateName)
         {
-            _state = stateName;
         }
 
         public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset)
@@ -245,13 +231,11 @@ namespace UnityEngine
 
         public bool GetBool(string name)
         {
-            bool value;
-            return _bools.TryGetValue(name, out value) && value;
+            return false;
         }
 
         public void SetBool(string name, bool value)
         {
-            _bools[name] = value;
         }
 
         public void SetTrigger(string name)
@@ -269,16 +253,9 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        private readonly string _name;
-
-        internal AnimatorStateInfo(string name)
-        {
-            _name = name;
-        }
-
         public bool IsName(string name)
         {
-            return name == _name;
+            return false;
         }
 
         public float length
@@ -288,7 +265,7 @@ namespace UnityEngine
 
         public int fullPathHash
         {
-            get { return (_name ?? string.Empty).GetHashCode(); }
+            get { return 0; }
         }
     }
 
