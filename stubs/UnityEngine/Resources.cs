@@ -26,13 +26,13 @@ namespace UnityEngine
     }
 
     // <path>.json is a ScriptableObject {"type": T, field: value, ...} or a prefab {"name", "active",
-    // "components": [{"type": T, field: value, ...}], "children": [...]}; .xml, .txt and .csv are TextAssets.
+    // "components": [{"type": T, field: value, ...}], "children": [...]}; .xml and .csv are TextAssets.
     // The first "type" names the class; a second one sets a field called type (Node.type).
-    // A reference to an object is "@Path" (another asset) or, for a Sprite, AudioClip, Texture or Material,
-    // a plain name (a blank placeholder of that name).
+    // A reference to an object is "@Path" (another asset) or, for a Sprite or Texture, a plain name (a blank
+    // placeholder of that name).
     public static class Resources
     {
-        private static readonly string[] Extensions = { ".json", ".xml", ".txt", ".csv" };
+        private static readonly string[] Extensions = { ".json", ".xml", ".csv" };
         private static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
         private static readonly Dictionary<string, Object> _placeholders = new Dictionary<string, Object>();
         private static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
@@ -59,7 +59,7 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object
         {
-            return As<T>(Load(path));
+            return (T)As(Load(path), typeof(T));
         }
 
         // Every asset under the folder, its sub-folders included, that is a T.
@@ -75,19 +75,20 @@ namespace UnityEngine
                 .Distinct().OrderBy(p => p, StringComparer.Ordinal);
             foreach (string assetPath in paths)
             {
-                T asset = As<T>(Load(assetPath));
+                T asset = (T)As(Load(assetPath), typeof(T));
                 if (asset is not null)
                     found.Add(asset);
             }
             return found.ToArray();
         }
 
-        private static T As<T>(Object asset) where T : Object
+        // The asset itself if it is of that type, else (for a prefab) its first component of that type.
+        private static Object As(Object asset, Type type)
         {
-            T found = asset as T;
-            if (found is null && asset is GameObject go && typeof(Component).IsAssignableFrom(typeof(T)))
-                found = (T)(Object)go.GetComponent(typeof(T));
-            return found;
+            if (type.IsInstanceOfType(asset))
+                return asset;
+            GameObject go = asset as GameObject;
+            return go is not null ? go.GetComponent(type) : null;
         }
 
         private static Object LoadFile(string path, string file)
@@ -100,8 +101,7 @@ namespace UnityEngine
                 _cache[path] = textAsset;
                 return textAsset;
             }
-            var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
-            using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(file), options))
+            using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(file)))
             {
                 JsonElement root = document.RootElement;
                 Engine.AssetDepth++;
@@ -206,7 +206,7 @@ namespace UnityEngine
         private static object Convert(JsonElement value, Type type)
         {
             if (type == typeof(string))
-                return value.ValueKind == JsonValueKind.String ? value.GetString() : value.GetRawText();
+                return value.GetString();
             if (type == typeof(bool))
                 return value.GetBoolean();
             if (type.IsEnum)
@@ -236,7 +236,7 @@ namespace UnityEngine
         // Any other value is an object: a placeholder or an asset.
         private static object Reference(string text, Type type)
         {
-            bool placeholder = type == typeof(Sprite) || type == typeof(AudioClip) || type == typeof(Material) || typeof(Texture).IsAssignableFrom(type);
+            bool placeholder = type == typeof(Sprite) || typeof(Texture).IsAssignableFrom(type);
             if (placeholder && !text.StartsWith("@"))
                 return Placeholder(text, type);
             Object asset = Load(text.StartsWith("@") ? text.Substring(1) : text);
@@ -245,10 +245,7 @@ namespace UnityEngine
                 Debug.LogWarning("Resources: no asset " + text);
                 return null;
             }
-            GameObject go = asset as GameObject;
-            if (go is not null)
-                return type.IsAssignableFrom(typeof(GameObject)) ? go : go.GetComponent(type);
-            return type.IsInstanceOfType(asset) ? asset : null;
+            return As(asset, type);
         }
 
         private static Object Placeholder(string name, Type type)
