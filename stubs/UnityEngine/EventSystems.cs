@@ -11,25 +11,24 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    // current is the scene's EventSystem, made on first use when the scene has none.
+    // No scene builds an EventSystem: current makes one on first use, and again once a scene load has destroyed it.
+    // Nothing reads the selection back, so none is kept.
     public class EventSystem : MonoBehaviour
     {
         internal static EventSystem _current;
-        private GameObject _selected;
 
         public static EventSystem current
         {
             get
             {
                 if (_current == null)
-                    _current = Object.FindObjectOfType<EventSystem>() ?? new GameObject("EventSystem").AddComponent<EventSystem>();
+                    _current = new GameObject("EventSystem").AddComponent<EventSystem>();
                 return _current;
             }
         }
 
         public void SetSelectedGameObject(GameObject selected)
         {
-            _selected = selected;
         }
     }
 
