@@ -94,7 +94,6 @@ namespace UnityEngine
         internal static int ActiveScene = -1;
         internal static int FrameCount;
         internal static double Time;
-        internal static double Realtime;
         internal static float DeltaTime;
         internal static float TimeScale = 1f;
         internal static bool QuitRequested;
@@ -232,6 +231,11 @@ namespace UnityEngine
         private static void DeactivateComponent(MonoBehaviour mb)
         {
             StopCoroutines(mb);
+            Disable(mb);
+        }
+
+        private static void Disable(MonoBehaviour mb)
+        {
             if (!mb._live)
                 return;
             mb._live = false;
@@ -243,16 +247,10 @@ namespace UnityEngine
         {
             if (mb._destroyed || !mb._awoken || mb._gameObject._isAsset || !mb._gameObject.activeInHierarchy)
                 return;
-            if (mb.enabled && !mb._live)
-            {
-                mb._live = true;
-                Enabled(mb);
-            }
-            else if (!mb.enabled && mb._live)
-            {
-                mb._live = false;
-                Send(mb, MessagesOf(mb.GetType()).OnDisable);
-            }
+            if (mb.enabled)
+                ActivateComponent(mb);
+            else
+                Disable(mb);
         }
 
         internal static void SetActive(GameObject go, bool value)
@@ -495,10 +493,8 @@ namespace UnityEngine
                     continue;
                 }
                 co._yieldFrame = FrameCount;
-                co._operation = null;
                 WaitForSeconds seconds = yielded as WaitForSeconds;
                 Coroutine other = yielded as Coroutine;
-                AsyncOperation operation = yielded as AsyncOperation;
                 if (seconds != null)
                 {
                     co._wait = CoroutineWait.Seconds;
@@ -514,11 +510,6 @@ namespace UnityEngine
                     if (other._waiters == null)
                         other._waiters = new List<Coroutine>();
                     other._waiters.Add(co);
-                }
-                else if (operation != null && !operation._isDone)
-                {
-                    co._wait = CoroutineWait.Operation;
-                    co._operation = operation;
                 }
                 else
                 {
@@ -568,9 +559,6 @@ namespace UnityEngine
                     case CoroutineWait.Seconds:
                         ready = !endOfFrame && FrameCount > co._yieldFrame && Time >= co._resumeTime - TimeEpsilon;
                         break;
-                    case CoroutineWait.Operation:
-                        ready = !endOfFrame && co._operation._isDone;
-                        break;
                     case CoroutineWait.Ready:
                         ready = !endOfFrame;
                         break;
@@ -601,15 +589,9 @@ namespace UnityEngine
             {
                 AsyncOperation operation = _pendingOperation;
                 operation._frames++;
-                if (operation._frames <= 3)
-                {
-                    operation._progress = 0.3f * operation._frames;
-                }
-                else
+                if (operation.isDone)
                 {
                     _pendingOperation = null;
-                    operation._progress = 1f;
-                    operation._isDone = true;
                     LoadScene(operation._sceneBuildIndex);
                 }
             }
@@ -661,7 +643,6 @@ namespace UnityEngine
             FrameCount++;
             DeltaTime = FrameStep * TimeScale;
             Time += DeltaTime;
-            Realtime += FrameStep;
             RunStarts();
             RunUpdates(false);
             ResumeCoroutines(false);
@@ -731,12 +712,6 @@ namespace UnityEngine
         // Between games: every object goes (without messages), time, input and pending work are cleared.
         internal static void Reset()
         {
-            foreach (Coroutine co in _coroutines)
-            {
-                co._done = true;
-                co._waiters = null;
-                co._owner._coroutines = null;
-            }
             _coroutines.Clear();
             foreach (GameObject go in SceneObjects)
             {
@@ -757,7 +732,6 @@ namespace UnityEngine
             Loading = 0;
             FrameCount = 0;
             Time = 0;
-            Realtime = 0;
             DeltaTime = 0f;
             TimeScale = 1f;
             QuitRequested = false;
@@ -788,7 +762,7 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup
         {
-            get { return (float)Engine.Realtime; }
+            get { return Engine.FrameCount * Engine.FrameStep; }
         }
     }
 
@@ -884,7 +858,7 @@ namespace UnityEngine
         }
     }
 
-    // Kept in PlayerPrefs.txt in the data folder, one "kind<TAB>key<TAB>value" line each, written on every Set.
+    // Kept in PlayerPrefs.txt in the data folder (as it is at the first use after a reset), one "kind<TAB>key<TAB>value" line each, written on every Set.
     public static class PlayerPrefs
     {
         private const string FileName = "PlayerPrefs.txt";
@@ -933,14 +907,13 @@ namespace UnityEngine
         {
             get
             {
-                string file = Path.Combine(Application.persistentDataPath, FileName);
-                if (_values == null || file != _file)
+                if (_values == null)
                 {
-                    _file = file;
+                    _file = Path.Combine(Application.persistentDataPath, FileName);
                     _values = new Dictionary<string, object>();
-                    if (File.Exists(file))
+                    if (File.Exists(_file))
                     {
-                        foreach (string line in File.ReadAllLines(file))
+                        foreach (string line in File.ReadAllLines(_file))
                         {
                             string[] parts = line.Split('\t');
                             if (parts.Length != 3)
