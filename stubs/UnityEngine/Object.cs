@@ -212,7 +212,7 @@ namespace UnityEngine
         }
 
         // Unity's rule: public or [SerializeField] instance fields, not readonly or [NonSerialized], of a type Unity keeps.
-        private static FieldInfo[] SerializedFields(Type type)
+        internal static FieldInfo[] SerializedFields(Type type)
         {
             FieldInfo[] fields;
             if (_fields.TryGetValue(type, out fields))

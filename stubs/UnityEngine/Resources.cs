@@ -36,7 +36,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
         private static readonly Dictionary<string, Object> _placeholders = new Dictionary<string, Object>();
         private static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
-        private static readonly Dictionary<KeyValuePair<Type, string>, MemberInfo> _members = new Dictionary<KeyValuePair<Type, string>, MemberInfo>();
 
         private static string Root
         {
@@ -184,22 +183,13 @@ namespace UnityEngine
             }
         }
 
-        // A public or [SerializeField] field, base classes included, else a public settable property.
+        // A field that Instantiate copies (public or [SerializeField], base classes included), else a public
+        // settable property.
         private static MemberInfo FindMember(Type type, string name)
         {
-            var key = new KeyValuePair<Type, string>(type, name);
-            MemberInfo member;
-            if (_members.TryGetValue(key, out member))
-                return member;
-            for (Type t = type; t != null && member == null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (f != null && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-                    member = f;
-            }
+            MemberInfo member = Cloner.SerializedFields(type).FirstOrDefault(f => f.Name == name);
             if (member == null)
                 member = type.GetProperties(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(p => p.Name == name && p.SetMethod != null && p.SetMethod.IsPublic);
-            _members[key] = member;
             return member;
         }
 
