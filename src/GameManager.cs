@@ -806,7 +806,7 @@ public class GameManager : MonoBehaviour
         {
             Coords coords = node.WorldAreaCoords;
             //needs to be before setting set player target
-            Sidebar.TargetNode = Player.HostNode;
+            Sidebar.TargetNode = node;
 
             if (!Player.Dead && node.HostWorldArea == Player.HostWorldArea && _playerController.CanMoveToCoords(coords))
             {

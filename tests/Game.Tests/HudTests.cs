@@ -63,6 +63,19 @@ public class HudTests
             tabs[2].OnTabClicked();
             Assert.Contains("Name \"" + second.Name + "\"", run.Do(View));
             Assert.Contains("Name \"" + player.Name + "\"", run.Do("click HUDCanvas/Sidebar/Tabs Panel/PlayerTab", View));
+
+            // A tap out of reach selects that node and marks it; the hero stays until Ctrl+Alt+T puts him there.
+            Node far = player.HostWorldArea.GetNodeAt(node.WorldAreaCoords + new Coords(0, 2));
+            string marker = run.Do(GameRun.Tap(far), "wait 0.2", "show InspectionEffect");
+            Assert.Same(far, GameManager.Instance.Sidebar.TargetNode);
+            Assert.Contains("InspectionEffect sprite:InspectionEffect at " + far.WorldAreaCoords.x + "," + far.WorldAreaCoords.y, marker);
+            Assert.Same(node, player.HostNode);
+            run.Do("key LeftControl+LeftAlt+T");
+            Assert.Same(far, player.HostNode);
+            run.Do(GameRun.Tap(GameRun.FreeNeighbor()));
+            run.WaitForPlayer();
+            Assert.NotSame(far, player.HostNode);
+            Assert.Same(player.HostNode, GameManager.Instance.Sidebar.TargetNode);
         }
     }
 
