@@ -90,6 +90,11 @@ public class CharacterTests
             }
             home.AddCharacter(troll, true, true);
             troll.Life.Lifespan = 50;
+            // A storm kept on the player's node, which strikes him each turn.
+            Thunderstorm storm = CharacterFactory.CreateThunderstorm();
+            player.HostNode.AddCharacter(storm, true, true);
+            ((CharacterControllerAI)storm.Controller).UseDestination = true;
+            ((CharacterControllerAI)storm.Controller).Destination = player.WorldAreaCoords;
             CharacterControllerAI controller = (CharacterControllerAI)troll.Controller;
             controller.UseDestination = true;
             controller.Destination = home.WorldAreaCoords;
@@ -117,6 +122,16 @@ public class CharacterTests
                 run.PassTurn();
                 Assert.True(before.SqrDistance(troll.WorldAreaCoords) <= 1f);
             }
+
+            // Seven years on, the storm has not aged; its lightning takes its damage in years, unless a gas mask blocks it.
+            Assert.Equal(4, storm.Life.RemainingLife);
+            int life = player.Life.RemainingLife;
+            run.PassTurn();
+            Assert.Equal(life - 1 - storm.Damage, player.Life.RemainingLife);
+            player.ReceiveLoot(LootFactory.Create(EquipmentType.Gasmask));
+            run.PassTurn();
+            Assert.Same(player.HostNode, storm.HostNode);
+            Assert.Equal(life - 2 - storm.Damage, player.Life.RemainingLife);
         }
     }
 
