@@ -173,6 +173,17 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in SerializedFields(source.GetType()))
                 f.SetValue(target, CopyValue(f.GetValue(source), map));
+            FillEmpty(target);
+        }
+
+        // As Unity's serializer does, an array or List field left null comes back empty.
+        internal static void FillEmpty(object target)
+        {
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                if (f.GetValue(target) == null && typeof(IList).IsAssignableFrom(f.FieldType))
+                    f.SetValue(target, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+            }
         }
 
         private static object CopyValue(object value, Dictionary<object, object> map)

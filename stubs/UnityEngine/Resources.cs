@@ -181,6 +181,7 @@ namespace UnityEngine
                 else
                     Debug.LogWarning("Resources: " + target.GetType().Name + " has no field " + property.Name);
             }
+            Cloner.FillEmpty(target);
         }
 
         // A field that Instantiate copies (public or [SerializeField], base classes included), else a public

@@ -141,8 +141,11 @@ public class HudTests
             Assert.Contains("BlueprintsNameText \"Barracks | <color=yellow>1500 Gold</color>\"", window);
             Assert.Contains("Text \"Unlocked in generation 4.\"", run.Do("click HUDCanvas/BlueprintsWindow/LeftPage/Buttons/Wonder", "show HUDCanvas/BlueprintsWindow/LeftPage/BlueprintsDescriptionText"));
 
-            string towns = run.Do("click HUDCanvas/BlueprintsWindow/RightTab", "click HUDCanvas/BlueprintsWindow/RightPage/Buttons/Kingdom", "show HUDCanvas/BlueprintsWindow/RightPage");
+            // A town type without a crafting set shows no building frames, not those of the type before it.
+            Assert.Contains("Frame2\n    Building sprite:observatory", run.Do("click HUDCanvas/BlueprintsWindow/RightTab", "click HUDCanvas/BlueprintsWindow/RightPage/Buttons/BuilderBay", "show HUDCanvas/BlueprintsWindow/RightPage/BuildingSet"));
+            string towns = run.Do("click HUDCanvas/BlueprintsWindow/RightPage/Buttons/Kingdom", "show HUDCanvas/BlueprintsWindow/RightPage");
             Assert.Contains("ComboTitleText \"" + Resources.Load<TownType>("Nodes/Town Types/Kingdom").GetName() + "\"", towns);
+            Assert.DoesNotContain("Frame", towns);
             Assert.DoesNotContain("LeftPage", run.Do("show HUDCanvas/BlueprintsWindow"));
 
             // The close button slides the window away, so the player may move and B opens it again.
