@@ -50,6 +50,7 @@ public class SpecialEventManager : MonoBehaviour, IActionable
 
         yield return StartCoroutine(DoScene(player.transform.position, string.Format(ScriptLocalization.Get("New Generation"), gameManager.CurrentGeneration),
             string.Format(ScriptLocalization.Get("New Generation Message"), player.Name), MessageBox.GetIcon(player.Gender == Gender.Male ? IconType.Male : IconType.Female)));
+        gameManager.GetTechTreeWindow().ReportNewTechnologies();
 
         ReportActionComplete();
     }

@@ -105,7 +105,7 @@ public class TechTreeWindow : MonoBehaviour
 	/// </summary>
 	public void ReportNewTechnologies () {
 
-		TechTreeButton[] techButtons = _leftPageContent.GetComponentsInChildren<TechTreeButton>();
+		TechTreeButton[] techButtons = _leftPageContent.GetComponentsInChildren<TechTreeButton>(true);
 
 		if (techButtons.Length > 0 && GameManager.Instance.CurrentGeneration > 1 && GameManager.Instance.CurrentGeneration < 11) {
 			for (int i = 0; i < techButtons.Length; i ++) {

@@ -97,6 +97,11 @@ namespace UnityEngine
             return ComponentsInChildren<T>(false);
         }
 
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return ComponentsInChildren<T>(includeInactive);
+        }
+
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));

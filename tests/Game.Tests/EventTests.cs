@@ -199,6 +199,13 @@ public class EventTests
             run.WaitForPlayer();
             Assert.False(game.EventView.Active);
             Assert.Equal(GameManager.GameState.WaitingForPlayer, game.State);
+
+            // Then a toast for each building this generation unlocks, though the tech tree was never opened.
+            string toasts = "";
+            for (int i = 0; i < 60 && !toasts.Contains("Station"); i++)
+                toasts += run.Do("wait 1", "show HUDCanvas/Toaster");
+            Assert.Contains("Description_Text \"You can now build the Station.\"", toasts);
+            Assert.DoesNotContain("the Bank", toasts);
         }
     }
 
