@@ -17,7 +17,6 @@ public class PlatformTests
     [Fact]
     public void TheMenuSwitchesOnSteamWhoseButtonsCallThePlatform()
     {
-        SteamUserStats.Reset();
         using (var run = new GameRun())
         {
             string shown = run.Do("wait 0.5", "show");
@@ -40,7 +39,6 @@ public class PlatformTests
     [Fact]
     public void EachThresholdUnlocksItsAchievementOnceAndTheStatsAreStored()
     {
-        SteamUserStats.Reset();
         using (var run = new GameRun())
         {
             GameManager game = run.NewGame();
@@ -89,7 +87,6 @@ public class PlatformTests
     [Fact]
     public void TheHerosDeathUploadsItsFameAndTheOwnEntryDownloadsBack()
     {
-        SteamUserStats.Reset();
         using (var run = new GameRun())
         {
             Player player = run.NewGame(0).Player;
@@ -102,11 +99,19 @@ public class PlatformTests
             Assert.Contains("ACH_FAME_TIER_1", SteamUserStats.Achievements);
             Assert.DoesNotContain("ACH_FAME_TIER_2", SteamUserStats.Achievements);
 
+            // A new start forgets what the last one held in memory and reads the stored file back.
+            SteamUserStats.Reset();
             run.Restart();
             Assert.Contains("score: " + fame, run.Do("wait 0.5"));
             Assert.Equal(fame, Platform.Instance.m_nFame);
 
-            Die(run, run.NewGame(1).Player);
+            player = run.NewGame(1).Player;
+            int start = run.Output.Length;
+            Die(run, player);
+            string second = run.Output.Substring(start);
+            Assert.Contains("lb best: " + fame + " vs new score: " + player.Fame, second);
+            Assert.DoesNotContain("UploadLeaderboardScore", second);
+            Assert.DoesNotContain("unlocked", second);
             Assert.Equal(fame, SteamUserStats.LeaderboardScores[Board]);
         }
     }

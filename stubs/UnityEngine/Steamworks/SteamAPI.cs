@@ -12,11 +12,13 @@ namespace Steamworks
         internal static readonly List<object> Handlers = new List<object>();
         private static ulong _lastCall;
 
-        // Starts clean: answers and callbacks that an earlier run left behind are dropped.
+        // Starts clean: answers and callbacks that an earlier run left behind are dropped, and what the user
+        // has stored is read back.
         public static bool Init()
         {
             _queue.Clear();
             Handlers.Clear();
+            SteamUserStats.Load();
             return true;
         }
 

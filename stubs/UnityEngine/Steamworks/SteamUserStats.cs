@@ -1,8 +1,11 @@
-// Plain stand-in for Steamworks.NET's SteamUserStats: keeps stats, achievements and leaderboards in
-// memory for the run. Stats and achievements are read and set in the stored values themselves; StoreStats
-// reports the achievements unlocked since the last store.
+// Plain stand-in for Steamworks.NET's SteamUserStats: keeps stats, achievements and leaderboard scores in
+// Steam.txt in the data folder, as Steam's servers keep them from one start to the next: read back when
+// SteamAPI.Init starts, written when StoreStats or an upload stores them. Stats and achievements are read
+// and set in the stored values themselves; StoreStats reports the achievements unlocked since the last store.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using UnityEngine;
 
 namespace Steamworks
 {
@@ -41,7 +44,7 @@ namespace Steamworks
             get { return _leaderboards.Where(b => b.Score.HasValue).ToDictionary(b => b.Name, b => b.Score.Value); }
         }
 
-        // Forgets everything, for tests.
+        // Forgets everything.
         public static void Reset()
         {
             _storedStats.Clear();
@@ -49,6 +52,35 @@ namespace Steamworks
             _unlocked.Clear();
             _leaderboards.Clear();
             _downloads.Clear();
+        }
+
+        private static string FilePath
+        {
+            get { return Path.Combine(Application.persistentDataPath, "Steam.txt"); }
+        }
+
+        // One "stat<TAB>name<TAB>value", "achievement<TAB>name" or "board<TAB>name<TAB>score" line each.
+        internal static void Load()
+        {
+            Reset();
+            if (!File.Exists(FilePath))
+                return;
+            foreach (string[] parts in File.ReadAllLines(FilePath).Select(l => l.Split('\t')))
+            {
+                if (parts[0] == "stat")
+                    _storedStats[parts[1]] = int.Parse(parts[2]);
+                else if (parts[0] == "achievement")
+                    _storedAchievements.Add(parts[1]);
+                else
+                    _leaderboards.Add(new Leaderboard { Name = parts[1], Score = int.Parse(parts[2]) });
+            }
+        }
+
+        private static void Save()
+        {
+            File.WriteAllLines(FilePath, _storedStats.Select(p => "stat\t" + p.Key + "\t" + p.Value)
+                .Concat(_storedAchievements.Select(a => "achievement\t" + a))
+                .Concat(_leaderboards.Where(b => b.Score.HasValue).Select(b => "board\t" + b.Name + "\t" + b.Score.Value)));
         }
 
         private static ulong GameID
@@ -97,6 +129,7 @@ namespace Steamworks
         {
             List<string> unlocked = _unlocked.ToList();
             _unlocked.Clear();
+            Save();
             ulong gameID = GameID;
             SteamAPI.Queue(() =>
             {
@@ -125,7 +158,10 @@ namespace Steamworks
             // The game always forces the update.
             bool changed = !hadScore || nScore != board.Score.Value;
             if (changed)
+            {
                 board.Score = nScore;
+                Save();
+            }
             return SteamAPI.Call(new LeaderboardScoreUploaded_t
             {
                 m_bSuccess = 1,
