@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 using UnityEngine.SocialPlatforms;
@@ -12,6 +13,7 @@ public class AndroidPlatform : Platform
 	/// Set only by a successful authentication callback.
 	/// </summary>
 	private bool m_authenticated;
+	private IAchievement[] m_loadedAchievements;
 
     /// <summary>
     /// base.Awake runs first so the singleton check can destroy a duplicate before it starts its
@@ -29,7 +31,7 @@ public class AndroidPlatform : Platform
 
 	/// <summary>
 	/// Receives the sign-in result. Descriptions and achievements are requested at the same time
-	/// and their callbacks may arrive in either order, each writing m_strName from its own list.
+	/// and their callbacks may arrive in either order; the ids come from the descriptions.
 	/// </summary>
 	private void ProcessAuthentication (bool success) 
 	{
@@ -115,15 +117,18 @@ public class AndroidPlatform : Platform
 		else
 		{
 			Debug.Log("Got " + achievements.Length + " achievements from Social");
-			// Update all of the Achievement_t items
-			for(int i = 0; i < m_Achievements.Length && i < achievements.Length; i++)
+			// Update all of the Achievement_t items, matched by id: the service returns only the
+			// achievements with progress, in its own order. The ids come from the descriptions,
+			// which apply this list again if they arrive later.
+			m_loadedAchievements = achievements;
+			for(int i = 0; i < m_Achievements.Length; i++)
 			{
 				if(m_Achievements[i] != null)
 				{
-					if (achievements[i] != null)
+					IAchievement loaded = achievements.FirstOrDefault(a => a != null && a.id == m_Achievements[i].m_strName);
+					if (loaded != null)
 					{
-						m_Achievements[i].m_bAchieved = achievements[i].completed;
-						m_Achievements[i].m_strName = achievements[i].id;
+						m_Achievements[i].m_bAchieved = loaded.completed;
 						Debug.Log("Achievement " + i + " is " + m_Achievements[i].m_bAchieved);
 					}
 				}
@@ -155,6 +160,8 @@ public class AndroidPlatform : Platform
     					}
     				}
     			}
+    			if (m_loadedAchievements != null)
+    				ProcessLoadedAchievements(m_loadedAchievements);
             }
 		}
 	}

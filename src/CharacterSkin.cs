@@ -142,6 +142,9 @@ public class CharacterSkin : ScriptableObject {
             case CharacterRigPart.Eyes_Neutral:
                 Eyes_Neutral = sprites;
                 break;
+            case CharacterRigPart.Eyes_Closed:
+                Eyes_Closed = sprites;
+                break;
             case CharacterRigPart.Face_Markings:
                 Face_Markings = sprites;
                 break;

@@ -8,7 +8,7 @@ public abstract class DataBinding<T> : DataBinding
     if (propertyName == PropertyName)
     {
       // Only changes to PropertyName apply. A value of another type is logged and ignored.
-      if ((value == null) || (value is T) || (value.GetType().IsAssignableFrom(typeof(T))))
+      if ((value == null) || (value is T) || (typeof(T).IsAssignableFrom(value.GetType())))
       {
         SetTargetValue((T)value);
         if (Scaler != null)

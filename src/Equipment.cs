@@ -243,7 +243,7 @@ public class Equipment : Loot
     }
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return Type.GetHashCode();
     }
 
     public override void SaveData(BinaryWriter writer)

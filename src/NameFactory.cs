@@ -69,6 +69,7 @@ public static class NameFactory {
         _xmlNamesRaw = null;
         _root = null;
         _xmlHeroFirst = null;
+        _xmlHeroFirstFemale = null;
         _xmlHeroLast = null;
         _xmlBossMonster = null;
         _xmlFinalBoss = null;

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class PlayerUIManager : MonoBehaviour
 {
 	public static Color menuColor = Color.white;
-    public static Color paperTextColor = new Color(116, 58, 63);
+    public static Color paperTextColor = new Color(116 / 255f, 58 / 255f, 63 / 255f);
 
 	// For the Health Bar and the associated components
     public Slider healthSlider;             

@@ -68,7 +68,7 @@ public class QuestManager : MonoBehaviour, IActionable {
 
 			// Only quests flagged for the window get a recorded world-area index, so other quests
 			// save -1.
-			if (quest.AddToWindow) {
+			if (addToWindow && quest.AddToWindow) {
 				QuestsWindow.AddQuest(quest, worldArea);
 
 				if (worldArea != null) {

@@ -145,13 +145,10 @@ public class SteamPlatform : Platform {
             m_bRequestedLeaderboardFame = bSuccess;
         }
 
-        // The download is also requested once. Its result overwrites m_nFame with the player's
-        // stored leaderboard score.
-        if (!m_bLeaderboardFameValid)
-            return;
-
+        // The download is also requested once, when the leaderboard is found. Its result
+        // overwrites m_nFame with the player's stored leaderboard score.
         // valid leaderboard - let's download highest score by friends
-        if (!m_bRequestedDownloadLeaderboardFame)
+        if (m_bLeaderboardFameValid && !m_bRequestedDownloadLeaderboardFame)
         {
             // Is Steam Loaded? if no, can't get stats, done
             if (!SteamManager.Initialized)
@@ -291,8 +288,8 @@ public class SteamPlatform : Platform {
     private void OnLeaderboardFindResult(LeaderboardFindResult_t pCallback, bool bIOFailure)
     {
         Debug.Log("[" + LeaderboardFindResult_t.k_iCallback + " - LeaderboardFindResult] - " + pCallback.m_hSteamLeaderboard + " -- " + pCallback.m_bLeaderboardFound);
-        // On 0 the valid flag stays false. The request flag is already set, so Update stops at
-        // this stage without asking again.
+        // On 0 the valid flag stays false. The request flag is already set, so Update does not
+        // ask again and the download is never requested.
         if (pCallback.m_bLeaderboardFound != 0)
         {
             m_SteamLeaderboard = pCallback.m_hSteamLeaderboard;

@@ -10,6 +10,7 @@ using UnityEngine.SocialPlatforms.Impl;
 public class iOSPlatform : Platform {
 
     private bool m_authenticated;
+    private IAchievement[] m_loadedAchievements;
 
     protected override void Awake() {
         Debug.Log("In ios platform class");
@@ -94,12 +95,14 @@ public class iOSPlatform : Platform {
         else {
             Debug.Log("Got " + achievements.Length + " achievements from Social");
 
-            // Matches by position: the i-th returned achievement updates m_Achievements[i]. The
-            // loop stops at the shorter array.
-            for (int i = 0; i < m_Achievements.Length && i < achievements.Length; i++) {
-                if (m_Achievements[i] != null && achievements[i] != null) {
-                    m_Achievements[i].m_bAchieved = achievements[i].completed;
-                    m_Achievements[i].m_strName = achievements[i].id;
+            // Matches by id, as the server returns only the achievements with progress, in its own
+            // order. The ids come from the descriptions, which apply this list again if they
+            // arrive later.
+            m_loadedAchievements = achievements;
+            for (int i = 0; i < m_Achievements.Length; i++) {
+                IAchievement loaded = achievements.FirstOrDefault(a => a != null && m_Achievements[i] != null && a.id == m_Achievements[i].m_strName);
+                if (loaded != null) {
+                    m_Achievements[i].m_bAchieved = loaded.completed;
                     Debug.Log("Achievement " + i + " is " + m_Achievements[i].m_bAchieved);
 
                 }
@@ -124,6 +127,8 @@ public class iOSPlatform : Platform {
 
                     }
                 }
+                if (m_loadedAchievements != null)
+                    ProcessLoadedAchievements(m_loadedAchievements);
             }
         }
     }
