@@ -276,17 +276,16 @@ public class Callout : MonoBehaviour
             var time = (Time.time - startTime) / 0.25f;
 
             targetPosition = (Vector2)targetTransform.position + targetOffset;
+            if (targetTransform.gameObject.layer != gameObject.layer)
+            {
+                targetPosition = MainToUICamera(targetPosition);
+            }
 
             Vector2 currentPosition;
             currentPosition.x = Mathf.SmoothStep(startPosition.x, targetPosition.x, time);
             currentPosition.y = Mathf.SmoothStep(startPosition.y, targetPosition.y, time);
 
             transform.position = currentPosition;
-
-            if (targetTransform.gameObject.layer != gameObject.layer)
-            {
-                targetPosition = MainToUICamera(targetPosition);
-            }
         }
         // Later tracking and growing use the offset the callout ended at.
         Offset = targetOffset;

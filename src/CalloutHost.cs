@@ -96,7 +96,7 @@ public class CalloutHost : MonoBehaviour
     {
       result = StartCoroutine(DoGiveToPlayer(loot, source));
     }
-    else if ((equipment != null) && (player.Trait1 != null) && (player.Trait2 != null))
+    else if ((equipment != null) && equipment.IsTrait && (player.Trait1 != null) && (player.Trait2 != null))
     {
       result = player.ChooseTraitToReplace(equipment);
     }

@@ -120,7 +120,7 @@ public class FlipCard : MonoBehaviour
         }
         this.gameObject.GetComponent<Image>().sprite = this.FlippedSprite;
         startTime = Time.time;
-        while (scale.x < 1)
+        while (scale.x < startScale.x)
         {
             yield return null;
             var t = Time.time - startTime;
@@ -168,7 +168,7 @@ public class FlipCard : MonoBehaviour
         }
 
         startTime = Time.time;
-        while (scale.x < 1)
+        while (scale.x < startScale.x)
         {
             yield return null;
             var t = Time.time - startTime;

@@ -296,10 +296,11 @@ public class MessageBox : MonoBehaviour
         // Close runs before the option callbacks, so a callback that calls Show finds the box
         // inactive and its message opens at once. The call below then finds the box active and
         // does nothing.
+        MessageBoxInfo info = _currentInfo;
         Close();
-        if (_currentInfo.optionSelectedCallback != null)
+        if (info.optionSelectedCallback != null)
         {
-            _currentInfo.optionSelectedCallback(index);
+            info.optionSelectedCallback(index);
         }
         if (OptionSelected != null)
         {

@@ -40,7 +40,7 @@ public class NodeView : MonoBehaviour
                 // null selection just hides the panel.
                 gameObject.SetActive(_selectedNode != null);
             }
-            else
+            else if (_selectedNode != null)
             {
                 Refresh();
             }
@@ -84,6 +84,7 @@ public class NodeView : MonoBehaviour
 
         if (lifespan != null)
         {
+            lifespan.LifespanReached -= OnSelectedNodeDied;
             lifespan.LifespanReached += OnSelectedNodeDied;
             _lifeView.gameObject.SetActive(true);
             _lifeSliderView.gameObject.SetActive(true);

@@ -19,7 +19,7 @@ public class Scaler : MonoBehaviour
 
 	void OnEnable()
 	{
-        transform.localScale = Vector3.one;
+        transform.localScale = _startScale;
 
         if(_bouncing)
             Bounce();
