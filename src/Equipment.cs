@@ -96,7 +96,7 @@ public enum EquipmentType
     GoldStar = Builder1+58,
     StunGrenade = Builder1+59,
 
-    Builder2 = 80,
+    Builder2 = 130,
     TreasureMaker = Builder2,
     BrokenBeacon,
     FlashBomb,
@@ -113,7 +113,7 @@ public enum EquipmentType
     OrangeShell,
     AdminShell,
 
-    Builder3 = 97,
+    Builder3 = 150,
     WarhammerScarletCraft = Builder3,
     Spellbook2,
     Spellbook3,

@@ -230,6 +230,7 @@ public class CharacterTests
             Player player = game.Player;
             player.Life.BirthYear -= 20;
             player.ReceiveLoot(LootFactory.Create(EquipmentType.Ticket));
+            player.ReceiveLoot(LootFactory.Create(EquipmentType.TreasureMaker));
             run.PassTurn();
             Assert.Equal(LifeStage.Youth, player.CurrentLifeStage);
             sbyte[] look = player.Rig.GetIndices();
@@ -244,8 +245,9 @@ public class CharacterTests
             Assert.Equal(LifeStage.Youth, player.CurrentLifeStage);
             Assert.Equal(strength, player.Strength);
             Assert.Equal(home, player.HomeTown.transform.position);
-            // A saved ticket is made again from its type value, which GreenShell's also was.
+            // Saved traits are made again from their type values, which no two items share.
             Assert.Contains(player.Equipment, e => e != null && e.Type == EquipmentType.Ticket && e.DisplayName == "Ticket");
+            Assert.Contains(player.Equipment, e => e != null && e.Type == EquipmentType.TreasureMaker && e.DisplayName == "Treasure Maker");
 
             int year = game.CurrentYear;
             run.PassTurn();
