@@ -346,8 +346,9 @@ public class DoomTower : Town
 	{
 		base.SaveObjects( writer );
 
-		// Both values are stored as single bytes, so they must stay within 0..255.
-		writer.Write( (byte)GenerationsToDoom );
+		// Both values are stored as single bytes; the countdown is signed, as it goes on below 0
+		// while the boss lives.
+		writer.Write( (sbyte)GenerationsToDoom );
 		writer.Write( (byte)MeteorTimer );
 	}
 
@@ -355,7 +356,7 @@ public class DoomTower : Town
 	{
 		base.LoadObjects( reader );
 
-		GenerationsToDoom = reader.ReadByte();
+		GenerationsToDoom = reader.ReadSByte();
 		// Loaded values are clamped to the normal maximums of 15 and 30.
 		if( GenerationsToDoom > 15 )
 		{

@@ -74,6 +74,10 @@ public class WorldTests
         using (var run = GameRun.StartNewGame(0))
         {
             GameManager game = GameManager.Instance;
+            // A new generation at 0 breaks the Doom Tower: its boss comes and the countdown runs on below 0.
+            DoomTower tower = game.World.WorldAreas[5].FindNodes<DoomTower>()[0];
+            tower.GenerationsToDoom = 0;
+            tower.OnNewGenerationStarted();
             SaveLoadManager.Save(game, 0);
             string saved = Describe(game.World);
             int quests = GameRun.Quests().Count();
@@ -89,6 +93,8 @@ public class WorldTests
             Assert.Equal(game.QuestManager.GetQuestAt(0), world.VisitAllWorldsQuest);
             Assert.All(world.WorldAreas.SelectMany(a => a.FindNodes<BorderPath>()), path => Assert.NotNull(path.Destination));
             Assert.NotNull(world.WorldAreas[2].Boss);
+            Assert.NotNull(world.WorldAreas[5].Boss);
+            Assert.Equal(-1, world.WorldAreas[5].FindNodes<DoomTower>()[0].GenerationsToDoom);
             // Loading makes no mates beside the saved ones.
             Assert.All(world.WorldAreas.SelectMany(a => a.FindNodes<Town>()), town => Assert.Equal(town.Mates.Count, town.GetComponentsInChildren<Hero>(true).Length));
         }
