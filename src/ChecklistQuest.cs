@@ -112,7 +112,8 @@ public class ChecklistQuest : Quest
     {
         base.LoadObjects(reader);
 
-        // _completed is not cleared here; it is rebuilt only correctly on a freshly reset quest.
+        // _completed is counted again from the loaded flags.
+        _completed = 0;
         _totalTargets = reader.ReadByte();
 
         _targetList = new List<bool>();
