@@ -96,13 +96,13 @@ public class JumpController : CharacterControllerAI, IActionable
 	
 	public override void SaveObjects (BinaryWriter writer)
 	{
-		base.SaveConnections(writer);
+		base.SaveObjects(writer);
 		writer.Write(_yearsUntilNextJump);
 	}
 	public override void LoadObjects (BinaryReader reader)
 	{
-		
-		_yearsUntilNextJump = reader.ReadByte();
+		base.LoadObjects(reader);
+		_yearsUntilNextJump = reader.ReadInt32();
 	}
 	
 	public override void LoadConnections (BinaryReader reader)
