@@ -231,13 +231,11 @@ public static class SaveLoadManager
     public static GameSaveInfo LoadGameSaveInfo(int slotIndex)
 	{
 		var saveFile = GetFileStream(slotIndex);
-		var reader = new BinaryReader(saveFile);
-
-		var version = reader.ReadInt16();
-		var saveInfo = LoadGameSaveInfo(reader);
-		reader.Close();
-
-		return saveInfo;
+		using (var reader = new BinaryReader(saveFile))
+		{
+			var version = reader.ReadInt16();
+			return LoadGameSaveInfo(reader);
+		}
     }
 
     private static GameSaveInfo LoadGameSaveInfo(BinaryReader reader)
