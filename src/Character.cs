@@ -218,8 +218,10 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 					frontHandSprite = Equipment[2].EquiptSprites[0];
 				}
 				
-				// Unlike the trait setters, the item setters do not check Rig for null.
-				Rig.SetPart(CharacterRigPart.Item_Front, frontHandSprite);
+				if (Rig != null)
+				{
+					Rig.SetPart(CharacterRigPart.Item_Front, frontHandSprite);
+				}
 				
 				RefreshAbilities();
 				ReportPropertyChange("Item1", Equipment[2]);
@@ -242,7 +244,10 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 					backHandSprite = Equipment[3].EquiptSprites[0];
 				}
 				
-				Rig.SetPart(CharacterRigPart.Item_Back, backHandSprite);
+				if (Rig != null)
+				{
+					Rig.SetPart(CharacterRigPart.Item_Back, backHandSprite);
+				}
 				
 				RefreshAbilities();
 				ReportPropertyChange("Item2", Equipment[3]);

@@ -68,8 +68,10 @@ public class DragonController : CharacterControllerAI, IActionable
 			if(_playerHasIdol)
 			{
 				_idolBubble.SetActive(true);
+				_boneBubble.SetActive(false);
 			}else
 			{
+				_idolBubble.SetActive(false);
 				_boneBubble.SetActive(true);
 			}
 		}else

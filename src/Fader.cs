@@ -115,7 +115,7 @@ public class Fader : MonoBehaviour
     IEnumerator DoBounceColor(float duration, Color startColor, Color endColor, float pAlpha = -1)
     {
         LoopColorLerp = true;
-        // The flag is checked only after both legs, so one full there-and-back always finishes.
+        // The flag is checked only after both legs; StopColorLerp ends the loop at once.
         while(LoopColorLerp == true)
         {
             yield return DoColorLerp(duration, startColor, endColor, pAlpha);
@@ -211,11 +211,10 @@ public class Fader : MonoBehaviour
 
     public void StopColorLerp()
     {
-        // The coroutine is not stopped here. It leaves its loop at the next flag check and may
-        // write colours until then.
         LoopColorLerp = false;
         if (_colorLerpCoroutine != null)
         {
+            StopCoroutine(_colorLerpCoroutine);
             _colorLerpCoroutine = null;
             for (int i = 0; i < _childGraphics.Length; i++)
             {

@@ -141,6 +141,8 @@ public class GameManager : MonoBehaviour
     PauseMenu _pauseMenu;
     FastVignette _cameraVignette;
     AudioSource _musicSource;
+    Coroutine _musicSwap;
+    Coroutine _musicFade;
     public AudioClip[] MusicClips;
 
     bool _tutorialBusy = false;
@@ -438,11 +440,11 @@ public class GameManager : MonoBehaviour
     {
         if (_musicSource.isPlaying)
         {
-            yield return StartCoroutine(FadeMusic(0.2f, Fade.Out));
+            yield return _musicFade = StartCoroutine(FadeMusic(0.2f, Fade.Out));
         }
         SwapMusic(mct);
 
-        yield return StartCoroutine(FadeMusic(fadeTime, Fade.In));
+        yield return _musicFade = StartCoroutine(FadeMusic(fadeTime, Fade.In));
     }
 
     /// <summary>
@@ -486,11 +488,13 @@ public class GameManager : MonoBehaviour
     public void ChangeMusicToTheme(MusicChangeType mct)
     {
         Debug.Log("ChangeMusicToTheme CHANGE");
-        // Stopping by string name only affects coroutines started by name. These were started from
-        // IEnumerator instances.
-        StopCoroutine("SwapAudioAndFade");
-        StopCoroutine("FadeMusic");
-        StartCoroutine(SwapAudioAndFade(mct, 0.25f));
+        // The fade is a coroutine of its own, so it is stopped with the swap.
+        if (_musicSwap != null)
+        {
+            StopCoroutine(_musicSwap);
+            StopCoroutine(_musicFade);
+        }
+        _musicSwap = StartCoroutine(SwapAudioAndFade(mct, 0.25f));
     }
 
     public void CheckWorldMusic()
@@ -504,9 +508,12 @@ public class GameManager : MonoBehaviour
                 // are not overridden.
                 if (!_musicSource.isPlaying || (_musicSource.clip != PlayerHostWorldArea.ThemeMusic && Player.Life.RemainingLife > 10 && !EventView.Active))
                 {
-                    StopCoroutine("SwapAudioAndFade");
-                    StopCoroutine("FadeMusic");
-                    StartCoroutine(SwapAudioAndFade(MusicChangeType.Migration, 0.5f));
+                    if (_musicSwap != null)
+                    {
+                        StopCoroutine(_musicSwap);
+                        StopCoroutine(_musicFade);
+                    }
+                    _musicSwap = StartCoroutine(SwapAudioAndFade(MusicChangeType.Migration, 0.5f));
                 }
             }
         }

@@ -25,6 +25,13 @@ public class HiddenCave : ClearableNode
 		GameManager.Instance.YearChanged += OnYearChanged;
 	}
 
+	protected override void OnDestroy()
+	{
+		GameManager.Instance.YearChanged -= OnYearChanged;
+
+		base.OnDestroy();
+	}
+
 	public override void Initialize()
 	{
 		base.Initialize();

@@ -12,6 +12,12 @@ public class SpiritStatue : ClearableNode {
         GameManager.Instance.YearChanged += OnYearChanged;
     }
 
+    protected override void OnDestroy() {
+        GameManager.Instance.YearChanged -= OnYearChanged;
+
+        base.OnDestroy();
+    }
+
     public override void DoAction() {
         // At turn start the discovery event runs and completion waits for its callback; otherwise
         // completion is reported only if the player stands here.

@@ -294,6 +294,16 @@ public class Town : Node
         RefreshMateCountCallout();
     }
 
+    /// <summary>
+    /// Unsubscribe from the global year event so a destroyed town is not called back.
+    /// </summary>
+    protected override void OnDestroy()
+    {
+        GameManager.Instance.YearChanged -= OnYearChanged;
+
+        base.OnDestroy();
+    }
+
     #endregion
 
     #region Private Methods
@@ -627,10 +637,8 @@ public class Town : Node
             else if (i < Mates.Count)
             {
                 // we need to remove unnessary extras.
-                if (Mates[i] != null && Mates[i].Dead)
+                if (Mates[i] != null)
                 {
-                    // Only dead extras are destroyed here; living ones are just dropped from the
-                    // list.
                     Destroy(Mates[i].gameObject);
                 }
 

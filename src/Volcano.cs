@@ -31,6 +31,16 @@ public class Volcano : ClearableNode
     }
 
     /// <summary>
+    /// Unsubscribe from the global year event so a destroyed volcano is not called back.
+    /// </summary>
+    protected override void OnDestroy()
+    {
+        GameManager.Instance.YearChanged -= OnYearChanged;
+
+        base.OnDestroy();
+    }
+
+    /// <summary>
     /// Initialize this instance.
     /// </summary>
     public override void Initialize()

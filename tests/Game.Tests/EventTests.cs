@@ -72,7 +72,12 @@ public class EventTests
             Assert.Equal(86, player.Life.Lifespan);
 
             // Strength 1 against 50 loses: the monster's blow of 5 years, and the player is knocked off its node.
-            run.Do(GameRun.KeyTowards(monsterNode), "wait 1", "key Return");
+            // The fight's music plays in full, though the turn had begun to fade back to the area's.
+            run.Do(GameRun.KeyTowards(monsterNode), "wait 1");
+            AudioSource music = game.GetComponent<AudioSource>();
+            Assert.NotEqual(player.HostWorldArea.ThemeMusic, music.clip);
+            Assert.Equal(1f, music.volume);
+            run.Do("key Return");
             run.WaitForPlayer();
             Assert.Equal(81, player.Life.Lifespan);
             Assert.NotEqual(monsterNode, player.HostNode);
@@ -247,7 +252,16 @@ public class EventTests
             SpiritStatue statue = Place<SpiritStatue>(NodeType.SpiritStatue, at + new Coords(2, 2));
             HiddenCave cave = Place<HiddenCave>(NodeType.HiddenCave, at + new Coords(-2, 2));
             Volcano volcano = Place<Volcano>(NodeType.Volcano, at + new Coords(2, -2));
-            typeof(Volcano).GetField("_eruptionYear", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(volcano, game.CurrentYear + 1);
+            var eruptionYear = typeof(Volcano).GetField("_eruptionYear", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            eruptionYear.SetValue(volcano, game.CurrentYear + 1);
+            // Each built over by the next: a node that is gone takes no part in the year's turn.
+            Coords over = at + new Coords(-2, -2);
+            Town goneTown = Place<Town>(NodeType.Town, over);
+            SpiritStatue goneStatue = Place<SpiritStatue>(NodeType.SpiritStatue, over);
+            HiddenCave goneCave = Place<HiddenCave>(NodeType.HiddenCave, over);
+            Volcano goneVolcano = Place<Volcano>(NodeType.Volcano, over);
+            eruptionYear.SetValue(goneVolcano, game.CurrentYear + 1);
+            Place<Node>(NodeType.Blank, over);
             player.Strength = 200;
             player.Fame = 13000;
             player.ReceiveLoot(LootFactory.Create(EquipmentType.Conch));
@@ -266,6 +280,7 @@ public class EventTests
             Assert.True(statue.Cleared);
             Assert.False(cave.Hidden);
             Assert.True(volcano.Cleared);
+            Assert.False(goneStatue.Cleared || goneVolcano.Cleared || !goneCave.Hidden || goneTown.Owner != null);
             Assert.Equal("Kingdom", player.HomeTown.TownType.name);
             Assert.False(player.HasEquipment(EquipmentType.Conch));
             Airship airship = player.HostWorldArea.FindNodes<Airship>().Single();

@@ -119,6 +119,16 @@ public class HudTests
             Assert.Equal(200, player.Money);
             Assert.Equal(1, game.TotalBuilt);
 
+            // Below 20 years the farm flashes red; once its life rises again it stays white.
+            Node farm = area.GetNodeAt(player.WorldAreaCoords);
+            LifespanTracker life = farm.GetComponent<LifespanTracker>();
+            life.Lifespan = life.Age + 19;
+            run.Do("wait 0.5");
+            Assert.NotEqual(Color.white, farm.GetComponent<SpriteRenderer>().color);
+            life.Lifespan += 10;
+            run.Do("wait 0.5");
+            Assert.Equal(Color.white, farm.GetComponent<SpriteRenderer>().color);
+
             // A farm's upgrades wait for the second generation.
             run.PassTurn();
             Assert.Contains("Title \"Upgrade Options\"", run.Do("show HUDCanvas/BuildBar"));
