@@ -142,7 +142,6 @@ public class GameManager : MonoBehaviour
     FastVignette _cameraVignette;
     AudioSource _musicSource;
     Coroutine _musicSwap;
-    Coroutine _musicFade;
     public AudioClip[] MusicClips;
 
     bool _tutorialBusy = false;
@@ -440,11 +439,11 @@ public class GameManager : MonoBehaviour
     {
         if (_musicSource.isPlaying)
         {
-            yield return _musicFade = StartCoroutine(FadeMusic(0.2f, Fade.Out));
+            yield return FadeMusic(0.2f, Fade.Out);
         }
         SwapMusic(mct);
 
-        yield return _musicFade = StartCoroutine(FadeMusic(fadeTime, Fade.In));
+        yield return FadeMusic(fadeTime, Fade.In);
     }
 
     /// <summary>
@@ -488,11 +487,10 @@ public class GameManager : MonoBehaviour
     public void ChangeMusicToTheme(MusicChangeType mct)
     {
         Debug.Log("ChangeMusicToTheme CHANGE");
-        // The fade is a coroutine of its own, so it is stopped with the swap.
+        // The fades run inside the swap, so stopping the swap stops them too.
         if (_musicSwap != null)
         {
             StopCoroutine(_musicSwap);
-            StopCoroutine(_musicFade);
         }
         _musicSwap = StartCoroutine(SwapAudioAndFade(mct, 0.25f));
     }
@@ -511,7 +509,6 @@ public class GameManager : MonoBehaviour
                     if (_musicSwap != null)
                     {
                         StopCoroutine(_musicSwap);
-                        StopCoroutine(_musicFade);
                     }
                     _musicSwap = StartCoroutine(SwapAudioAndFade(MusicChangeType.Migration, 0.5f));
                 }
