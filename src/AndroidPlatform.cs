@@ -136,26 +136,26 @@ public class AndroidPlatform : Platform
 		}
 	}
 
-	void ProcessLoadedAchievementDescriptions (IAchievementDescription[] achievements)
+	void ProcessLoadedAchievementDescriptions (IAchievementDescription[] descriptions)
     {
-        if(achievements.Length == 0)
+        if(descriptions.Length == 0)
 		{
 			Debug.Log ("Error: no achievements to process");
 		}
 		else
 		{
-			Debug.Log("Got " + achievements.Length + " achievements from Social");
+			Debug.Log("Got " + descriptions.Length + " achievements from Social");
 			// Update all of the Achievement_t items
-            if(achievements != null && achievements.Length == m_Achievements.Length)
+            if(descriptions != null && descriptions.Length == m_Achievements.Length)
             {
     			for(int i = 0; i < m_Achievements.Length; i++)
     			{
     				if(m_Achievements[i] != null)
     				{
-    					if (achievements[i] != null)
+    					if (descriptions[i] != null)
     					{
     						m_Achievements[i].m_bAchieved = false;
-    						m_Achievements[i].m_strName = achievements[i].id;
+    						m_Achievements[i].m_strName = descriptions[i].id;
     						Debug.Log("Achievement " + i + " is " + m_Achievements[i].m_bAchieved);
     					}
     				}
