@@ -1168,7 +1168,7 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 		// Equipment changes can change the player's possible moves, so recalculate them
 		if(this is Player && Controller != null)
 		{
-			((Player)this).Controller.RefreshPossibleMoves(false, true);
+			Controller.RefreshPossibleMoves(false, true);
 		}
 	}
 
