@@ -36,7 +36,7 @@ public class BuildBar : MonoBehaviour
                 // One button is created per node type the improvement can become.
                 for (int i = 0; i < improvement.BuildsInto.Length; i++) {
                     //create the button
-                    BuildButton buildButton = ((GameObject)Instantiate(BuildButtonPrefab)).GetComponent<BuildButton>();
+                    BuildButton buildButton = Instantiate(BuildButtonPrefab).GetComponent<BuildButton>();
                     buildButton.NodeType = improvement.BuildsInto[i];
                     buildButton.transform.SetParent(_buildButtonsParent, false);
                     buildButton.NodeBuilt += OnNodeBuilt;
