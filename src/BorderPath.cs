@@ -107,7 +107,6 @@ public class BorderPath : Node
 
 	public override string GetName()
 	{
-		string name = GetTypeName();
-		return name;
+		return GetTypeName();
 	}
 }
