@@ -620,7 +620,7 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 			SoundEffectsController.PlayRandomFootStepSound();
 		}
 		
-		Vector3 starPos = transform.position;
+		Vector3 startPos = transform.position;
 		Vector3 targetPos = Controller.TargetNode.transform.position;
 		float startTime = Time.time;
 
@@ -629,7 +629,7 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 		while (transform.position != targetPos)
 		{
 			yield return null;
-			transform.position = Vector3.Lerp(starPos, targetPos, (Time.time - startTime) / 0.3f);
+			transform.position = Vector3.Lerp(startPos, targetPos, (Time.time - startTime) / 0.3f);
 		}
 		
 		Moving = false;
