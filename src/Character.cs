@@ -308,11 +308,11 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 	public Loot GetMateRequirement(Character potentialMate = null)
 	{
 		Loot result = MateRequirement;
-		StatBonus potentialStat = MateRequirement as StatBonus;
+		StatBonus requiredStat = MateRequirement as StatBonus;
 		
-		if ((potentialMate != null) && (potentialStat != null))
+		if ((potentialMate != null) && (requiredStat != null))
 		{
-			StatBonus stat = LootFactory.Create(potentialStat.Type, potentialStat.Value) as StatBonus;
+			StatBonus stat = LootFactory.Create(requiredStat.Type, requiredStat.Value) as StatBonus;
 
 			float discount = 0.0f;
 			if (potentialMate.Abilities != null) discount = potentialMate.Abilities.MateDiscountPercent;
