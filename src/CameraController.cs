@@ -182,7 +182,7 @@ public  class CameraController :MonoBehaviour
 				bool moved = false;
 				Vector2 move = Vector2.zero;
 				// Pan speed scales with zoom: size 4 pans 12 world units per second.
-				float speedDiff = (Camera.orthographicSize*3);
+				float panSpeed = (Camera.orthographicSize*3);
 				if(Input.GetKeyDown("h"))
 				{
 					TargetPosition = GameManager.Instance.Player.transform.position;
@@ -191,18 +191,18 @@ public  class CameraController :MonoBehaviour
 				}
 				if(Input.GetKey("a"))
 				{
-					move.x+=-speedDiff;
+					move.x+=-panSpeed;
 					moved = true;}
 				if(Input.GetKey("d")){
-					move.x+=speedDiff;
+					move.x+=panSpeed;
 					moved = true;
 				}
 				if(Input.GetKey("s")){
-					move.y+=-speedDiff;
+					move.y+=-panSpeed;
 					moved = true;
 				}
 				if(Input.GetKey("w")){
-					move.y+=speedDiff;
+					move.y+=panSpeed;
 					moved = true;
 				}
 				// Reassigns the unchanged target, which re-clamps it and refreshes the offset.
