@@ -31,12 +31,12 @@ public static class CharacterFactory
         new Color(0.7f, 0.25f, 0.1f)
     };
 
-    public static void RanomizeCharacter(Character character, CharacterType type)
+    public static void RandomizeCharacter(Character character, CharacterType type)
     {
-        RanomizeCharacter(character, UnityEngine.Random.value < 0.5f ? Gender.Male : Gender.Female, type);
+        RandomizeCharacter(character, UnityEngine.Random.value < 0.5f ? Gender.Male : Gender.Female, type);
     }
 
-    public static void RanomizeCharacter(Character character, Gender gender, CharacterType type)
+    public static void RandomizeCharacter(Character character, Gender gender, CharacterType type)
     {
         character.Gender = gender;
 
@@ -93,7 +93,7 @@ public static class CharacterFactory
     public static Hero CreateHero(Gender gender, CharacterType type)
     {
         Hero hero = Create<Hero>("Hero");
-        RanomizeCharacter(hero, gender, type);
+        RandomizeCharacter(hero, gender, type);
         return hero;
     }
 
@@ -104,7 +104,7 @@ public static class CharacterFactory
 
         if (!forLoad)
         {
-            RanomizeCharacter(hero, type);
+            RandomizeCharacter(hero, type);
         }
 
         return hero;
@@ -121,7 +121,7 @@ public static class CharacterFactory
         Character fodder = Create<Character>("Fodder/" + type);
         fodder.IsFodder = true;
         fodder.Strength = strength;
-        RanomizeCharacter(fodder, type);
+        RandomizeCharacter(fodder, type);
         return fodder;
     }
 
@@ -135,7 +135,7 @@ public static class CharacterFactory
     {
         Hero mate = Create<Hero>("Hero");
         mate.Strength = strength;
-        RanomizeCharacter(mate, type);
+        RandomizeCharacter(mate, type);
         return mate;
     }
 

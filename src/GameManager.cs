@@ -265,7 +265,7 @@ public class GameManager : MonoBehaviour
         // goes back to the menu.
         if (GameControl.Instance.Tutorial)
         {
-            CharacterFactory.RanomizeCharacter(Player, CharacterType.All);
+            CharacterFactory.RandomizeCharacter(Player, CharacterType.All);
             _gameWorld.gameObject.SetActive(false);
             CurrentGeneration = -1;
             StartWorld(_tutorialWorld);
@@ -292,7 +292,7 @@ public class GameManager : MonoBehaviour
             }
             else
             {
-                CharacterFactory.RanomizeCharacter(Player, CharacterType.All);
+                CharacterFactory.RandomizeCharacter(Player, CharacterType.All);
                 StartGameWorld();
             }
 

@@ -676,7 +676,7 @@ public class Town : Node
         if (Haunted)
         {
             // Haunted towns re-roll the new mate as a ghost pirate.
-            CharacterFactory.RanomizeCharacter(mate, mateGender, CharacterType.Ghost_Pirate);
+            CharacterFactory.RandomizeCharacter(mate, mateGender, CharacterType.Ghost_Pirate);
         }
 
         mate.Initialize();

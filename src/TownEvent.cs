@@ -235,7 +235,7 @@ public class TownEvent : EventSequence
         Gender gender = Random.value < 0.5f ? Gender.Male : Gender.Female;
         if (gender != _player.Gender)
         {
-            CharacterFactory.RanomizeCharacter(_player, gender, CharacterType.All);
+            CharacterFactory.RandomizeCharacter(_player, gender, CharacterType.All);
         }
 
         _player.Reset();

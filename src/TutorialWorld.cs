@@ -102,7 +102,7 @@ public class TutorialWorld : WorldBase
             //then reset the inventory and stats
             GameManager.Instance.Player.Reset();
             //Then do the randomization thing
-            CharacterFactory.RanomizeCharacter(GameManager.Instance.Player, CharacterType.All);
+            CharacterFactory.RandomizeCharacter(GameManager.Instance.Player, CharacterType.All);
 
             // Cleared before raising the event so the sequences' end logic runs with the tutorial
             // idle.

@@ -33,7 +33,7 @@ public class TutorialWorldArea : WorldArea {
         //create characters
         Character[] characters = GetComponentsInChildren<Character>();
         for (int i = 0; i < characters.Length; i++) {
-            CharacterFactory.RanomizeCharacter(characters[i], CharacterType.Troll);
+            CharacterFactory.RandomizeCharacter(characters[i], CharacterType.Troll);
             AddCharacter(characters[i], true);
 
             // Each tutorial troll is held at its starting coordinates instead of wandering.
