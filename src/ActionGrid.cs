@@ -36,11 +36,11 @@ public class ActionGrid : MonoBehaviour
 	public void Refresh ()
 	{
 		// Direction.None decides whether the hero's own tile is marked.
-		_center.gameObject.SetActive(_playerController.CanMoveInDiection(Direction.None));
-		_west.gameObject.SetActive(_playerController.CanMoveInDiection(Direction.West));
-		_north.gameObject.SetActive(_playerController.CanMoveInDiection(Direction.North));
-		_east.gameObject.SetActive(_playerController.CanMoveInDiection(Direction.East));
-		_south.gameObject.SetActive(_playerController.CanMoveInDiection(Direction.South));
+		_center.gameObject.SetActive(_playerController.CanMoveInDirection(Direction.None));
+		_west.gameObject.SetActive(_playerController.CanMoveInDirection(Direction.West));
+		_north.gameObject.SetActive(_playerController.CanMoveInDirection(Direction.North));
+		_east.gameObject.SetActive(_playerController.CanMoveInDirection(Direction.East));
+		_south.gameObject.SetActive(_playerController.CanMoveInDirection(Direction.South));
 	}
 
 	public void Fade (bool fadeIn)

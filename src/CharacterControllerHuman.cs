@@ -35,7 +35,7 @@ public class CharacterControllerHuman : CharacterController
         {
             Direction direction = DirectionHelper.SideDirections[i];
 
-            if (Input.GetKeyDown(_directionKeys[(int)direction]) && CanMoveInDiection(direction))
+            if (Input.GetKeyDown(_directionKeys[(int)direction]) && CanMoveInDirection(direction))
             {
                 GameManager.Instance.OnNodeClicked(_character.HostWorldArea.GetNodeAt(_character.WorldAreaCoords + direction));
                 break;
@@ -46,7 +46,7 @@ public class CharacterControllerHuman : CharacterController
     public bool CanMoveToCoords(Coords coords)
     {
         Direction direction;
-        return Coords.CoordsToDirection(coords - _character.WorldAreaCoords, out direction) && CanMoveInDiection(direction);
+        return Coords.CoordsToDirection(coords - _character.WorldAreaCoords, out direction) && CanMoveInDirection(direction);
     }
 
     // Raised for the player's own choice only, not when the game moves the player.
@@ -61,7 +61,7 @@ public class CharacterControllerHuman : CharacterController
     }
 
     // Direction.None is the player's own node, that is, waiting a turn.
-    public bool CanMoveInDiection(Direction direction)
+    public bool CanMoveInDirection(Direction direction)
     {
         return _possibleMoves[(int)direction];
     }

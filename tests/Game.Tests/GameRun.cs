@@ -95,7 +95,7 @@ public sealed class GameRun : IDisposable
     {
         Player player = GameManager.Instance.Player;
         var controller = (CharacterControllerHuman)player.Controller;
-        Direction side = DirectionHelper.SideDirections.First(d => controller.CanMoveInDiection(d));
+        Direction side = DirectionHelper.SideDirections.First(d => controller.CanMoveInDirection(d));
         return player.HostWorldArea.GetNodeAt(player.WorldAreaCoords + side);
     }
 
