@@ -12,7 +12,7 @@ public class CloudParticleManager : MonoBehaviour {
     /// Alpha drops by 18 per frame over open ground and rises by 5 over closed ground. A particle
     /// fades out in about 15 frames (255 / 18) and back in over 51.
     /// </summary>
-    private byte alphaIterator = 18;
+    private byte alphaFadeStep = 18;
     private byte tempAlpha;
 
     private WorldBase _world;
@@ -33,7 +33,7 @@ public class CloudParticleManager : MonoBehaviour {
             alphaColor = m_Particles[i].startColor;
             if (_world.IsOpen(transform.TransformPoint(m_Particles[i].position))) {
                 // The byte cast wraps, so 10 - 18 gives 248, which exceeds 10 and is clamped to 0.
-                tempAlpha = (byte)(alphaColor.a - alphaIterator);
+                tempAlpha = (byte)(alphaColor.a - alphaFadeStep);
                 if (tempAlpha < 0 || tempAlpha > alphaColor.a) { // byte value rollover
                     alphaColor.a = 0;
                 } else {
