@@ -308,11 +308,11 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 	public Loot GetMateRequirement(Character potentialMate = null)
 	{
 		Loot result = MateRequirement;
-		StatBonus potentialStat = MateRequirement as StatBonus;
+		StatBonus requiredStat = MateRequirement as StatBonus;
 		
-		if ((potentialMate != null) && (potentialStat != null))
+		if ((potentialMate != null) && (requiredStat != null))
 		{
-			StatBonus stat = LootFactory.Create(potentialStat.Type, potentialStat.Value) as StatBonus;
+			StatBonus stat = LootFactory.Create(requiredStat.Type, requiredStat.Value) as StatBonus;
 
 			float discount = 0.0f;
 			if (potentialMate.Abilities != null) discount = potentialMate.Abilities.MateDiscountPercent;
@@ -620,7 +620,7 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 			SoundEffectsController.PlayRandomFootStepSound();
 		}
 		
-		Vector3 starPos = transform.position;
+		Vector3 startPos = transform.position;
 		Vector3 targetPos = Controller.TargetNode.transform.position;
 		float startTime = Time.time;
 
@@ -629,7 +629,7 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 		while (transform.position != targetPos)
 		{
 			yield return null;
-			transform.position = Vector3.Lerp(starPos, targetPos, (Time.time - startTime) / 0.3f);
+			transform.position = Vector3.Lerp(startPos, targetPos, (Time.time - startTime) / 0.3f);
 		}
 		
 		Moving = false;
@@ -1168,7 +1168,7 @@ public class Character : MonoBehaviour, IActionable, IPropertyChangeNotifier
 		// Equipment changes can change the player's possible moves, so recalculate them
 		if(this is Player && Controller != null)
 		{
-			((Player)this).Controller.RefreshPossibleMoves(false, true);
+			Controller.RefreshPossibleMoves(false, true);
 		}
 	}
 
