@@ -435,13 +435,13 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    IEnumerator SwapAudioAndFade(MusicChangeType mct = MusicChangeType.Migration ,float fadeTime = 0.5f)
+    IEnumerator SwapAudioAndFade(MusicChangeType musicChangeType = MusicChangeType.Migration ,float fadeTime = 0.5f)
     {
         if (_musicSource.isPlaying)
         {
             yield return FadeMusic(0.2f, Fade.Out);
         }
-        SwapMusic(mct);
+        SwapMusic(musicChangeType);
 
         yield return FadeMusic(fadeTime, Fade.In);
     }
@@ -451,9 +451,9 @@ public class GameManager : MonoBehaviour
     /// must therefore stay ordered like MusicChangeType. Combat uses index 0, the same index as
     /// Migration.
     /// </summary>
-    public void SwapMusic(MusicChangeType mct = MusicChangeType.Migration)
+    public void SwapMusic(MusicChangeType musicChangeType = MusicChangeType.Migration)
     {
-		if (mct == MusicChangeType.Migration)
+		if (musicChangeType == MusicChangeType.Migration)
         {
             // Ten or less remaining life overrides the area theme with the heartbeat clip.
             if (Player.Life.RemainingLife <= 10)
@@ -462,29 +462,29 @@ public class GameManager : MonoBehaviour
                 _musicSource.clip = PlayerHostWorldArea.ThemeMusic;
             _musicSource.Play();
         }
-        else if (mct == MusicChangeType.Combat)
+        else if (musicChangeType == MusicChangeType.Combat)
         {
             _musicSource.clip = MusicClips[0];
             _musicSource.Play();
         }
-        else if (mct == MusicChangeType.CombatBossBattle)
+        else if (musicChangeType == MusicChangeType.CombatBossBattle)
         {
             _musicSource.clip = MusicClips[(int)MusicChangeType.CombatBossBattle];
             _musicSource.Play();
         }
-        else if (mct == MusicChangeType.NewGeneration)
+        else if (musicChangeType == MusicChangeType.NewGeneration)
         {
             _musicSource.clip = MusicClips[(int)MusicChangeType.NewGeneration];
             _musicSource.Play();
         }
-        else if (mct == MusicChangeType.HeartBeat)
+        else if (musicChangeType == MusicChangeType.HeartBeat)
         {
             _musicSource.clip = MusicClips[(int)MusicChangeType.HeartBeat];
             _musicSource.Play();
         }
     }
 
-    public void ChangeMusicToTheme(MusicChangeType mct)
+    public void ChangeMusicToTheme(MusicChangeType musicChangeType)
     {
         Debug.Log("ChangeMusicToTheme CHANGE");
         // The fades run inside the swap, so stopping the swap stops them too.
@@ -492,7 +492,7 @@ public class GameManager : MonoBehaviour
         {
             StopCoroutine(_musicSwap);
         }
-        _musicSwap = StartCoroutine(SwapAudioAndFade(mct, 0.25f));
+        _musicSwap = StartCoroutine(SwapAudioAndFade(musicChangeType, 0.25f));
     }
 
     public void CheckWorldMusic()
