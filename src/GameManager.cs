@@ -782,7 +782,7 @@ public class GameManager : MonoBehaviour
         _openSideBarButtonPanel.Open = false;
         if (Platform.Instance)
         {
-            Platform.Instance.CheckAndUpdateLeaderboardScore((int)player.Fame); //submit fame to the leaderboard.
+            Platform.Instance.CheckAndUpdateLeaderboardScore(player.Fame); //submit fame to the leaderboard.
             Platform.Instance.CheckAchievementConditions();
         }
         if (!GameControl.Instance.Tutorial)
