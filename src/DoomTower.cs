@@ -59,10 +59,10 @@ public class DoomTower : Town
 	protected override Hero CreateMate( bool rare = false )
 	{
 		// A 10% chance the mate shares the player's gender; otherwise the opposite one.
-		bool isMatesGender = Random.value < 0.1f;
+		bool sameGender = Random.value < 0.1f;
 		Gender gender = Gender.Male;
-		if( ((_player.Gender == Gender.Male) && !isMatesGender) || 
-			(_player.Gender == Gender.Female && isMatesGender) )
+		if( ((_player.Gender == Gender.Male) && !sameGender) || 
+			(_player.Gender == Gender.Female && sameGender) )
 		{
 			gender = Gender.Female;
 		}
