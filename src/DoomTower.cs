@@ -104,18 +104,18 @@ public class DoomTower : Town
 
 	void OnOfferingPotCleared( Node node )
 	{
-		bool allOpen = true;
+		bool allCleared = true;
 
 		for( int i = 0; i < _offeringPots.Count; ++i )
 		{
 			if( !_offeringPots[i].Cleared )
 			{
-				allOpen = false;
+				allCleared = false;
 				break;
 			}
 		}
 
-		if( allOpen )
+		if( allCleared )
 		{
 			// Filling every pot postpones doom by 3 generations, capped at 15, e.g. 4 becomes 7
 			// and 14 becomes 15.
