@@ -141,10 +141,7 @@ public class DoomTower : Town
 
 	public override void RefreshTownType()
 	{
-		TownType townType = null;
-
-		townType = GetTownType( "DoomTower" );
-		TownType = townType;
+		TownType = GetTownType( "DoomTower" );
 
 		RefreshMates( false );
 	}
@@ -338,8 +335,7 @@ public class DoomTower : Town
 
 	public override string GetName()
 	{
-		string name = GetTypeName();
-		return name;
+		return GetTypeName();
 	}
 
 	public override void SaveObjects( BinaryWriter writer )
