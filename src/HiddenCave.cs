@@ -95,8 +95,7 @@ public class HiddenCave : ClearableNode
 
 	public override string GetName()
 	{
-		string name = GetTypeName();
-		return name;
+		return GetTypeName();
 	}
 
 	public override void SaveObjects( BinaryWriter writer )
