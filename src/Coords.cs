@@ -105,6 +105,6 @@ public struct Coords
     /// <summary>
     /// Moves one cell in that direction, e.g. (2,3) + North is (2,4).
     /// </summary>
-    public static Coords operator + (Coords a, Direction b) { Coords coords = DirectionToCoords(b); return a + coords; }
-    public static Coords operator - (Coords a, Direction b) { Coords coords = DirectionToCoords(b); return a - coords; }
+    public static Coords operator + (Coords a, Direction b) { return a + DirectionToCoords(b); }
+    public static Coords operator - (Coords a, Direction b) { return a - DirectionToCoords(b); }
 }
