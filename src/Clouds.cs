@@ -17,7 +17,7 @@ public class Clouds : MonoBehaviour {
 
         for (int z = 0; z < _worldArea.WorldHeight; z++) {
             for (int x = 0; x < _worldArea.WorldWidth; x++) {
-                GameObject go = (GameObject) Instantiate(_cloudGameObject);
+                GameObject go = Instantiate(_cloudGameObject);
                 Cloud cloud = go.GetComponent<Cloud>();
                 go.transform.position = _worldArea.CoordsToPosition(x, z);
                 go.transform.SetParent(transform);
