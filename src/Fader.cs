@@ -182,16 +182,12 @@ public class Fader : MonoBehaviour
             currentColor = Color.Lerp(startColor, endColor, t);
             for (int i = 0; i < _childGraphics.Length; i++)
             {
-                var color = _childGraphics[i].color;
-                color = currentColor;
-                _childGraphics[i].color = color;
+                _childGraphics[i].color = currentColor;
             }
 
             for (int i = 0; i < _childSpriteRenderers.Length; i++)
             {
-                var color = _childSpriteRenderers[i].color;
-                color = currentColor;
-                _childSpriteRenderers[i].color = color;
+                _childSpriteRenderers[i].color = currentColor;
             }
             yield return null;
         }
@@ -218,17 +214,13 @@ public class Fader : MonoBehaviour
             _colorLerpCoroutine = null;
             for (int i = 0; i < _childGraphics.Length; i++)
             {
-                var color = _childGraphics[i].color;
                 // This resets alpha to 1 as well.
-                color = Color.white;
-                _childGraphics[i].color = color;
+                _childGraphics[i].color = Color.white;
             }
 
             for (int i = 0; i < _childSpriteRenderers.Length; i++)
             {
-                var color = _childSpriteRenderers[i].color;
-                color = Color.white;
-                _childSpriteRenderers[i].color = color;
+                _childSpriteRenderers[i].color = Color.white;
             }
         }
 
