@@ -59,10 +59,10 @@ public class DoomTower : Town
 	protected override Hero CreateMate( bool rare = false )
 	{
 		// A 10% chance the mate shares the player's gender; otherwise the opposite one.
-		bool isMatesGender = Random.value < 0.1f;
+		bool sameGender = Random.value < 0.1f;
 		Gender gender = Gender.Male;
-		if( ((_player.Gender == Gender.Male) && !isMatesGender) || 
-			(_player.Gender == Gender.Female && isMatesGender) )
+		if( ((_player.Gender == Gender.Male) && !sameGender) || 
+			(_player.Gender == Gender.Female && sameGender) )
 		{
 			gender = Gender.Female;
 		}
@@ -104,18 +104,18 @@ public class DoomTower : Town
 
 	void OnOfferingPotCleared( Node node )
 	{
-		bool allOpen = true;
+		bool allCleared = true;
 
 		for( int i = 0; i < _offeringPots.Count; ++i )
 		{
 			if( !_offeringPots[i].Cleared )
 			{
-				allOpen = false;
+				allCleared = false;
 				break;
 			}
 		}
 
-		if( allOpen )
+		if( allCleared )
 		{
 			// Filling every pot postpones doom by 3 generations, capped at 15, e.g. 4 becomes 7
 			// and 14 becomes 15.
@@ -141,10 +141,7 @@ public class DoomTower : Town
 
 	public override void RefreshTownType()
 	{
-		TownType townType = null;
-
-		townType = GetTownType( "DoomTower" );
-		TownType = townType;
+		TownType = GetTownType( "DoomTower" );
 
 		RefreshMates( false );
 	}
@@ -338,8 +335,7 @@ public class DoomTower : Town
 
 	public override string GetName()
 	{
-		string name = GetTypeName();
-		return name;
+		return GetTypeName();
 	}
 
 	public override void SaveObjects( BinaryWriter writer )
