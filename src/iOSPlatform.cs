@@ -110,19 +110,19 @@ public class iOSPlatform : Platform {
         }
     }
 
-    void ProcessLoadedAchievementDescriptions(IAchievementDescription[] achievements) {
-        if (achievements.Length == 0)
+    void ProcessLoadedAchievementDescriptions(IAchievementDescription[] descriptions) {
+        if (descriptions.Length == 0)
             Debug.Log("Error: no achievements to process");
         else {
-            Debug.Log("Got " + achievements.Length + " achievements from Social");
+            Debug.Log("Got " + descriptions.Length + " achievements from Social");
 
             // Applied only when the counts match exactly; otherwise the descriptions are only
             // logged. Matching is by position.
-            if (achievements != null && achievements.Length == m_Achievements.Length) {
+            if (descriptions != null && descriptions.Length == m_Achievements.Length) {
                 for (int i = 0; i < m_Achievements.Length; i++) {
-                    if (m_Achievements[i] != null && achievements[i] != null) {
+                    if (m_Achievements[i] != null && descriptions[i] != null) {
                         m_Achievements[i].m_bAchieved = false;
-                        m_Achievements[i].m_strName = achievements[i].id;
+                        m_Achievements[i].m_strName = descriptions[i].id;
                         Debug.Log("Achievement " + i + " is " + m_Achievements[i].m_bAchieved);
 
                     }
