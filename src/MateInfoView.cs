@@ -30,11 +30,11 @@ public class MateInfoView : MonoBehaviour
                 if (_targetMate != null)
                 {
                     // coloring the mate's difficulty label based on how hard the mate is
-                    var pronounColor = "yellow";
+                    var difficultyColor = "yellow";
                     // Difficulty 3 and above shows cyan, anything lower yellow, through a
                     // rich-text color tag.
-                    if (_targetMate.MateDifficulty >=3) pronounColor = "cyan";
-                    _titleText.text = _targetMate.name + " | <color="+pronounColor+">"+_targetMate.MateDifficultyLevelName()+"</color>";
+                    if (_targetMate.MateDifficulty >=3) difficultyColor = "cyan";
+                    _titleText.text = _targetMate.name + " | <color="+difficultyColor+">"+_targetMate.MateDifficultyLevelName()+"</color>";
                     _matingBonusAmountText.text = string.Empty + _targetMate.MatingBonusAmount().ToString();
                     // A bonus of 0 or less hides the bonus badge; 5 shows it.
                     if (_targetMate.MatingBonusAmount() <= 0)
