@@ -31,8 +31,8 @@ public class MeadowWorldArea : WorldArea
         Quests.Add(quest);
         
         PlaceNodesRandomly(NodeType.SpiritStatue, 1);
-        var quest2 = QuestFactory.CreateBuildAWonder(this);
-        Quests.Add(quest2);
+        var wonderQuest = QuestFactory.CreateBuildAWonder(this);
+        Quests.Add(wonderQuest);
         
         PlaceNodesRandomly(NodeType.LockedChest, 1);
     }
