@@ -70,8 +70,8 @@ public class LootHost : MonoBehaviour, IActionable
 
                 for (int i = 0; i < lp.Loot.Count; ++i)
                 {
-                    int rc = GameManager.Instance.Player.GetAvailableLootIndex(lp.Loot[i]);
-                    if (rc >= 0)
+                    int lootIndex = GameManager.Instance.Player.GetAvailableLootIndex(lp.Loot[i]);
+                    if (lootIndex >= 0)
                     {
                         // On a gravestone, positive stat bonuses grow by the player's
                         // GraveStoneBonus, truncated to an int. For example, 100 with a bonus of
@@ -98,9 +98,9 @@ public class LootHost : MonoBehaviour, IActionable
             }
             else
             {
-                int rc = GameManager.Instance.Player.GetAvailableLootIndex(Loot);
+                int lootIndex = GameManager.Instance.Player.GetAvailableLootIndex(Loot);
                 // With no free slot, the loot stays here and the host remains on the node.
-                if (rc >= 0)
+                if (lootIndex >= 0)
                 {
                     Renderer.enabled = false;
                     yield return GameManager.Instance.HudCalloutHost.GiveToPlayer(Loot, null);
