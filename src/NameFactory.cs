@@ -28,9 +28,9 @@ public static class NameFactory {
     private static XmlNode _xmlFinalBoss;
 
     static NameFactory(){
-        TextAsset roots = (TextAsset)Resources.Load("data/xml/names");
+        TextAsset namesAsset = (TextAsset)Resources.Load("data/xml/names");
         _xmlNamesRaw = new XmlDocument();
-        _xmlNamesRaw.LoadXml(roots.text);
+        _xmlNamesRaw.LoadXml(namesAsset.text);
         _root = _xmlNamesRaw.DocumentElement;
 
         // Each category is the first root child with that tag. It is null if the tag is absent.
