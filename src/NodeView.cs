@@ -6,7 +6,7 @@ public class NodeView : MonoBehaviour
 	private Node _selectedNode;
 	private Image _iconImage;
 	private Text _nameText;
-	private Text _description;
+	private Text _descriptionText;
     private LifeView _lifeView;
     private LifeSliderView _lifeSliderView;
 
@@ -51,7 +51,7 @@ public class NodeView : MonoBehaviour
 	{
 		_iconImage = transform.Find("NodePreview").Find("Image").GetComponent<Image>();
 		_nameText = transform.Find("Name Banner").GetComponentInChildren<Text>();
-		_description = transform.Find("Description").GetComponentInChildren<Text>();
+		_descriptionText = transform.Find("Description").GetComponentInChildren<Text>();
         _lifeView = transform.GetComponentInChildren<LifeView>();
         _lifeSliderView = transform.GetComponentInChildren<LifeSliderView>();
     }
@@ -78,7 +78,7 @@ public class NodeView : MonoBehaviour
 		_iconImage.enabled = _iconImage.sprite != null;
 
 		_nameText.text = _selectedNode.GetName();
-		_description.text = _selectedNode.GetDescription();
+		_descriptionText.text = _selectedNode.GetDescription();
 
         LifespanTracker lifespan = _selectedNode.GetComponent<LifespanTracker>();
 
