@@ -240,8 +240,7 @@ public static class LootFactory
 
     public static LootHost RandomLootHost(int rarity = 1, bool allowMisses = false, bool haunted=false)
     {
-        Loot l = RandomLoot(rarity, allowMisses, haunted);
-        return CreateHost(l);  
+        return CreateHost(RandomLoot(rarity, allowMisses, haunted));
     }
 
     /// <summary>
