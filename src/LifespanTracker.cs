@@ -92,7 +92,7 @@ public class LifespanTracker : MonoBehaviour {
     /// <summary>
     /// Immortal characters do not lose life to age, so their remaining life equals Lifespan.
     /// </summary>
-    public int RemainingLife { get { int l = Lifespan; if (!Immortal) { l -= Age; } return l; } }
+    public int RemainingLife { get { int remainingLife = Lifespan; if (!Immortal) { remainingLife -= Age; } return remainingLife; } }
 
     public int TopLifespanReached { get; private set; }
 
