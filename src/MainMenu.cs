@@ -417,14 +417,14 @@ public class MainMenu : MonoBehaviour
 
     public void RefreshAllSaveSlotUIs()
     {
-        var ssuis = menuGameSlotsGroup.GetComponentsInChildren<SaveSlotUI>();
+        var saveSlotUIs = menuGameSlotsGroup.GetComponentsInChildren<SaveSlotUI>();
         // GetComponentsInChildren skips inactive children, so only active slot UIs are refreshed.
         // This is why ShowState activates menuGameSlotsGroup before calling it.
-        if (ssuis != null && ssuis.Length > 0)
+        if (saveSlotUIs != null && saveSlotUIs.Length > 0)
         {
-            for (var i = 0; i < ssuis.Length; i++)
+            for (var i = 0; i < saveSlotUIs.Length; i++)
             {
-                ssuis[i].Refresh();
+                saveSlotUIs[i].Refresh();
             }
         }
     }
