@@ -10,18 +10,15 @@ public static class QuestFactory {
 	}
 
 	public static DeliveryQuest CreateGetAncientTreasure() {
-		var quest = CloneResource<DeliveryQuest>("Quests/Ancient Treasure");
-		return quest;
+		return CloneResource<DeliveryQuest>("Quests/Ancient Treasure");
 	}
 
 	public static Quest CreateDoomClock() {
-		var quest = CloneResource<Quest>("Quests/Doom Clock");
-		return quest;
+		return CloneResource<Quest>("Quests/Doom Clock");
 	}
 
 	public static DeliveryQuest CreateDeliverLetter() {
-		var quest = CloneResource<DeliveryQuest>("Quests/Deliver Letter");
-		return quest;
+		return CloneResource<DeliveryQuest>("Quests/Deliver Letter");
 	}
 
 	public static BuildQuest CreateBuildAMonument(WorldArea worldArea) {
@@ -79,8 +76,7 @@ public static class QuestFactory {
 	}
 
 	public static Quest CreateConnectStations() {
-		var quest = CloneResource<Quest>("Quests/Connect Stations");
-		return quest;
+		return CloneResource<Quest>("Quests/Connect Stations");
 	}
 
 	public static ChecklistQuest CreateVisitAllWorlds() {
