@@ -79,8 +79,8 @@ public static class SaveLoadManager
 				DeleteSaveFile(slotIndex);
 		}
 
-		var loadElapsedTime = Time.realtimeSinceStartup - startTime;
-		Debug.Log(string.Format("Save complete in {0:F2}ms.", loadElapsedTime * 1000));
+		var saveElapsedTime = Time.realtimeSinceStartup - startTime;
+		Debug.Log(string.Format("Save complete in {0:F2}ms.", saveElapsedTime * 1000));
 
 		return success;
 	}
