@@ -214,8 +214,7 @@ public static class SaveLoadManager
 	{
         var saveFilePath = SaveSlotPath(slotIndex);
         Debug.Log("Loading Path: " + saveFilePath);
-		var saveFile = File.Open(SaveSlotPath(slotIndex), FileMode.Open);
-		return saveFile;
+		return File.Open(SaveSlotPath(slotIndex), FileMode.Open);
     }
 
     private static void SaveGameSaveInfo(GameManager gameManager, BinaryWriter writer)
