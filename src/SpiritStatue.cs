@@ -53,7 +53,6 @@ public class SpiritStatue : ClearableNode {
     }
 
     public override string GetName() {
-        string name = GetTypeName();
-        return name;
+        return GetTypeName();
     }
 }

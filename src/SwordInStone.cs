@@ -52,7 +52,6 @@ public class SwordInStone : ClearableNode {
     }
 
     public override string GetName() {
-        string name = GetTypeName();
-        return name;
+        return GetTypeName();
     }
 }
