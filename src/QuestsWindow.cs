@@ -187,8 +187,7 @@ public class QuestsWindow : MonoBehaviour
 
     private QuestPage AddPage(WorldArea worldArea)
     {
-        GameObject obj = Instantiate(QuestPagePrefab);
-        QuestPage questPage = obj.GetComponent<QuestPage>();
+        QuestPage questPage = Instantiate(QuestPagePrefab).GetComponent<QuestPage>();
         questPage.transform.SetParent(_questPageParent, false);
         if (worldArea != null)
         {
