@@ -23,8 +23,8 @@ public class SwampWorldArea : WorldArea
         PlaceNodesRandomly(NodeType.GoldMine, 1);
         
         // Needs at least one town; an empty Towns list throws when indexed.
-        var haunted = Random.Range(0, Towns.Count);
-        Towns[haunted].Haunted = true;
+        var hauntedTownIndex = Random.Range(0, Towns.Count);
+        Towns[hauntedTownIndex].Haunted = true;
         
         var guildNodes = PlaceNodesRandomly(NodeType.Guild, 1);
         // The Guild node is expected to have created its own quest during placement; otherwise
