@@ -31,8 +31,7 @@ public class SwampWorldArea : WorldArea
         // null is added.
         Quests.Add(guildNodes[0].Quest);
         
-        var catQuest = QuestFactory.CreateBuildACathedral(this);
-        Quests.Add(catQuest);
+        Quests.Add(QuestFactory.CreateBuildACathedral(this));
         
         SpawnBoss();
         Quests.Add(QuestFactory.CreateKillBoss(Boss, Difficulty, 500));
