@@ -32,10 +32,10 @@ public class SoundEffectsController : MonoBehaviour {
 	/// The SoundType value is the index into SfxClips. Calls made before an instance exists, with
 	/// an index past the array, or for an empty slot play nothing.
 	/// </summary>
-	public static void Play(SoundType sType, float volume = 1f, float pitch = 1f){
+	public static void Play(SoundType soundType, float volume = 1f, float pitch = 1f){
 		
 		if (_instance) {
-			int audioIndex = (int)sType;
+			int audioIndex = (int)soundType;
 			if ((audioIndex < _instance.SfxClips.Length) && _instance.SfxClips [audioIndex]) {
 				_instance.AudioSource.volume = SettingsMenu.SfxVolume * volume;
 				_instance.AudioSource.pitch = pitch;
