@@ -121,7 +121,7 @@ public class SoundEffectsController : MonoBehaviour {
 			SoundEffectsController.Play(SoundType.Boss2Roar);
 			break;
 		case Character.BossType.Crab:
-			SoundEffectsController.Play(SoundType.Boss3Roar);;
+			SoundEffectsController.Play(SoundType.Boss3Roar);
 			break;
 		case Character.BossType.SpiritStatue:
 			SoundEffectsController.Play(SoundType.Boss4Roar);
