@@ -35,11 +35,11 @@ public class RobotController : CharacterControllerAI, IActionable
         if (_towns != null && _towns.Count >= 1)
         {
             // Random.Range with ints excludes the upper bound, so any town can be picked.
-            Node foundTown = _towns[Random.Range(0, _towns.Count)];
+            Node targetNode = _towns[Random.Range(0, _towns.Count)];
 
-            if(foundTown)
+            if(targetNode)
             {
-                List<Node> neighbors = foundTown.HostWorldArea.GetNeighbors(foundTown);
+                List<Node> neighbors = targetNode.HostWorldArea.GetNeighbors(targetNode);
 
                 for (int i = 0; i < neighbors.Count; i++)
                 {
@@ -47,12 +47,12 @@ public class RobotController : CharacterControllerAI, IActionable
                     // there is none, the robot targets the town itself.
                     if (neighbors[i].TownImprovement && !(neighbors[i] is BuildLocation))
                     {
-                        foundTown = neighbors[i];
+                        targetNode = neighbors[i];
                     }
                 }
             }
             
-            return foundTown.WorldAreaCoords;
+            return targetNode.WorldAreaCoords;
         }
 
         // With no towns the robot targets its own position.
