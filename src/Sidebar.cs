@@ -287,7 +287,7 @@ public class Sidebar : MonoBehaviour {
 	}
 
 	public LootCalloutTarget GetLootTarget(Loot loot) {
-		LootCalloutTarget transform = null;
+		LootCalloutTarget target = null;
 		if (loot is Equipment) {
 			Player p = GameManager.Instance.Player;
 			// The index must be 0 or 1, matching the two-slot target arrays. A negative index
@@ -295,16 +295,16 @@ public class Sidebar : MonoBehaviour {
 			int index = p.GetAvailableLootIndex(loot);
 			if (index >= 0) {
 				if ((loot as Equipment).IsTrait) {
-					transform = _traitTransforms[index];
+					target = _traitTransforms[index];
 				} else {
-					transform = _itemTransforms[index];
+					target = _itemTransforms[index];
 				}
 			}
 		} else if (loot is StatBonus) {
 			StatBonus statBonus = (loot as StatBonus);
-			transform = GetStatBonusTarget(statBonus.Type);
+			target = GetStatBonusTarget(statBonus.Type);
 		}
-		return transform;
+		return target;
 	}
 
 }
