@@ -23,16 +23,15 @@ public class SwampWorldArea : WorldArea
         PlaceNodesRandomly(NodeType.GoldMine, 1);
         
         // Needs at least one town; an empty Towns list throws when indexed.
-        var haunted = Random.Range(0, Towns.Count);
-        Towns[haunted].Haunted = true;
+        var hauntedTownIndex = Random.Range(0, Towns.Count);
+        Towns[hauntedTownIndex].Haunted = true;
         
         var guildNodes = PlaceNodesRandomly(NodeType.Guild, 1);
         // The Guild node is expected to have created its own quest during placement; otherwise
         // null is added.
         Quests.Add(guildNodes[0].Quest);
         
-        var catQuest = QuestFactory.CreateBuildACathedral(this);
-        Quests.Add(catQuest);
+        Quests.Add(QuestFactory.CreateBuildACathedral(this));
         
         SpawnBoss();
         Quests.Add(QuestFactory.CreateKillBoss(Boss, Difficulty, 500));
