@@ -23,7 +23,7 @@ public class Toaster : MonoBehaviour
     Coroutine _showToastCoroutine;
 
     Text _titleText;
-    Text _descriptopnText;
+    Text _descriptionText;
     Image _iconImage;
     Text _iconText;
     Image _checkmark;
@@ -48,7 +48,7 @@ public class Toaster : MonoBehaviour
         SlidingPanel.OpenChanged += OnOpenChanged;
 
         _titleText = transform.Find("Title_Text").GetComponent<Text>();
-        _descriptopnText = transform.Find("Description_Text").GetComponent<Text>();
+        _descriptionText = transform.Find("Description_Text").GetComponent<Text>();
 
         _iconImage = transform.Find("Icon").GetComponent<Image>();
         _iconText = _iconImage.transform.GetComponentInChildren<Text>();
@@ -90,7 +90,7 @@ public class Toaster : MonoBehaviour
         if(SlidingPanel.Open)
         {
             isDuplicate = (toastInfo.title == _titleText.text &&
-                toastInfo.description == _descriptopnText.text && 
+                toastInfo.description == _descriptionText.text && 
                 toastInfo.icon == _iconImage.sprite &&
                 toastInfo.iconText == _iconText.text &&
                 toastInfo.showCheckmark == _checkmark.enabled);
@@ -142,7 +142,7 @@ public class Toaster : MonoBehaviour
     IEnumerator DoShowToast(string title, string description, Sprite icon = null, string iconText = null, bool showCheckmark = false)
     {
         _titleText.text = title;
-        _descriptopnText.text = description;
+        _descriptionText.text = description;
 
         _iconImage.sprite = icon;
         _iconImage.enabled = _iconImage.sprite != null;
