@@ -103,10 +103,10 @@ public class Town : Node
     public int Value { get; set; }
 
     /// <summary>
-    /// Gets or sets the popultion.
+    /// Gets or sets the population.
     /// </summary>
-    /// <value>The popultion.</value>
-    public int Popultion { get; set; }
+    /// <value>The population.</value>
+    public int Population { get; set; }
 
     /// <summary>
     /// The clan this town belongs to.
