@@ -750,9 +750,9 @@ public class Town : Node
         TownCulture probableCulture;
         if (causeRoll == 0)
         {
-            int culutreRoll = Random.Range(0, 11);
+            int cultureRoll = Random.Range(0, 11);
 
-            if (culutreRoll == 0)
+            if (cultureRoll == 0)
             {
                 probableCulture = TownCulture.Family;
             }
