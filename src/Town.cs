@@ -1088,18 +1088,18 @@ public class Town : Node
         }                             
         
         // Walk through this town's neighbors and set the number of mates it has.
-        int mateCountPlusOne = 0;
+        int mateCountLimit = 0;
 
         if (size > 0)
         {
             // Any qualifying neighbor grants one mate; each district and tavern adds one more, and
             // RefreshMates caps slots at three.
-            mateCountPlusOne++;
+            mateCountLimit++;
         }
 
-        mateCountPlusOne += nodeCounts[NodeType.District];
+        mateCountLimit += nodeCounts[NodeType.District];
         _tavernCount = nodeCounts[NodeType.Tavern];
-        mateCountPlusOne += _tavernCount;
+        mateCountLimit += _tavernCount;
         _museumCount = nodeCounts[NodeType.Museum];
 
         // Wonders let towns gets rare mates.
@@ -1111,7 +1111,7 @@ public class Town : Node
 
         // Refresh the type, culture, and mates.
         TownType = newType;
-        _mateCountLimit = mateCountPlusOne;
+        _mateCountLimit = mateCountLimit;
         RefreshMates(newMates);
     }
 
