@@ -1133,7 +1133,7 @@ public class Town : Node
     protected TownType GetTownType(string name)
     {
         // Types load from Resources by file name, so renaming an asset breaks that type.
-        string path = string.Format("Nodes/Town Types/{0}", name.ToString());
+        string path = string.Format("Nodes/Town Types/{0}", name);
         TownType townType = Resources.Load<TownType>(path);
 
         if (townType == null)
