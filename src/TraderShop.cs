@@ -28,8 +28,6 @@ public class TraderShop : Shop
 	
 	public override string GetName ()
 	{
-		string name = GetTypeName ();
-				
-		return name;
+		return GetTypeName ();
 	}
 }

@@ -142,8 +142,7 @@ public class WitchCauldron : Node
 	
 	public override string GetName ()
 	{
-		string typeName = GetTypeName();
-		return typeName;
+		return GetTypeName();
 	}
 	
 	public override void LoadObjects (BinaryReader reader)
