@@ -461,7 +461,7 @@ public class WorldArea : MonoBehaviour
 
         if (character.HostNode == null)
         {
-            character.HostNode = GetNodeAt((Vector2)character.transform.position);
+            character.HostNode = GetNodeAt(character.transform.position);
         }
 
         if (initialize)
