@@ -28,14 +28,14 @@ public abstract class TutorialSequence : MonoBehaviour
         // Subscriptions are made here rather than in Awake, because the sequence only becomes
         // active once its area is discovered.
         _world.TutorialSkipped += this.EndTutorial;
-        (_player.Controller as CharacterControllerHuman).TargetNodeChanged += new System.Action<Node>(OnPlayerTargetCoordsChanged);
+        (_player.Controller as CharacterControllerHuman).TargetNodeChanged += OnPlayerTargetNodeChanged;
     }
 
     protected virtual void Start() {
         GameManager.Instance.HudCalloutHost.Add(_targetArrow);
     }
 
-    private void OnPlayerTargetCoordsChanged(Node targetNode) {
+    private void OnPlayerTargetNodeChanged(Node targetNode) {
         // A move is rejected only when a disallowed message is set, a forced target exists, and
         // the new target is a different non-null node; clearing the target re-enters with null and
         // passes.
@@ -51,7 +51,7 @@ public abstract class TutorialSequence : MonoBehaviour
 
     protected virtual void OnDisable() {
         _world.TutorialSkipped -= this.EndTutorial;
-        (_player.Controller as CharacterControllerHuman).TargetNodeChanged -= new System.Action<Node>(OnPlayerTargetCoordsChanged);
+        (_player.Controller as CharacterControllerHuman).TargetNodeChanged -= OnPlayerTargetNodeChanged;
     }
 
     protected void EndTutorial() {
