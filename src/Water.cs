@@ -80,24 +80,24 @@ public class Water : Node
 		
 		for (int i = 0; i < sideCoords.Length; i++)
 		{
-			bool edgeENeg = _edges[i].gameObject.activeSelf;
+			bool edgeNeg = _edges[i].gameObject.activeSelf;
 			// Wraps the last side back to the first, so with four sides corner 3 pairs edge 3 with
 			// edge 0.
-			int ii = (i + 1) % _edges.Length;
-			bool edgePos = _edges[ii].gameObject.activeSelf; // i + 1
+			int nextSide = (i + 1) % _edges.Length;
+			bool edgePos = _edges[nextSide].gameObject.activeSelf; // i + 1
 			
 			// An outer corner is shown only where both adjacent edges are shown.
-			_corners[i].gameObject.SetActive(edgeENeg && edgePos);
+			_corners[i].gameObject.SetActive(edgeNeg && edgePos);
 			
 			// Convex corners
 			_convexCorners[i].gameObject.SetActive(false);
 			
 			// With neither edge shown, the diagonal tile decides whether a convex corner fills the
 			// gap.
-			if (!edgeENeg && !edgePos)
+			if (!edgeNeg && !edgePos)
 			{
 				// Look at the ordinal neighbour
-				Coords wacNeighbour = wac + sideCoords[i] + sideCoords[ii];
+				Coords wacNeighbour = wac + sideCoords[i] + sideCoords[nextSide];
 				
 				if (HostWorldArea.InRange(wacNeighbour))
 				{
