@@ -67,13 +67,13 @@ public class Thunderstorm : Character
             _fxAnimator.Play("Lightning");
 
             // Lose life to the player
-            Loot LootNegative = LootFactory.Create(StatBonusType.Lifespan, -Damage);
+            Loot lootNegative = LootFactory.Create(StatBonusType.Lifespan, -Damage);
             // The damage step is skipped if the factory gives no loot, but completion is still
             // reported.
-            if (LootNegative != null)
+            if (lootNegative != null)
             {
                 GameManager.Instance.Player.PlayRecoil();       // Animate the player to give it juice
-                yield return GameManager.Instance.HudCalloutHost.GiveToPlayer(LootNegative, null);
+                yield return GameManager.Instance.HudCalloutHost.GiveToPlayer(lootNegative, null);
             }    
         }
 
