@@ -75,15 +75,15 @@ public class TutorialStartSequence : TutorialSequence
             return;
         }
 
-        int step = _step;
+        int previousStep = _step;
         while (_step < Path.Length - 1 && _player.HostNode == Path[_step])
             _step++;
 
         GameManager.Instance.ForcedPlayerTarget = Path[_step];
-        if (step != _step)
+        if (previousStep != _step)
             _disallowedMessage = ScriptLocalization.Get(PathMessageKeys[_step]);
 
-        if (step != _step || !_targetArrow.gameObject.activeSelf)
+        if (previousStep != _step || !_targetArrow.gameObject.activeSelf)
         {
             _targetArrow.gameObject.SetActive(true);
             _targetArrow.StartTracking(Path[_step].transform);
