@@ -103,10 +103,10 @@ public class Town : Node
     public int Value { get; set; }
 
     /// <summary>
-    /// Gets or sets the popultion.
+    /// Gets or sets the population.
     /// </summary>
-    /// <value>The popultion.</value>
-    public int Popultion { get; set; }
+    /// <value>The population.</value>
+    public int Population { get; set; }
 
     /// <summary>
     /// The clan this town belongs to.
@@ -750,9 +750,9 @@ public class Town : Node
         TownCulture probableCulture;
         if (causeRoll == 0)
         {
-            int culutreRoll = Random.Range(0, 11);
+            int cultureRoll = Random.Range(0, 11);
 
-            if (culutreRoll == 0)
+            if (cultureRoll == 0)
             {
                 probableCulture = TownCulture.Family;
             }
@@ -1088,18 +1088,18 @@ public class Town : Node
         }                             
         
         // Walk through this town's neighbors and set the number of mates it has.
-        int mateCountPlusOne = 0;
+        int mateCountLimit = 0;
 
         if (size > 0)
         {
             // Any qualifying neighbor grants one mate; each district and tavern adds one more, and
             // RefreshMates caps slots at three.
-            mateCountPlusOne++;
+            mateCountLimit++;
         }
 
-        mateCountPlusOne += nodeCounts[NodeType.District];
+        mateCountLimit += nodeCounts[NodeType.District];
         _tavernCount = nodeCounts[NodeType.Tavern];
-        mateCountPlusOne += _tavernCount;
+        mateCountLimit += _tavernCount;
         _museumCount = nodeCounts[NodeType.Museum];
 
         // Wonders let towns gets rare mates.
@@ -1111,7 +1111,7 @@ public class Town : Node
 
         // Refresh the type, culture, and mates.
         TownType = newType;
-        _mateCountLimit = mateCountPlusOne;
+        _mateCountLimit = mateCountLimit;
         RefreshMates(newMates);
     }
 
@@ -1133,7 +1133,7 @@ public class Town : Node
     protected TownType GetTownType(string name)
     {
         // Types load from Resources by file name, so renaming an asset breaks that type.
-        string path = string.Format("Nodes/Town Types/{0}", name.ToString());
+        string path = string.Format("Nodes/Town Types/{0}", name);
         TownType townType = Resources.Load<TownType>(path);
 
         if (townType == null)
