@@ -47,15 +47,15 @@ public class Quest : ScriptableObject
                 _discovered = value;
 
                 // Setting Discovered also raises NewInfo so the quest shows as changed.
-                if (DicoveredChanged != null)
-                    DicoveredChanged(this);
+                if (DiscoveredChanged != null)
+                    DiscoveredChanged(this);
 
                 NewInfo = true;
             }
         }
     }
 
-    public event System.Action<Quest> DicoveredChanged;
+    public event System.Action<Quest> DiscoveredChanged;
 
     bool _newInfo;
     public bool NewInfo

@@ -58,7 +58,7 @@ public class QuestManager : MonoBehaviour, IActionable {
 		if (quest != null) {
 			if (!_quests.Contains(quest)) {
 				_quests.Add(quest);
-				quest.DicoveredChanged += OnQuestDicoveredChanged;
+				quest.DiscoveredChanged += OnQuestDiscoveredChanged;
 				quest.CompleteChanged += OnQuestCompleteChanged;
 				quest.NewInfoChanged += OnQuestNewInfoChanged;
 				if (quest.NewInfo) {
@@ -89,7 +89,7 @@ public class QuestManager : MonoBehaviour, IActionable {
 		}
 	}
 
-	void OnQuestDicoveredChanged(Quest quest) {
+	void OnQuestDiscoveredChanged(Quest quest) {
 		if (quest.Discovered) {
 			_toaster.Show(I2.Loc.ScriptLocalization.Get("New Quest!"), quest.GetName(), quest.Icon);
 		}
@@ -160,7 +160,7 @@ public class QuestManager : MonoBehaviour, IActionable {
 
 	public void Clear() {
 		for (var i = 0; i < _quests.Count; i++) {
-			_quests[i].DicoveredChanged -= OnQuestDicoveredChanged;
+			_quests[i].DiscoveredChanged -= OnQuestDiscoveredChanged;
 			_quests[i].CompleteChanged -= OnQuestCompleteChanged;
 			_quests[i].NewInfoChanged -= OnQuestNewInfoChanged;
 		}

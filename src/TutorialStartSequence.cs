@@ -32,7 +32,7 @@ public class TutorialStartSequence : TutorialSequence
         if (_ruinQuest.Discovered)
             GameManager.Instance.AddAction(_questDiscovery);
         else
-            _ruinQuest.DicoveredChanged += OnRuinQuestDiscovered;
+            _ruinQuest.DiscoveredChanged += OnRuinQuestDiscovered;
 
         _disallowedMessage = ScriptLocalization.Get(PathMessageKeys[_step]);
         Lead();
@@ -43,13 +43,13 @@ public class TutorialStartSequence : TutorialSequence
         base.OnDisable();
 
         if (_ruinQuest != null)
-            _ruinQuest.DicoveredChanged -= OnRuinQuestDiscovered;
+            _ruinQuest.DiscoveredChanged -= OnRuinQuestDiscovered;
         _step = -1;
     }
 
     void OnRuinQuestDiscovered(Quest quest)
     {
-        quest.DicoveredChanged -= OnRuinQuestDiscovered;
+        quest.DiscoveredChanged -= OnRuinQuestDiscovered;
         GameManager.Instance.AddAction(_questDiscovery);
     }
 
