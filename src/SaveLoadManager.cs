@@ -214,7 +214,7 @@ public static class SaveLoadManager
 	{
         var saveFilePath = SaveSlotPath(slotIndex);
         Debug.Log("Loading Path: " + saveFilePath);
-		return File.Open(SaveSlotPath(slotIndex), FileMode.Open);
+		return File.Open(saveFilePath, FileMode.Open);
     }
 
     private static void SaveGameSaveInfo(GameManager gameManager, BinaryWriter writer)
